@@ -1,0 +1,6 @@
+using UnityEngine;
+using Nornevia.Backbone.Tournaments;
+
+public class GUITournamentBracketRoundList : GUIGroupListController<GUITournamentBracketRoundListItem.TournamentRoundItem, GUITournamentBracketRoundListItem>
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Binds prize items to prize rows.
+/// </summary>
+public class GUITournamentPrizeList : GUIGroupListController<GUITournamentPrizeListItem.TournamentPrizeListItem, GUITournamentPrizeListItem>
+{
+}

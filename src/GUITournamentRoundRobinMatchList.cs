@@ -1,0 +1,7 @@
+/// <summary>
+/// List of the matches in one round-robin round.
+/// </summary>
+public class GUITournamentRoundRobinMatchList : GUIGroupListController<GUITournamentRoundRobinMatchListItem.TournamentMatchItem, GUITournamentRoundRobinMatchListItem>
+{
+
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ScrollImage : MonoBehaviour
+{
+	public Vector2 UVSPeed;
+
+	private Image img;
+
+	private Material m;
+
+	private void Start()
+	{
+		img = GetComponent<Image>();
+		m = img.material;
+		img.material = m;
+	}
+
+	private void LateUpdate()
+	{
+		// UV units per second via deltaTime; scrolling stops when timeScale is zero.
+		m.mainTextureOffset += UVSPeed * Time.deltaTime;
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Declares no members, so it holds no state and has no behaviour.
+/// </summary>
+public class TrailerMenu
+{
+}
