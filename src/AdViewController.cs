@@ -1,4 +1,4 @@
-using BrivoBex.Easing;
+using static BrivoBex.Easing;
 using System;
 using UnityEngine;
 

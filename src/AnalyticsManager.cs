@@ -342,6 +342,11 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>
         }
         MonoSingleton<AnalyticsCollector<AnalyticsEvent>>.Instance?.StoreEvent(name, new KeyValuePair<string, object>(parameterName, parameterValue));
     }
+    // One parameter given as a { name, value } pair.
+    public void Event(string name, string[] parameter)
+    {
+        Event(name, parameter[0], parameter[1]);
+    }
     public void Event(string name)
     {
         if (firebaseReady)

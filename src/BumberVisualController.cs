@@ -1,3 +1,4 @@
+using Quantum;
 using BrivoBex;
 using UnityEngine;
 

@@ -118,13 +118,13 @@ public class FootstepController : MonoBehaviour
             activeFootSteps.gameObject.SetActive(false);
     }
 
-    public void SetEmission(bool isActive)
+    public void SetEmission(bool enabled)
     {
         // Guards against touching activeFootSteps before Set has assigned it.
         if (init)
         {
             var em = activeFootSteps.emission;
-            em.enabled = isActive;
+            em.enabled = enabled;
         }
     }
 }

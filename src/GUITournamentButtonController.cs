@@ -1,4 +1,5 @@
 using Nornevia.Backbone.Core;
+using Nornevia.Backbone.Tournaments;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

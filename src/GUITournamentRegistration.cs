@@ -227,7 +227,7 @@ public class GUITournamentRegistration : GUITournamentComponent
             if (tournament.Status == TournamentStatus.Pending)
             {
                 // get popup
-                Popup popup = PopupManager.Instance.OpenPopup("InfoPopup");
+                PopupController popup = PopupManager.Instance.OpenPopup("InfoPopup");
 
                 popup.SetHeaderAndContent(LocalizationManager.GetTranslation("REGISTRATION_NOT_YET_OPEN"),
                     string.Format(LocalizationManager.GetTranslation("TOURNAMENT_NOT_YET_OPEN"), registrationOpensTimer.GetCountdownText()));

@@ -12,7 +12,7 @@ public class NotificationManager : MonoSingleton<NotificationManager>
         return false;
     }
 
-    public void DisplayNotification(string text, float time)
+    public void DisplayNotification(string text, float time = 3f)
     {
         notification.SetActive(true);
         notification.GetComponentInChildren<TextMeshProUGUI>().text = text;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using BrivoBex;
-using BrivoBex.Easing;
+using static BrivoBex.Easing;
 
 /// <summary>
 /// Shows a random skin icon from the tier range [minTier, maxTier] and swaps it every changeTime

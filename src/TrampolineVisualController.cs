@@ -1,6 +1,6 @@
 using Quantum;
 using BrivoBex;
-using BrivoBex.Easing;
+using static BrivoBex.Easing;
 using UnityEngine;
 
 public class TrampolineVisualController : MonoBehaviour

@@ -370,7 +370,7 @@ public class UIController : MonoSingleton<UIController>
             return;
 
         var dpad = InputHandler.Instance.GetDpadDirection(true);
-        if (dpad == DpadDirection.NONE)
+        if (dpad == DpadDirection.none)
         {
             // A and D step between spectated players when the d-pad gives no direction.
             if(Input.GetKeyDown(KeyCode.A))
@@ -393,7 +393,7 @@ public class UIController : MonoSingleton<UIController>
     {
         var emoteInput = InputHandler.Instance.GetEmoteInput();
         
-        if(emoteInput != SelectedEmote.NONE && canOpenEmoteMenu)
+        if(emoteInput != SelectedEmote.none && canOpenEmoteMenu)
         {
             // Emote input values are taken as 1-based, so value 1 maps to slot 0; emotes fire only
             // while the emote state allows it.

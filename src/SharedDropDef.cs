@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+public class SharedDropDef
+{
+	public string ID;
+
+	public List<SharedDropReward> rewards;
+}

@@ -1,0 +1,6 @@
+public class SharedDropPrice
+{
+	public int Amount;
+
+	public string Currency;
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class SharedShop
+{
+	public List<SharedShopCategory> Categories;
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+public class SharedShopCategory
+{
+	public string Header;
+
+	public List<string> Items;
+
+	public bool useGrid;
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class SharedShopDef
+{
+	public List<SharedShopOfferRotation> OfferRotations;
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class SharedSkinDrops
+{
+	public List<SharedSkinDropPurchase> Purchases;
+}

@@ -1,0 +1,6 @@
+public class SharedVariantPrice
+{
+	public int Tier;
+
+	public int VariantCost;
+}

@@ -1,0 +1,62 @@
+// Stand-in for the Backbone SDK's tournament enums: every name the game's files use, each with its own value.
+// The in-memory service (BackboneServer) sets only these: tournaments Pending, Active (sign-up open), RUNNING, Finished,
+// Canceled; users Enrolled, ACTIVE (playing), PartyNotFull, Withdrawn, Finished, party members PartySignUpConfirmed;
+// matches Waiting, Playing, Finished.
+namespace Nornevia.Backbone.Tournaments
+{
+    public enum TournamentStatus
+    {
+        Pending, Active, SignUp, NotStarted, MyTurn, Scheduled, RUNNING, InProcess, Finished, FINISHED, Ended,
+        Canceled, Failed, Empty
+    }
+
+    public enum TournamentUserStatus
+    {
+        Uninvited, Invited, NotInvited, NotSignedUp, Enrolling, Registering, Entering, Enrolled, SignedUp,
+        PartySignUpConfirmed, PartyNotFull, ACTIVE, Finished, Withdrawn, SignedOut, SigningOut, EnrollmentFailed,
+        RegistrationFailed, EnteringFailed, SigningOutFailed, Removed
+    }
+
+    public enum TournamentMatchStatus
+    {
+        TBD, Registration, RegistrationStarting, CREATED, Scheduled, Waiting, QUEUEING, SEARCHING, PAIRING_COMPLETED,
+        CheckedIn, Starting, STARTED, Playing, HeadToHead, Equalized, PROGRESSING, AwaitingResult, PlayingStopped,
+        AwaitingConfirmation, RETRY, ERROR, WEBERRORSTRIKE, Finished, FINISHED, MATCH_FINISHED, WALKOVER_OCCURED,
+        Concluded, Done, Canceled
+    }
+
+    public enum TournamentPhaseType
+    {
+        Arena, ARENA, SingleEliminationBracket, Elimination, KNOCKOUT, DoubleEliminationBracket, DoubleElimination,
+        TripleEliminationBracket, HeadToHeadBattle, RoundRobinGroups, ROUND_ROBIN, ROUND_ROBIN_KNOCKOUT, Swiss, SwissBreak
+    }
+
+    public enum TournamentHubStatus
+    {
+        REGISTRATION_FILLING, REGISTRATION_FULL, REGISTRATION_CLOSED, CheckInStart, Seeding, SeedingEnd, ResultsUsers,
+        FirstRoundSeeding, Start, TOURNAMENT_READY, TOURNAMENT_STARTING, TOURNAMENT_STARTED, TOURNAMENT_IN_PROGRESS,
+        TOURNAMENT_IN_PROGRESS_PHASE_ENDING, MATCH_LOADED, MATCH_PAIRING_TIME_EXHAUSTED, MATCH_IN_PROGRESS, MATCH_READY,
+        KICKED_OUT, TOURNAMENT_FINISHED, TOURNAMENT_DESTRUCTING, TOURNAMENT_DESTRUCTED
+    }
+
+    public enum TournamentHubMatchStatus
+    {
+        MATCH_NOT_READY, MATCH_SERVER_CONNECTING, MATCH_CONNECTING, MATCH_FILLING, MATCH_SEARCHING, MATCH_PREPARED,
+        MATCH_LOADING, MATCH_INITIALIZING, MATCH_READY, MATCH_COMPLETED
+    }
+
+    public enum TournamentType { Standard, Old_Premium }
+
+    public enum TournamentCreatePartyCodeStatus { Success, Failed }
+
+    public enum TournamentRemoveUserStatus { Success, NotLeader, NotYetOpen, UnknownEntry }
+
+    public enum TournamentCreatePartyInviteStatus { Succeeded, InvalidParameters, Failed }
+
+    public enum TournamentAcceptPartyStatus
+    {
+        Failed, Succeeded, Expired, NotFound, MalformedInvite, PartyFull, RegistrationClosed, NotSignedUp
+    }
+
+    public enum TournamentItemType { Currency, Item, ExternalCurrency, ExternalItem }
+}

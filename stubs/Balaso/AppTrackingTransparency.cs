@@ -1,0 +1,12 @@
+// Stand-in for Balaso's AppTrackingTransparency plugin (iOS tracking permission): this device has no such service, so no request is ever answered.
+using System;
+
+namespace Balaso
+{
+    public static class AppTrackingTransparency
+    {
+        public enum AuthorizationStatus { NOT_DETERMINED, RESTRICTED, DENIED, AUTHORIZED }
+
+        public static event Action<AuthorizationStatus> OnAuthorizationRequestDone;
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for I2 Localization's LocalizationManager: the language source is not here, so a term
+// translates to itself; the languages on offer come from languages.txt beside this file.
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace I2.Loc
+{
+    public static class LocalizationManager
+    {
+        private static string currentLanguage = "English";
+        private static string currentLanguageCode = "en";
+        private static List<KeyValuePair<string, string>> languages;
+
+        public static string CurrentLanguage
+        {
+            get { return currentLanguage; }
+            set
+            {
+                currentLanguage = value;
+                foreach (var l in Languages())
+                    if (l.Key == value) currentLanguageCode = l.Value;
+            }
+        }
+
+        public static string CurrentLanguageCode
+        {
+            get { return currentLanguageCode; }
+            set
+            {
+                currentLanguageCode = value;
+                foreach (var l in Languages())
+                    if (l.Value == value) currentLanguage = l.Key;
+            }
+        }
+
+        public static string GetTranslation(string term, bool fixRightToLeft = true, int maxLineLength = 0, bool ignoreNumbers = true,
+            bool applyParameters = false, GameObject parametersRoot = null, string language = null, bool localizeParameters = true)
+        {
+            return term;
+        }
+
+        public static List<string> GetAllLanguages()
+        {
+            return Languages().ConvertAll(l => l.Key);
+        }
+
+        public static List<string> GetAllLanguagesCode()
+        {
+            return Languages().ConvertAll(l => l.Value);
+        }
+
+        // Lines of "Name,code", embedded from languages.txt.
+        static List<KeyValuePair<string, string>> Languages()
+        {
+            if (languages != null) return languages;
+            languages = new List<KeyValuePair<string, string>>();
+            using (Stream s = typeof(LocalizationManager).Assembly.GetManifestResourceStream("I2.Loc.languages.txt"))
+            using (StreamReader reader = new StreamReader(s))
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    int comma = line.LastIndexOf(',');
+                    if (comma > 0) languages.Add(new KeyValuePair<string, string>(line.Substring(0, comma).Trim(), line.Substring(comma + 1).Trim()));
+                }
+            }
+            return languages;
+        }
+    }
+}

@@ -1,0 +1,70 @@
+// Stand-in for Quantum's frame-heap collections: a *Ptr is a handle kept in frame state, resolved to the list or dictionary through its Frame.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Quantum
+{
+    [Serializable]
+    public struct QListPtr<T>
+    {
+        public int Ptr;
+    }
+
+    public sealed class QList<T> : IEnumerable<T>
+    {
+        readonly List<T> items;
+
+        internal QList(List<T> items) { this.items = items; }
+
+        public int Count => items.Count;
+
+        public T this[int index]
+        {
+            get => items[index];
+            set => items[index] = value;
+        }
+
+        public bool Contains(T item) => items.Contains(item);
+        public void Add(T item) => items.Add(item);
+        public bool Remove(T item) => items.Remove(item);
+        public void Clear() => items.Clear();
+
+        public List<T>.Enumerator GetEnumerator() => items.GetEnumerator();
+        IEnumerator<T> IEnumerable<T>.GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
+    }
+}
+
+namespace Quantum.Collections
+{
+    [Serializable]
+    public struct QDictionaryPtr<K, V>
+    {
+        public int Ptr;
+    }
+
+    public sealed class QDictionary<K, V> : IEnumerable<KeyValuePair<K, V>>
+    {
+        readonly Dictionary<K, V> items;
+
+        internal QDictionary(Dictionary<K, V> items) { this.items = items; }
+
+        public int Count => items.Count;
+
+        public V this[K key]
+        {
+            get => items[key];
+            set => items[key] = value;
+        }
+
+        public bool ContainsKey(K key) => items.ContainsKey(key);
+        public bool TryGetValue(K key, out V value) => items.TryGetValue(key, out value);
+        public bool Remove(K key) => items.Remove(key);
+        public void Clear() => items.Clear();
+
+        public Dictionary<K, V>.Enumerator GetEnumerator() => items.GetEnumerator();
+        IEnumerator<KeyValuePair<K, V>> IEnumerable<KeyValuePair<K, V>>.GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
+    }
+}

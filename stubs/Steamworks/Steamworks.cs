@@ -1,0 +1,195 @@
+// Stand-in for Steamworks.NET with the Steam client not running: the licence check always asks for a relaunch
+// through Steam, Init fails, and no callback ever comes unless a test posts one.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace Steamworks
+{
+    public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
+
+    public struct AppId_t
+    {
+        public uint m_AppId;
+
+        public AppId_t(uint value)
+        {
+            m_AppId = value;
+        }
+    }
+
+    public struct CSteamID
+    {
+        public ulong m_SteamID;
+
+        public CSteamID(ulong value)
+        {
+            m_SteamID = value;
+        }
+
+        public override string ToString()
+        {
+            return m_SteamID.ToString();
+        }
+    }
+
+    public struct HAuthTicket
+    {
+        public static readonly HAuthTicket Invalid = new HAuthTicket(0);
+        public uint m_HAuthTicket;
+
+        public HAuthTicket(uint value)
+        {
+            m_HAuthTicket = value;
+        }
+    }
+
+    public enum EAuthSessionResponse
+    {
+        k_EAuthSessionResponseOK = 0,
+        k_EAuthSessionResponseUserNotConnectedToSteam = 1,
+        k_EAuthSessionResponseNoLicenseOrExpired = 2,
+        k_EAuthSessionResponseVACBanned = 3,
+        k_EAuthSessionResponseLoggedInElseWhere = 4,
+        k_EAuthSessionResponseVACCheckTimedOut = 5,
+        k_EAuthSessionResponseAuthTicketCanceled = 6,
+        k_EAuthSessionResponseAuthTicketInvalidAlreadyUsed = 7,
+        k_EAuthSessionResponseAuthTicketInvalid = 8,
+        k_EAuthSessionResponsePublisherIssuedBan = 9
+    }
+
+    public struct MicroTxnAuthorizationResponse_t
+    {
+        public ulong m_ulOrderID;
+        public byte m_bAuthorized;
+    }
+
+    public struct ValidateAuthTicketResponse_t
+    {
+        public CSteamID m_SteamID;
+        public EAuthSessionResponse m_eAuthSessionResponse;
+    }
+
+    public class Callback<T>
+    {
+        public delegate void DispatchDelegate(T param);
+
+        internal static readonly List<Callback<T>> Registered = new List<Callback<T>>();
+        private readonly DispatchDelegate func;
+
+        private Callback(DispatchDelegate func)
+        {
+            this.func = func;
+        }
+
+        public static Callback<T> Create(DispatchDelegate func)
+        {
+            Callback<T> callback = new Callback<T>(func);
+            Registered.Add(callback);
+            return callback;
+        }
+
+        internal static void Dispatch(T param)
+        {
+            foreach (Callback<T> callback in Registered.ToArray())
+            {
+                callback.func(param);
+            }
+        }
+    }
+
+    public static class SteamAPI
+    {
+        private static readonly List<Action> posted = new List<Action>();
+
+        // The licence check: without a running Steam client it always asks to relaunch through Steam.
+        public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
+        {
+            return true;
+        }
+
+        public static bool Init()
+        {
+            return false;
+        }
+
+        public static void RunCallbacks()
+        {
+            Action[] batch = posted.ToArray();
+            posted.Clear();
+            foreach (Action action in batch)
+            {
+                action();
+            }
+        }
+
+        public static void Shutdown()
+        {
+            posted.Clear();
+        }
+
+        // For tests only: queues a callback, as the Steam client would send it, for the next RunCallbacks.
+        public static void PostCallbackForTest<T>(T param)
+        {
+            posted.Add(() => Callback<T>.Dispatch(param));
+        }
+    }
+
+    public static class SteamUser
+    {
+        public static CSteamID GetSteamID()
+        {
+            return new CSteamID(0);
+        }
+
+        public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
+        {
+            pcbTicket = 0;
+            return HAuthTicket.Invalid;
+        }
+
+        public static void EndAuthSession(CSteamID steamID)
+        {
+        }
+    }
+
+    public static class SteamFriends
+    {
+        public static string GetPersonaName()
+        {
+            return string.Empty;
+        }
+    }
+
+    public static class SteamApps
+    {
+        public static string GetCurrentGameLanguage()
+        {
+            return string.Empty;
+        }
+    }
+
+    public static class SteamUtils
+    {
+        public static string GetSteamUILanguage()
+        {
+            return string.Empty;
+        }
+    }
+
+    public static class Packsize
+    {
+        public static bool Test()
+        {
+            return true;
+        }
+    }
+
+    public static class DllCheck
+    {
+        public static bool Test()
+        {
+            return true;
+        }
+    }
+}

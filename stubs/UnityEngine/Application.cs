@@ -1,0 +1,116 @@
+// Stand-in for Unity's Application, Time, Debug and SystemInfo: a desktop player's answers; Quit ends PlayerLoop.Run.
+using System;
+using System.IO;
+using System.Net.NetworkInformation;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, LinuxPlayer = 13 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
+
+        public static string version => "1.0.0";
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => false;
+        public static bool isFocused => true;
+        public static bool runInBackground { get; set; } = true;
+        public static int targetFrameRate { get; set; } = -1;
+        public static event Action quitting;
+
+        public static RuntimePlatform platform =>
+            RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
+            RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+
+        public static NetworkReachability internetReachability =>
+            NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string p = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+                if (string.IsNullOrEmpty(p))
+                    p = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityStandIn", "Game");
+                Directory.CreateDirectory(p);
+                return p;
+            }
+        }
+        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
+
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+        public static void Quit()
+        {
+            if (!PlayerLoop.QuitRequested) quitting?.Invoke();
+            PlayerLoop.QuitRequested = true;
+        }
+        public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;
+
+        internal static void ResetEvents() => quitting = null;
+    }
+
+    public static class Time
+    {
+        internal static double time0, unscaledTime0;
+        internal static float delta = 1f / 60f, scale = 1f;
+        internal static int frames;
+        static double realStart = Now();
+        static double Now() => System.Diagnostics.Stopwatch.GetTimestamp() / (double)System.Diagnostics.Stopwatch.Frequency;
+        internal static void ResetClock()
+        {
+            frames = 0;
+            time0 = unscaledTime0 = 0;
+            scale = 1f;
+            realStart = Now();
+        }
+
+        public static float time => (float)time0;
+        public static float unscaledTime => (float)unscaledTime0;
+        public static float deltaTime => delta * scale;
+        public static float unscaledDeltaTime => delta;
+        public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static int frameCount => frames;
+        public static float realtimeSinceStartup => (float)(Now() - realStart);
+    }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild => false;
+        static void Write(string kind, object message) => Console.WriteLine(kind + (message?.ToString() ?? "Null"));
+
+        public static void Log(object message) => Write("", message);
+        public static void Log(object message, Object context) => Write("", message);
+        public static void LogWarning(object message) => Write("[Warning] ", message);
+        public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
+        public static void LogError(object message) => Write("[Error] ", message);
+        public static void LogError(object message, Object context) => Write("[Error] ", message);
+        public static void LogException(Exception exception) => Write("[Exception] ", exception);
+        public static void LogException(Exception exception, Object context) => Write("[Exception] ", exception);
+        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
+        public static void Assert(bool condition) { if (!condition) Write("[Assert] ", "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Write("[Assert] ", message); }
+    }
+
+    public static class SystemInfo
+    {
+        // Stable per machine: a hash of the machine and user names.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                using var sha = SHA1.Create();
+                byte[] h = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                return BitConverter.ToString(h).Replace("-", "").ToLowerInvariant();
+            }
+        }
+        public static string deviceName => Environment.MachineName;
+        public static string deviceModel => RuntimeInformation.OSArchitecture + " " + RuntimeInformation.OSDescription;
+        public static string operatingSystem => RuntimeInformation.OSDescription;
+    }
+}

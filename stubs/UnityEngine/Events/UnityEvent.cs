@@ -1,0 +1,107 @@
+// Stand-in for Unity's UnityEngine.Events.UnityEvent family: Invoke really calls the listeners added,
+// and first the persistent calls that a view gives (Unity's serialized listeners).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.Events
+{
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        // Listeners added in code are not serialized, so a clone of the object starts without them
+        // (the stand-in's Instantiate copies no delegate field). A delegate is immutable, so listeners
+        // added or removed while the event runs take effect on the next Invoke.
+        protected Delegate listeners;
+
+        protected void Add(Delegate listener)
+        {
+            listeners = Delegate.Combine(listeners, listener);
+        }
+
+        protected void Remove(Delegate listener)
+        {
+            listeners = Delegate.Remove(listeners, listener);
+        }
+
+        public void RemoveAllListeners()
+        {
+            listeners = null;
+        }
+
+        // A view's listener: {"target": {"ref": "."}, "method": "ActivateLink", "argument": "PLAY_VIEW"}.
+        [Serializable]
+        public class PersistentCall
+        {
+            public Object target;
+            public string method;
+            public string argument;
+        }
+
+        public List<PersistentCall> calls = new List<PersistentCall>();
+
+        protected void InvokePersistent()
+        {
+            foreach (var call in calls)
+            {
+                if (call.target == null) continue;
+                foreach (var m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    var ps = m.GetParameters();
+                    if (m.Name != call.method || ps.Length != (call.argument == null ? 0 : 1)) continue;
+                    m.Invoke(call.target, ps.Length == 0 ? null : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType) });
+                    break;
+                }
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
+
+        public void Invoke()
+        {
+            InvokePersistent();
+            ((UnityAction)listeners)?.Invoke();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Remove(call);
+
+        public void Invoke(T0 arg0)
+        {
+            ((UnityAction<T0>)listeners)?.Invoke(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            ((UnityAction<T0, T1>)listeners)?.Invoke(arg0, arg1);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            ((UnityAction<T0, T1, T2>)listeners)?.Invoke(arg0, arg1, arg2);
+        }
+    }
+}

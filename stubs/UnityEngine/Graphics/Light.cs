@@ -1,0 +1,10 @@
+// Stand-in for Unity's Light: holds its shadow setting; nothing is lit.
+namespace UnityEngine
+{
+    public enum LightShadows { None, Hard, Soft }
+
+    public class Light : Behaviour
+    {
+        public LightShadows shadows { get; set; } = LightShadows.Soft;
+    }
+}

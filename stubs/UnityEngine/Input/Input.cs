@@ -1,0 +1,51 @@
+// Stand-in for Unity's Input: no device is attached, so every key is up and every axis is 0 until a caller presses keys or sets axes.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        // Held keys; the value is the frame that first saw the press (-1 until one looks), so GetKeyDown is true for one frame.
+        static readonly Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly HashSet<string> buttons = new HashSet<string>();
+
+        public static Vector2 mouseScrollDelta { get; set; }
+
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (!down) held.Remove(key);
+            else if (!held.ContainsKey(key)) held[key] = -1;
+        }
+
+        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+
+        public static void SetButton(string buttonName, bool down)
+        {
+            if (down) buttons.Add(buttonName); else buttons.Remove(buttonName);
+        }
+
+        public static bool GetKey(KeyCode key) => held.ContainsKey(key);
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            if (!held.TryGetValue(key, out int frame)) return false;
+            if (frame < 0) held[key] = frame = Time.frameCount;
+            return frame == Time.frameCount;
+        }
+
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
+
+        public static bool GetButton(string buttonName) => buttons.Contains(buttonName);
+
+        public static string[] GetJoystickNames() => new string[0];
+    }
+
+    public enum CursorLockMode { None, Locked, Confined }
+
+    public static class Cursor
+    {
+        public static CursorLockMode lockState { get; set; }
+        public static bool visible { get; set; } = true;
+    }
+}

@@ -1,0 +1,115 @@
+// Stand-in for Unity's UnityEngine.SceneManagement: scenes are views read from Resources/Scenes/<name>.json (see ViewLoader.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene : IEquatable<Scene>
+    {
+        internal int handle;
+        internal Scene(int handle) { this.handle = handle; }
+        public string name => SceneManager.NameOf(handle);
+        public int buildIndex => SceneManager.BuildIndexOf(name);
+        public bool isLoaded => SceneManager.IsLoaded(handle);
+        public GameObject[] GetRootGameObjects() { int h = handle; return World.roots.Where(r => r.sceneHandle == h && !r.isDestroyed).ToArray(); }
+        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
+        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
+        public bool Equals(Scene o) => handle == o.handle;
+        public override bool Equals(object o) => o is Scene s && Equals(s);
+        public override int GetHashCode() => handle;
+    }
+
+    public static class SceneManager
+    {
+        internal const int dontDestroyHandle = -1;
+        internal static int activeHandle = 1;
+        static int lastHandle = 1;
+        static readonly Dictionary<int, string> loaded = new Dictionary<int, string> { { 1, "" } };
+        static readonly List<(string name, LoadSceneMode mode)> pending = new List<(string, LoadSceneMode)>();
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+
+
+        internal static void ResetScenes()
+        {
+            loaded.Clear();
+            loaded[1] = "";
+            activeHandle = lastHandle = 1;
+            pending.Clear();
+            sceneLoaded = null;
+            sceneUnloaded = null;
+        }
+
+        internal static string NameOf(int handle) => handle == dontDestroyHandle ? "DontDestroyOnLoad" : loaded.TryGetValue(handle, out var n) ? n : null;
+        internal static bool IsLoaded(int handle) => handle == dontDestroyHandle || loaded.ContainsKey(handle);
+        internal static Scene SceneOf(int handle) => new Scene(handle);
+
+        // The build order stands in as the sorted names of the scene views.
+        static string[] BuildList()
+        {
+            string dir = Path.Combine(Resources.Root, "Scenes");
+            return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n, StringComparer.Ordinal).ToArray() : new string[0];
+        }
+        internal static int BuildIndexOf(string name) => Array.IndexOf(BuildList(), name);
+
+        public static Scene GetActiveScene() => new Scene(activeHandle);
+
+        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
+        {
+            var list = BuildList();
+            if (sceneBuildIndex < 0 || sceneBuildIndex >= list.Length) { Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded"); return; }
+            LoadScene(list[sceneBuildIndex], mode);
+        }
+        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
+
+        // During a frame the load takes effect at the end of that frame; outside a frame, at once.
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            if (PlayerLoop.inFrame) pending.Add((sceneName, mode));
+            else LoadNow(sceneName, mode);
+        }
+
+        internal static void LoadPending()
+        {
+            while (pending.Count > 0)
+            {
+                var p = pending[0];
+                pending.RemoveAt(0);
+                LoadNow(p.name, p.mode);
+            }
+        }
+
+        static void LoadNow(string sceneName, LoadSceneMode mode)
+        {
+            PlayerLoop.EnsureInitialized();
+            string name = Path.GetFileNameWithoutExtension(sceneName.Replace('\\', '/'));
+            string file = Path.Combine(Resources.Root, "Scenes", name + ".json");
+            if (!File.Exists(file))
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded: no view " + file);
+                return;
+            }
+            if (mode == LoadSceneMode.Single)
+            {
+                foreach (var root in World.roots.ToArray())
+                    if (root.sceneHandle != dontDestroyHandle) Object.DestroyImmediate(root);
+                foreach (var h in loaded.Keys.ToArray())
+                {
+                    loaded.Remove(h);
+                    sceneUnloaded?.Invoke(new Scene(h));
+                }
+            }
+            int handle = ++lastHandle;
+            loaded[handle] = name;
+            if (mode == LoadSceneMode.Single) activeHandle = handle;
+            ViewLoader.BuildScene(file, handle);
+            sceneLoaded?.Invoke(new Scene(handle), mode);
+        }
+    }
+}
