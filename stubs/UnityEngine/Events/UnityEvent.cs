@@ -45,14 +45,23 @@ namespace UnityEngine.Events
             foreach (var call in calls)
             {
                 if (call.target == null) continue;
-                foreach (var m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
-                {
-                    var ps = m.GetParameters();
-                    if (m.Name != call.method || ps.Length != (call.argument == null ? 0 : 1)) continue;
-                    m.Invoke(call.target, ps.Length == 0 ? null : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType) });
-                    break;
-                }
+                // A GameObject target stands for the component of its that has the method.
+                var targets = call.target is GameObject go ? (IEnumerable<Object>)go.GetComponents<Component>() : new[] { call.target };
+                foreach (var target in targets)
+                    if (Call(target, call)) break;
             }
+        }
+
+        static bool Call(Object target, PersistentCall call)
+        {
+            foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            {
+                var ps = m.GetParameters();
+                if (m.Name != call.method || ps.Length != (string.IsNullOrEmpty(call.argument) ? 0 : 1)) continue;
+                m.Invoke(target, ps.Length == 0 ? null : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType) });
+                return true;
+            }
+            return false;
         }
     }
 
