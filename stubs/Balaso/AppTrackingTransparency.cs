@@ -5,7 +5,7 @@ namespace Balaso
 {
     public static class AppTrackingTransparency
     {
-        public enum AuthorizationStatus { NOT_DETERMINED, RESTRICTED, DENIED, AUTHORIZED }
+        public enum AuthorizationStatus { }
 
         public static event Action<AuthorizationStatus> OnAuthorizationRequestDone;
     }

@@ -40,16 +40,6 @@ namespace I2.Loc
             return term;
         }
 
-        public static List<string> GetAllLanguages()
-        {
-            return Languages().ConvertAll(l => l.Key);
-        }
-
-        public static List<string> GetAllLanguagesCode()
-        {
-            return Languages().ConvertAll(l => l.Value);
-        }
-
         // Lines of "Name,code", embedded from languages.txt.
         static List<KeyValuePair<string, string>> Languages()
         {

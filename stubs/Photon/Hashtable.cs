@@ -9,10 +9,6 @@ namespace ExitGames.Client.Photon
         {
         }
 
-        public Hashtable(int capacity) : base(capacity)
-        {
-        }
-
         public new object this[object key]
         {
             get
@@ -26,9 +22,6 @@ namespace ExitGames.Client.Photon
 
     public enum ConnectionProtocol
     {
-        Udp,
-        Tcp,
-        WebSocket,
-        WebSocketSecure
+        Udp
     }
 }

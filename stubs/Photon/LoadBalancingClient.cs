@@ -71,11 +71,6 @@ namespace Photon.Realtime
             get { return State == ClientState.Joined && CurrentRoom != null; }
         }
 
-        public int RoomsCount
-        {
-            get { return IsConnectedAndReady ? InProcessServer.RoomsOf(this).Count() : 0; }
-        }
-
         public void AddCallbackTarget(object target)
         {
             if (!callbackTargets.Contains(target))
@@ -104,11 +99,6 @@ namespace Photon.Realtime
             }
             RegionHandler = new RegionHandler();
             return Connect(RegionHandler.BestRegion.Code, true);
-        }
-
-        public bool ConnectToRegionMaster(string region)
-        {
-            return !IsConnected && Connect(region, false);
         }
 
         private bool Connect(string region, bool withRegionList)
@@ -183,16 +173,6 @@ namespace Photon.Realtime
             return true;
         }
 
-        public bool OpJoinRandomRoom(OpJoinRandomRoomParams opJoinRandomRoomParams = null)
-        {
-            if (!BeginJoin())
-            {
-                return false;
-            }
-            InProcessServer.JoinRandomRoom(this, opJoinRandomRoomParams, null);
-            return true;
-        }
-
         public bool OpJoinRandomOrCreateRoom(OpJoinRandomRoomParams opJoinRandomRoomParams, EnterRoomParams createRoomParams)
         {
             if (!BeginJoin())
@@ -200,26 +180,6 @@ namespace Photon.Realtime
                 return false;
             }
             InProcessServer.JoinRandomRoom(this, opJoinRandomRoomParams, createRoomParams ?? new EnterRoomParams());
-            return true;
-        }
-
-        public bool OpLeaveRoom(bool becomeInactive)
-        {
-            if (ServerRoom == null)
-            {
-                return false;
-            }
-            DropPending();
-            InProcessServer.Leave(this);
-            State = ClientState.Leaving;
-            Enqueue(() =>
-            {
-                LeaveRoomView();
-                Server = ServerConnection.MasterServer;
-                State = ClientState.ConnectedToMasterServer;
-                Raise<IMatchmakingCallbacks>(t => t.OnLeftRoom());
-                Raise<IConnectionCallbacks>(t => t.OnConnectedToMaster());
-            });
             return true;
         }
 

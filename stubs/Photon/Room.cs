@@ -43,16 +43,6 @@ namespace Photon.Realtime
             }
         }
 
-        public bool IsVisible
-        {
-            get { return isVisible; }
-            set
-            {
-                isVisible = value;
-                InProcessServer.SetRoomFlags(client, isOpen, value);
-            }
-        }
-
         internal void SetFlags(bool open, bool visible)
         {
             isOpen = open;

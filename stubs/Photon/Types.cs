@@ -12,7 +12,6 @@ namespace Photon.Realtime
         ConnectedToMasterServer,
         Joining,
         Joined,
-        Leaving,
         Disconnecting,
         Disconnected
     }
@@ -20,8 +19,7 @@ namespace Photon.Realtime
     public enum ServerConnection
     {
         MasterServer,
-        GameServer,
-        NameServer
+        GameServer
     }
 
     public enum DisconnectCause
@@ -34,7 +32,6 @@ namespace Photon.Realtime
     public enum MatchmakingMode
     {
         FillRoom,
-        SerialMatching,
         RandomMatching
     }
 
@@ -55,7 +52,6 @@ namespace Photon.Realtime
 
     public class TypedLobby
     {
-        public static readonly TypedLobby Default = new TypedLobby();
         public string Name;
         public LobbyType Type;
 
@@ -71,7 +67,6 @@ namespace Photon.Realtime
         }
     }
 
-    // PlayerTtl and EmptyRoomTtl are held only: a player who leaves is gone at once, and an empty room is closed.
     public class RoomOptions
     {
         public int MaxPlayers;
@@ -79,8 +74,6 @@ namespace Photon.Realtime
         public bool IsOpen = true;
         public Hashtable CustomRoomProperties;
         public string[] CustomRoomPropertiesForLobby;
-        public int PlayerTtl;
-        public int EmptyRoomTtl;
         public bool PublishUserId;
     }
 
@@ -104,15 +97,6 @@ namespace Photon.Realtime
     public class AuthenticationValues
     {
         public string UserId { get; set; }
-
-        public AuthenticationValues()
-        {
-        }
-
-        public AuthenticationValues(string userId)
-        {
-            UserId = userId;
-        }
     }
 
     public class LoadBalancingPeer
@@ -126,9 +110,6 @@ namespace Photon.Realtime
 
     public class FriendInfo
     {
-        public string UserId { get; internal set; }
-        public bool IsOnline { get; internal set; }
-        public string Room { get; internal set; }
     }
 
     public class Region

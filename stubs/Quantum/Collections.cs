@@ -26,9 +26,6 @@ namespace Quantum
         }
 
         public bool Contains(T item) => items.Contains(item);
-        public void Add(T item) => items.Add(item);
-        public bool Remove(T item) => items.Remove(item);
-        public void Clear() => items.Clear();
 
         public List<T>.Enumerator GetEnumerator() => items.GetEnumerator();
         IEnumerator<T> IEnumerable<T>.GetEnumerator() => items.GetEnumerator();
@@ -49,19 +46,6 @@ namespace Quantum.Collections
         readonly Dictionary<K, V> items;
 
         internal QDictionary(Dictionary<K, V> items) { this.items = items; }
-
-        public int Count => items.Count;
-
-        public V this[K key]
-        {
-            get => items[key];
-            set => items[key] = value;
-        }
-
-        public bool ContainsKey(K key) => items.ContainsKey(key);
-        public bool TryGetValue(K key, out V value) => items.TryGetValue(key, out value);
-        public bool Remove(K key) => items.Remove(key);
-        public void Clear() => items.Clear();
 
         public Dictionary<K, V>.Enumerator GetEnumerator() => items.GetEnumerator();
         IEnumerator<KeyValuePair<K, V>> IEnumerable<KeyValuePair<K, V>>.GetEnumerator() => items.GetEnumerator();

@@ -31,8 +31,6 @@ namespace Quantum
         public int Index;
         public int Version;
 
-        public static EntityRef None => default(EntityRef);
-
         public static bool operator ==(EntityRef a, EntityRef b) => a.Index == b.Index && a.Version == b.Version;
         public static bool operator !=(EntityRef a, EntityRef b) => !(a == b);
 
@@ -48,7 +46,6 @@ namespace Quantum
         public int Value;
 
         public static implicit operator bool(QBoolean b) => b.Value != 0;
-        public static implicit operator QBoolean(bool b) => new QBoolean { Value = b ? 1 : 0 };
     }
 
     [Serializable]
@@ -59,8 +56,6 @@ namespace Quantum
         public AssetGuid(long value) { Value = value; }
 
         public static explicit operator AssetGuid(long value) => new AssetGuid(value);
-        public static bool operator ==(AssetGuid a, AssetGuid b) => a.Value == b.Value;
-        public static bool operator !=(AssetGuid a, AssetGuid b) => a.Value != b.Value;
 
         public bool Equals(AssetGuid other) => Value == other.Value;
         public override bool Equals(object obj) => obj is AssetGuid g && g.Value == Value;

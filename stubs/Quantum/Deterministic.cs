@@ -24,22 +24,17 @@ namespace Photon.Deterministic
         public static FP FromFloat_UNSAFE(float value) => FromRaw((long)Math.Round(value * (double)OneRaw));
 
         public float AsFloat => (float)(Raw / (double)OneRaw);
-        public int AsInt => (int)(Raw / OneRaw);
 
         public static implicit operator FP(int value) => FromRaw((long)value << Shift);
         public static explicit operator long(FP value) => value.Raw / OneRaw;
 
         public static FP operator +(FP a, FP b) => FromRaw(a.Raw + b.Raw);
-        public static FP operator -(FP a, FP b) => FromRaw(a.Raw - b.Raw);
-        public static FP operator -(FP a) => FromRaw(-a.Raw);
         public static FP operator *(FP a, FP b) => FromRaw((long)(((Int128)a.Raw * b.Raw) >> Shift));
         public static FP operator /(FP a, FP b) => FromRaw((long)(((Int128)a.Raw << Shift) / b.Raw));
         public static bool operator ==(FP a, FP b) => a.Raw == b.Raw;
         public static bool operator !=(FP a, FP b) => a.Raw != b.Raw;
         public static bool operator <(FP a, FP b) => a.Raw < b.Raw;
         public static bool operator >(FP a, FP b) => a.Raw > b.Raw;
-        public static bool operator <=(FP a, FP b) => a.Raw <= b.Raw;
-        public static bool operator >=(FP a, FP b) => a.Raw >= b.Raw;
 
         public bool Equals(FP other) => Raw == other.Raw;
         public override bool Equals(object obj) => obj is FP f && f.Raw == Raw;
@@ -71,14 +66,8 @@ namespace Photon.Deterministic
         public FP Y;
 
         public FPVector2(FP x, FP y) { X = x; Y = y; }
-
-        public static FPVector2 Zero => default(FPVector2);
         public FP SqrMagnitude => X * X + Y * Y;
         public FP Magnitude => FPMath.Sqrt(SqrMagnitude);
-
-        public static FPVector2 operator +(FPVector2 a, FPVector2 b) => new FPVector2(a.X + b.X, a.Y + b.Y);
-        public static FPVector2 operator -(FPVector2 a, FPVector2 b) => new FPVector2(a.X - b.X, a.Y - b.Y);
-        public static FPVector2 operator *(FPVector2 a, FP s) => new FPVector2(a.X * s, a.Y * s);
         public static bool operator ==(FPVector2 a, FPVector2 b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(FPVector2 a, FPVector2 b) => !(a == b);
 
@@ -96,15 +85,10 @@ namespace Photon.Deterministic
         public FP Z;
 
         public FPVector3(FP x, FP y, FP z) { X = x; Y = y; Z = z; }
-
-        public static FPVector3 Zero => default(FPVector3);
         public static FPVector3 Up => new FPVector3(0, 1, 0);
         public FPVector2 XZ => new FPVector2(X, Z);
-        public FP SqrMagnitude => X * X + Y * Y + Z * Z;
-        public FP Magnitude => FPMath.Sqrt(SqrMagnitude);
 
         public static FPVector3 operator +(FPVector3 a, FPVector3 b) => new FPVector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static FPVector3 operator -(FPVector3 a, FPVector3 b) => new FPVector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static FPVector3 operator *(FPVector3 a, FP s) => new FPVector3(a.X * s, a.Y * s, a.Z * s);
         public static bool operator ==(FPVector3 a, FPVector3 b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(FPVector3 a, FPVector3 b) => !(a == b);
@@ -118,14 +102,12 @@ namespace Photon.Deterministic
     [Flags]
     public enum DeterministicInputFlags
     {
-        None = 0,
         Repeatable = 1 << 0,
         ReplacedByServer = 1 << 1,
     }
 
     public enum DeterministicGameMode
     {
-        Local,
         Multiplayer,
     }
 

@@ -29,10 +29,6 @@ public abstract class QuantumUnityDispatcher
         return subscription;
     }
 
-    public bool Unsubscribe(DispatcherSubscription subscription) => subscriptions.Remove(subscription);
-
-    public void UnsubscribeListener(object listener) => subscriptions.RemoveAll(s => ReferenceEquals(s.Listener, listener));
-
     public void Publish(object message)
     {
         foreach (var subscription in subscriptions.ToArray())
@@ -71,10 +67,6 @@ public abstract class QuantumUnityStaticDispatcherAdapter<TDispatcher, TDispatch
     {
         return Dispatcher.Subscribe(listener, handler);
     }
-
-    public static bool Unsubscribe(DispatcherSubscription subscription) => Dispatcher.Unsubscribe(subscription);
-
-    public static void UnsubscribeListener(object listener) => Dispatcher.UnsubscribeListener(listener);
 }
 
 public sealed class QuantumEvent : QuantumUnityStaticDispatcherAdapter<QuantumUnityEventDispatcher, EventBase>

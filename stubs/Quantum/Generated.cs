@@ -19,9 +19,6 @@ namespace Quantum
     public enum PowerupEnum
     {
         None = 0,
-        Speed = 1,
-        Jetpack = 2,
-        Boxing = 3,
     }
 
     public struct _globals_

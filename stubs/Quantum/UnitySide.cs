@@ -19,21 +19,6 @@ public static class UnityDB
 {
     static readonly Dictionary<AssetGuid, AssetObject> assets = new Dictionary<AssetGuid, AssetObject>();
     static readonly Dictionary<AssetObject, AssetBase> wrappers = new Dictionary<AssetObject, AssetBase>();
-    // Guids handed out to assets that come without one start high, clear of the small fixed ones configs name.
-    static long nextGuid = 1L << 32;
-
-    public static void AddAsset(AssetObject asset)
-    {
-        if (asset.Guid.Value == 0) asset.Guid = new AssetGuid(nextGuid++);
-        assets[asset.Guid] = asset;
-    }
-
-    public static void AddAsset(AssetBase asset)
-    {
-        AddAsset(asset.AssetObject);
-        wrappers[asset.AssetObject] = asset;
-        asset.Loaded();
-    }
 
     public static AssetObject FindAssetObject(AssetGuid guid)
     {
@@ -50,7 +35,6 @@ public static class SimulationConfigAssetHelper
 {
     public enum PhysicsType
     {
-        Physics2D,
         Physics3D,
     }
 

@@ -9,7 +9,7 @@ using System.Text;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -17,9 +17,6 @@ namespace UnityEngine
 
         public static string version => "1.0.0";
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isFocused => true;
-        public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static event Action quitting;
 
@@ -41,7 +38,6 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
         public static void Quit()
@@ -56,27 +52,20 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static double time0, unscaledTime0;
-        internal static float delta = 1f / 60f, scale = 1f;
+        internal static double time0;
+        internal static float delta = 1f / 60f;
         internal static int frames;
-        static double realStart = Now();
-        static double Now() => System.Diagnostics.Stopwatch.GetTimestamp() / (double)System.Diagnostics.Stopwatch.Frequency;
         internal static void ResetClock()
         {
             frames = 0;
-            time0 = unscaledTime0 = 0;
-            scale = 1f;
-            realStart = Now();
+            time0 = 0;
         }
 
         public static float time => (float)time0;
-        public static float unscaledTime => (float)unscaledTime0;
-        public static float deltaTime => delta * scale;
+        public static float deltaTime => delta;
         public static float unscaledDeltaTime => delta;
-        public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount => frames;
-        public static float realtimeSinceStartup => (float)(Now() - realStart);
     }
 
     public static class Debug
@@ -85,16 +74,11 @@ namespace UnityEngine
         static void Write(string kind, object message) => Console.WriteLine(kind + (message?.ToString() ?? "Null"));
 
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("[Warning] ", message);
-        public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
         public static void LogError(object message) => Write("[Error] ", message);
         public static void LogError(object message, Object context) => Write("[Error] ", message);
         public static void LogException(Exception exception) => Write("[Exception] ", exception);
-        public static void LogException(Exception exception, Object context) => Write("[Exception] ", exception);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Write("[Assert] ", "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("[Assert] ", message); }
     }
 
     public static class SystemInfo

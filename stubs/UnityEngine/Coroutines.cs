@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine yield types (Coroutine, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation), run by PlayerLoop.
+// Stand-in for Unity's coroutine yield types (Coroutine, WaitForSeconds, WaitForEndOfFrame, AsyncOperation), run by PlayerLoop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
         internal double resumeAt;      // WaitForSeconds target (scaled time)
@@ -27,21 +26,11 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
     // Subclasses either call SetDone() when their work ends or override isDone.
     public class AsyncOperation : YieldInstruction
     {
         bool doneFlag;
-        float progressValue;
         public virtual bool isDone => doneFlag;
-        public virtual float progress { get => isDone ? 1f : progressValue; protected set => progressValue = value; }
         protected internal void SetDone() => doneFlag = true;
     }
 }

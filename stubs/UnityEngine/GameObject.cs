@@ -16,10 +16,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, true) { }
-        public GameObject(string name, params Type[] components) : this(name, false, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rect, bool inWorld)
         {
@@ -37,7 +33,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => tag == t;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && (tr.parent is null || tr.parent.gameObject.activeInHierarchy);
-        public Scene scene => SceneManager.SceneOf(tr.root.gameObject.sceneHandle);
         internal bool InWorld => tr.root.gameObject.sceneHandle != 0 && !isDestroyed;
         internal bool Live => InWorld && activeInHierarchy;
 
@@ -105,7 +100,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive) => InChildren(type, includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
@@ -127,13 +121,6 @@ namespace UnityEngine
                 var c = t.gameObject.Find(type);
                 if (c != null) return c;
             }
-            return null;
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (var go in World.AllLive())
-                if (go.name == name) return go;
             return null;
         }
     }

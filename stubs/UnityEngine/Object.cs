@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, DontSave = 52 }
+    public enum HideFlags { DontSave = 52 }
 
     public class Object
     {
@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
         public override bool Equals(object other) => other is Object o ? ReferenceEquals(this, o) : other == null && isDestroyed;
         public override string ToString() => (name ?? "") + " (" + GetType().FullName + ")";
@@ -37,11 +36,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => Alive(o);
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, null);
@@ -193,6 +187,5 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => World.FindAll(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => World.FindAll(typeof(T)).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => World.FindAll(type).ToArray();
     }
 }

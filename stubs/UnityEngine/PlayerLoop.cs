@@ -68,8 +68,7 @@ namespace UnityEngine
             try
             {
                 Time.frames++;
-                Time.time0 += Time.delta * Time.scale;
-                Time.unscaledTime0 += Time.delta;
+                Time.time0 += Time.delta;
                 World.RunFrame();
             }
             finally { inFrame = false; }
@@ -186,7 +185,6 @@ namespace UnityEngine
             if (scene != 0 && !roots.Contains(go)) roots.Add(go);
         }
         internal static void RemoveRoot(GameObject go) => roots.Remove(go);
-        internal static int RootIndex(GameObject go) => roots.Where(r => r.sceneHandle == go.sceneHandle).ToList().IndexOf(go);
 
         static IEnumerable<GameObject> Tree(GameObject go)
         {
@@ -356,7 +354,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner?.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, root = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -433,9 +431,6 @@ namespace UnityEngine
                 if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
             invokes.RemoveAll(e => e.cancelled);
         }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(e => !e.cancelled && e.owner == (object)owner && (method == null || e.method == method));
 
         static void RunInvokes()
         {

@@ -62,7 +62,6 @@ namespace UnityEngine
             var v = Get(key);
             return v != null && v.Type == JTokenType.Integer ? v.Value<int>() : defaultValue;
         }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
         public static float GetFloat(string key, float defaultValue)
         {
             var v = Get(key);
@@ -77,7 +76,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (gate) { if (Values.Remove(key)) Write(); } }
-        public static void DeleteAll() { lock (gate) { Values.Clear(); Write(); } }
         public static void Save() { lock (gate) Write(); }
     }
 }

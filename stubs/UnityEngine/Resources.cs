@@ -15,7 +15,6 @@ namespace UnityEngine
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 

@@ -106,8 +106,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public int GetSiblingIndex() => parentTr is null ? World.RootIndex(gameObject) : parentTr.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentTr is null) return;
@@ -127,7 +125,7 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
+        public enum Axis { Horizontal }
 
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);

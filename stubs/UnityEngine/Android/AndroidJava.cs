@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) => throw NoJava();
         protected AndroidJavaObject() { }
 
         public T CallStatic<T>(string methodName, params object[] args) => throw NoJava();

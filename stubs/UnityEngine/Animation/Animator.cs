@@ -50,13 +50,7 @@ namespace UnityEngine
         }
 
         public void SetBool(int id, bool value) => (bools ?? (bools = new Dictionary<int, bool>()))[id] = value;
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        public bool GetBool(int id) => bools != null && bools.TryGetValue(id, out bool v) && v;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
 
         public void SetFloat(int id, float value) => (floats ?? (floats = new Dictionary<int, float>()))[id] = value;
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public float GetFloat(int id) => floats != null && floats.TryGetValue(id, out float v) ? v : 0f;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Canvas and RenderMode: holds how the canvas is shown; nothing is drawn.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera }
 
     public class Canvas : Behaviour
     {

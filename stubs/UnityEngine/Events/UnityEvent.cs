@@ -19,11 +19,6 @@ namespace UnityEngine.Events
             listeners = Delegate.Combine(listeners, listener);
         }
 
-        protected void Remove(Delegate listener)
-        {
-            listeners = Delegate.Remove(listeners, listener);
-        }
-
         public void RemoveAllListeners()
         {
             listeners = null;
@@ -69,7 +64,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -82,7 +76,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {
@@ -93,8 +86,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {
@@ -105,8 +96,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {

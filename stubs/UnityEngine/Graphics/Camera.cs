@@ -4,16 +4,15 @@ using System;
 namespace UnityEngine
 {
     [Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum DepthTextureMode { Depth = 1 }
 
     public class Camera : Behaviour
     {
-        public enum MonoOrStereoscopicEye { Left, Right, Mono }
+        public enum MonoOrStereoscopicEye { Mono }
 
         float? fixedAspect;
 
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;

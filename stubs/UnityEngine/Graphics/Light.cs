@@ -1,7 +1,7 @@
 // Stand-in for Unity's Light: holds its shadow setting; nothing is lit.
 namespace UnityEngine
 {
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Soft }
 
     public class Light : Behaviour
     {

@@ -23,8 +23,6 @@ namespace UnityEngine
         }
 
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
         public void SetVector(string name, Vector4 value) => vectors[name] = value;
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : default;
     }
 }

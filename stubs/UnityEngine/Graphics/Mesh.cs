@@ -1,7 +1,7 @@
 // Stand-in for Unity's Mesh and MeshFilter: hold the geometry the code builds; nothing is drawn.
 namespace UnityEngine
 {
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+    public enum MeshTopology { Triangles = 0 }
 
     public class Mesh : Object
     {

@@ -4,7 +4,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
+    public enum SkinQuality { Bone1 = 1, Bone2 = 2 }
 
     public class Renderer : Component
     {

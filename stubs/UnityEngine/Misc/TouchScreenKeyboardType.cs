@@ -1,5 +1,5 @@
 // Stand-in for Unity's TouchScreenKeyboardType: which on-screen keyboard an input field asks for (held only; there is no touch screen).
 namespace UnityEngine
 {
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { Default, NumberPad }
 }

@@ -104,7 +104,6 @@ namespace UnityEngine.Networking
     {
         protected byte[] bytes;
         public byte[] data => bytes;
-        public string text => bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes);
         internal void Receive(byte[] body) => bytes = body;
     }
 

@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "UI_3D" };
 
-        public int value;
-
         public static int NameToLayer(string layerName) => Array.IndexOf(names, string.IsNullOrEmpty(layerName) ? null : layerName);
     }
 }

@@ -6,18 +6,13 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene : IEquatable<Scene>
     {
         internal int handle;
         internal Scene(int handle) { this.handle = handle; }
         public string name => SceneManager.NameOf(handle);
-        public int buildIndex => SceneManager.BuildIndexOf(name);
-        public bool isLoaded => SceneManager.IsLoaded(handle);
-        public GameObject[] GetRootGameObjects() { int h = handle; return World.roots.Where(r => r.sceneHandle == h && !r.isDestroyed).ToArray(); }
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public bool Equals(Scene o) => handle == o.handle;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => handle;
@@ -46,26 +41,8 @@ namespace UnityEngine.SceneManagement
         }
 
         internal static string NameOf(int handle) => handle == dontDestroyHandle ? "DontDestroyOnLoad" : loaded.TryGetValue(handle, out var n) ? n : null;
-        internal static bool IsLoaded(int handle) => handle == dontDestroyHandle || loaded.ContainsKey(handle);
-        internal static Scene SceneOf(int handle) => new Scene(handle);
-
-        // The build order stands in as the sorted names of the scene views.
-        static string[] BuildList()
-        {
-            string dir = Path.Combine(Resources.Root, "Scenes");
-            return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n, StringComparer.Ordinal).ToArray() : new string[0];
-        }
-        internal static int BuildIndexOf(string name) => Array.IndexOf(BuildList(), name);
 
         public static Scene GetActiveScene() => new Scene(activeHandle);
-
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            var list = BuildList();
-            if (sceneBuildIndex < 0 || sceneBuildIndex >= list.Length) { Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded"); return; }
-            LoadScene(list[sceneBuildIndex], mode);
-        }
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
         // During a frame the load takes effect at the end of that frame; outside a frame, at once.
