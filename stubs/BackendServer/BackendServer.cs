@@ -148,7 +148,7 @@ public class BackendServer
         if (authorization != null)
         {
             request.Authorization = JObject.Parse(authorization);
-            if (!SignatureHolds(request.Authorization, rawUrl, request.Body))
+            if (!SignatureHolds(request.Authorization, rawUrl, request.Body) || FindUser(request) == null)
                 return Text(401, "UNAUTHORIZED");
         }
         foreach (var route in routes)
