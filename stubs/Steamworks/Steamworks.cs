@@ -105,6 +105,7 @@ namespace Steamworks
         // The licence check: without a running Steam client it always asks to relaunch through Steam.
         public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
         {
+            Console.WriteLine("[Steamworks] The Steam client is not running: the game must be started through Steam.");
             return true;
         }
 
