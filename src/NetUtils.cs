@@ -44,7 +44,7 @@ public static class NetUtils
 
     public static double TimestampSeconds()
     {
-        return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+        return TimestampMillis() / 1000.0;
     }
 
     public static long TimestampMillis()

@@ -42,8 +42,7 @@ namespace BrivoBex
             while (!stopped && actions.Count > 0)
             {
                 TimedAction action = actions.Peek();
-                // An action whose GameObject was destroyed is skipped (Delay has none).
-                if (!ReferenceEquals(action.target, null) && action.target == null)
+                if (TargetDestroyed(action))
                 {
                     actions.Dequeue();
                     continue;
@@ -62,7 +61,7 @@ namespace BrivoBex
                 }
                 action.elapsed += dt;
                 float progress = action.time > 0f ? Mathf.Min(action.elapsed / action.time, 1f) : 1f;
-                if (action.update != null && !(!ReferenceEquals(action.target, null) && action.target == null))
+                if (action.update != null && !TargetDestroyed(action))
                 {
                     action.update(Easing.Ease(action.easing, progress));
                 }
@@ -74,6 +73,12 @@ namespace BrivoBex
                 actions.Dequeue();
             }
             return false;
+        }
+
+        // An action whose GameObject was destroyed is skipped (Delay has none).
+        private static bool TargetDestroyed(TimedAction action)
+        {
+            return !ReferenceEquals(action.target, null) && action.target == null;
         }
 
         public ActionChain Delay(float time)

@@ -5,18 +5,13 @@ using Xunit;
 
 public class BackendRulesTests
 {
-    static bool LoggedIn()
-    {
-        return Backend.Instance != null && Backend.Instance.HasLoggedIn;
-    }
-
     [Fact]
     public void CompressedRequestAndResponseBodiesRoundTrip()
     {
         TestWorld.Begin();
         Backend.Instance.ServerInfo.RequestCompression = CompressionAlgorithm.Gzip;
         Backend.Instance.ServerInfo.ResponseDecompression = CompressionAlgorithm.Brotli;
-        TestWorld.RunUntil(LoggedIn);
+        TestWorld.RunUntil(TestWorld.LoggedIn);
         Assert.True(User.Me.Id > 0);
     }
 
@@ -26,7 +21,7 @@ public class BackendRulesTests
         TestWorld.Begin(boot: false);
         PlayerPrefs.SetString("user", "{not json");
         UnityEngine.SceneManagement.SceneManager.LoadScene("menu");
-        TestWorld.RunUntil(LoggedIn);
+        TestWorld.RunUntil(TestWorld.LoggedIn);
         Assert.Equal("Player", User.Me.Username);
         Assert.Equal(User.Me.Token, (string)JObject.Parse(PlayerPrefs.GetString("user"))["Token"]);
     }
@@ -40,7 +35,7 @@ public class BackendRulesTests
         try
         {
             TestWorld.Begin();
-            TestWorld.RunUntil(LoggedIn);
+            TestWorld.RunUntil(TestWorld.LoggedIn);
             User.Me.Token = "stale";
             bool called = false;
             Backend.Instance.Request("/onlinecheck", req => called = true);

@@ -7,11 +7,6 @@ using Xunit;
 
 public class BootTests
 {
-    static bool LoggedIn()
-    {
-        return Backend.Instance != null && Backend.Instance.HasLoggedIn;
-    }
-
     [Fact]
     public void BootAsksSharedLogsInSavesUserAndOpensPlayFromLogin()
     {
@@ -21,7 +16,7 @@ public class BootTests
         try
         {
             TestWorld.Begin();
-            TestWorld.RunUntil(LoggedIn);
+            TestWorld.RunUntil(TestWorld.LoggedIn);
         }
         finally
         {
@@ -59,7 +54,7 @@ public class BootTests
             TestWorld.Begin();
             TestWorld.RunUntil(() => failures.Count >= 3);
             Environment.SetEnvironmentVariable("BACKEND_PORT", port);
-            TestWorld.RunUntil(LoggedIn);
+            TestWorld.RunUntil(TestWorld.LoggedIn);
         }
         finally
         {
@@ -85,7 +80,7 @@ public class BootTests
             return BackendServer.Text(200, "{}");
         });
         TestWorld.Begin();
-        TestWorld.RunUntil(LoggedIn);
+        TestWorld.RunUntil(TestWorld.LoggedIn);
 
         HttpRequest reply = null;
         Backend.Instance.Request("/tests/echo", req => reply = req, new JObject { ["value"] = 7 });
@@ -131,7 +126,7 @@ public class BootTests
     public void CachedRequestWithinThirtySecondsIsAnsweredFromTheCache()
     {
         TestWorld.Begin();
-        TestWorld.RunUntil(LoggedIn);
+        TestWorld.RunUntil(TestWorld.LoggedIn);
         HttpRequest first = null, second = null;
         Backend.Instance.CachedRequest("/onlinecheck", req => first = req);
         TestWorld.RunUntil(() => first != null);

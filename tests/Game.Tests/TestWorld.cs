@@ -53,6 +53,11 @@ public static class TestWorld
         }
     }
 
+    public static bool LoggedIn()
+    {
+        return Backend.Instance != null && Backend.Instance.HasLoggedIn;
+    }
+
     public static void RunUntil(Func<bool> condition, double seconds = 20)
     {
         Assert.True(PlayerLoop.RunUntil(condition, seconds), "condition not reached in time");
