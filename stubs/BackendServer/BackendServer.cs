@@ -11,7 +11,7 @@ using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public class BackendServer
+public partial class BackendServer
 {
     public const int DefaultPort = 5080;
     const string Salt = "SALT_PLACEHOLDER";
@@ -54,7 +54,19 @@ public class BackendServer
         Route(@"^/user/login$", Login);
         Route(@"^/onlinecheck$", r => Text(200, "OK"));
         Route(@"^/raw_events$", r => Text(200, "OK"));
+        AccountRoutes();
+        EconomyRoutes();
+        StoreRoutes();
+        PartyRoutes();
+        TournamentRoutes();
     }
+
+    // Each area's paths, in a file of its own beside this one.
+    partial void AccountRoutes();
+    partial void EconomyRoutes();
+    partial void StoreRoutes();
+    partial void PartyRoutes();
+    partial void TournamentRoutes();
 
     // Later paths go here too; a handler gets the request with the pattern's match.
     public void Route(string pattern, Func<Request, Reply> handler)
