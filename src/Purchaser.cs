@@ -72,6 +72,7 @@ public class Purchaser : MonoSingleton<Purchaser>, IStoreListener {
     }
 
     public void InitializePurchasing() {
+        GetSteamPrices();
     }
 
     public bool IsInitialized() {
@@ -233,6 +234,7 @@ public class Purchaser : MonoSingleton<Purchaser>, IStoreListener {
             SteamPrices.Add("epic_offer", convertPrice("200"));
             SteamPrices.Add("super_offer", convertPrice("300"));
 
+            OnSteamPricesUpdated?.Invoke();
             return;
         }
 
@@ -287,7 +289,7 @@ public class Purchaser : MonoSingleton<Purchaser>, IStoreListener {
         else if (currency == "EUR") {
             return "€";
         }
-        else if (currency == "GPD") {
+        else if (currency == "GBP") {
             return "£";
         }
 

@@ -226,6 +226,7 @@ public class ShopItemHelper : MonoBehaviour
 
                         if (!request.IsSuccess)
                         {
+                            ShopViewController.cachedIAPProductID = string.Empty;
                             MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(
                                 LocalizationManager.GetTranslation("SHOP_ERROR_HEADER"),
                                 LocalizationManager.GetTranslation("SHOP_ERROR_DESCRIPTION"));
@@ -242,6 +243,7 @@ public class ShopItemHelper : MonoBehaviour
 
                         if (!request.IsSuccess)
                         {
+                            ShopViewController.cachedIAPProductID = string.Empty;
                             MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(
                                 LocalizationManager.GetTranslation("SHOP_ERROR_HEADER"),
                                 LocalizationManager.GetTranslation("SHOP_ERROR_DESCRIPTION"));
