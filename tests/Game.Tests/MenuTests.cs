@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests
+{
+    static MenuStateController Menu => MenuStateController.Instance;
+
+    static void Settle(string state)
+    {
+        TestWorld.RunUntil(() => Menu.GetCurrentState() == state && !Menu.IsOpeningState);
+    }
+
+    static GameObject Screen(string state)
+    {
+        foreach (MenuState s in Menu.menuStateRoot.GetComponentsInChildren<MenuState>(true))
+        {
+            if (s.state == state) return s.gameObject;
+        }
+        return null;
+    }
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        PlayerLoop.Step();
+        Input.SetKey(key, false);
+    }
+
+    // Logged in, on PLAY_VIEW, opened through LOGIN_VIEW's link.
+    static void BeginOnPlay()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        Screen("LOGIN_VIEW").GetComponentInChildren<MenuLink>().ActivateLink();
+        Settle("PLAY_VIEW");
+    }
+
+    [Fact]
+    public void TabOpensScreenAndEscapeAndBackLinkReturnThroughTheHierarchy()
+    {
+        var changes = new List<string>();
+        Action<string> changed = changes.Add;
+        MenuStateController.OnStateChanged += changed;
+        try
+        {
+            BeginOnPlay();
+            var tabs = new GameObject("Tabs").AddComponent<TabController>();
+            tabs.buttonRoot = tabs.transform;
+            tabs.selectedColor = Color.red;
+            var tab = new GameObject("DebugTab").AddComponent<TabButtonHelper>();
+            tab.transform.SetParent(tabs.transform);
+            tab.menuState = "DEBUG_VIEW";
+            tab.bg = tab.gameObject.AddComponent<Image>();
+
+            tab.OnTabButton();
+            Settle("DEBUG_VIEW");
+            Assert.True(Screen("DEBUG_VIEW").activeSelf);
+            Assert.False(Screen("PLAY_VIEW").activeSelf);
+            Assert.Equal(Color.red, tab.bg.color);
+
+            Press(KeyCode.Escape);
+            Settle("PLAY_VIEW");
+            Assert.True(Screen("PLAY_VIEW").activeSelf);
+            Assert.False(Screen("DEBUG_VIEW").activeSelf);
+
+            // PLAY_VIEW blocks back: Escape there leaves the menu where it is.
+            Press(KeyCode.Escape);
+            PlayerLoop.Step();
+            Assert.Equal("PLAY_VIEW", Menu.GetCurrentState());
+
+            tab.OnTabButton();
+            Settle("DEBUG_VIEW");
+            Screen("DEBUG_VIEW").transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
+            Settle("PLAY_VIEW");
+            Assert.False(Screen("DEBUG_VIEW").activeSelf);
+            Assert.Equal(new[] { "LOGIN_VIEW", "PLAY_VIEW", "DEBUG_VIEW", "PLAY_VIEW", "DEBUG_VIEW", "PLAY_VIEW" }, changes.ToArray());
+        }
+        finally
+        {
+            MenuStateController.OnStateChanged -= changed;
+        }
+    }
+
+    [Fact]
+    public void EarlierStateCutsTheBackStackTournamentRedirectsPlayAndRefreshReloadsTheScreen()
+    {
+        BeginOnPlay();
+        Menu.OpenState("DEBUG_VIEW");
+        Settle("DEBUG_VIEW");
+        Menu.OpenState("LOGIN_VIEW");
+        Settle("LOGIN_VIEW");
+        // Nothing left above LOGIN_VIEW to go back to.
+        Menu.BackInHierarchy();
+        PlayerLoop.Step();
+        Assert.Equal("LOGIN_VIEW", Menu.GetCurrentState());
+
+        TournamentMatchHandler.RecentPlayedTournament = 7;
+        try
+        {
+            Menu.OpenState("PLAY_VIEW");
+            Settle("TOURNAMENT_HUB_VIEW");
+            Assert.True(Screen("TOURNAMENT_HUB_VIEW").activeSelf);
+            Assert.False(Screen("LOGIN_VIEW").activeSelf);
+        }
+        finally
+        {
+            TournamentMatchHandler.RecentPlayedTournament = 0;
+        }
+
+        Menu.OpenState("PLAY_VIEW");
+        Settle("PLAY_VIEW");
+        User.Me.Username = "Renamed";
+        Menu.Refresh();
+        Assert.Equal("Renamed", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
+    }
+}
