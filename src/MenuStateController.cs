@@ -111,7 +111,7 @@ public class MenuStateController : MonoSingleton<MenuStateController>
             {
                 PopupManager.Instance.CloseBlockingPopup();
             }
-            else
+            else if (!PopupManager.Instance.IsPopupActive())
             {
                 BackInHierarchy();
             }

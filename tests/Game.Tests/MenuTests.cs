@@ -116,4 +116,43 @@ public class MenuTests
         Menu.Refresh();
         Assert.Equal("Renamed", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
     }
+    [Fact]
+    public void PopupLoadsOnceShowsShadowAndEscapeClosesItBeforeTheMenuGoesBackButNotAWaitPopup()
+    {
+        BeginOnPlay();
+        Menu.OpenState("DEBUG_VIEW");
+        Settle("DEBUG_VIEW");
+        var popups = PopupManager.Instance;
+        PopupController info = popups.OpenPopup("InfoPopup");
+        info.SetHeaderAndContent("Header", "Text");
+        TestWorld.RunUntil(() => info.GetComponent<CanvasGroup>().interactable);
+        Assert.True(info.gameObject.activeSelf);
+        Assert.Equal("Header", info.header.text);
+        Assert.Equal("Text", info.content.text);
+        Assert.True(popups.shadow.activeSelf);
+
+        Press(KeyCode.Escape);
+        TestWorld.RunUntil(() => !info.gameObject.activeSelf && !popups.shadow.activeSelf);
+        Assert.Equal("DEBUG_VIEW", Menu.GetCurrentState());
+
+        PopupController wait = popups.OpenPopup("WaitPopup");
+        TestWorld.RunUntil(() => wait.GetComponent<CanvasGroup>().interactable);
+        Press(KeyCode.Escape);
+        float pressed = Time.time;
+        TestWorld.RunUntil(() => Time.time - pressed > 1f);
+        Assert.True(wait.gameObject.activeSelf);
+        Assert.Equal("DEBUG_VIEW", Menu.GetCurrentState());
+        wait.Close();
+        TestWorld.RunUntil(() => !wait.gameObject.activeSelf);
+
+        Assert.Same(info, popups.OpenPopup("InfoPopup"));
+        info.Close();
+        TestWorld.RunUntil(() => !info.gameObject.activeSelf);
+        Press(KeyCode.Escape);
+        Settle("PLAY_VIEW");
+        // On PLAY_VIEW, which blocks back, Escape asks whether to quit instead.
+        Press(KeyCode.Escape);
+        Assert.True(popups.IsPopupOpen("ExitPopup"));
+        Assert.Equal("PLAY_VIEW", Menu.GetCurrentState());
+    }
 }
