@@ -155,4 +155,19 @@ public class MenuTests
         Assert.True(popups.IsPopupOpen("ExitPopup"));
         Assert.Equal("PLAY_VIEW", Menu.GetCurrentState());
     }
+    [Fact]
+    public void NotificationShowsTextThenHidesAfterItsTime()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        GameObject notice = NotificationManager.Instance.notification;
+        Assert.False(notice.activeSelf);
+        NotificationManager.Instance.DisplayNotification("Tier claimed", 2f);
+        float shown = Time.time;
+        Assert.True(notice.activeSelf);
+        Assert.Equal("Tier claimed", notice.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        TestWorld.RunUntil(() => !notice.activeSelf);
+        // It shrinks away over 0.2 s from 0.6 s before its time.
+        Assert.True(Time.time - shown >= 1.6f);
+    }
 }
