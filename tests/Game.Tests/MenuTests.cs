@@ -170,4 +170,40 @@ public class MenuTests
         // It shrinks away over 0.2 s from 0.6 s before its time.
         Assert.True(Time.time - shown >= 1.6f);
     }
+    [Fact]
+    public void MenuAndLevelMusicPlayBySceneSoundsPlayByIdAtTheSavedVolumes()
+    {
+        TestWorld.Begin();
+        PlayerPrefs.SetFloat("SOUND_VOLUME", 0.4f);
+        PlayerPrefs.SetFloat("MUSIC_VOLUME", 0.3f);
+        var level = new LevelDef { sceneName = "menu" };
+        var levelClip = Resources.Load<AudioClip>("Music/LEVEL");
+        MusicManager.Instance.levelMusics.Add(new MusicManager.MusicDef { level = level, clip = levelClip });
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+
+        AudioSource music = MusicManager.Instance.audioSource;
+        Assert.True(music.isPlaying);
+        Assert.Same(MusicManager.Instance.menuMusic, music.clip);
+        Assert.Equal(0.3f, music.volume);
+        QuantumEvent.Dispatcher.Publish(new Quantum.EventOnLevelIntroStart());
+        Assert.Same(levelClip, music.clip);
+
+        SoundManager sounds = SoundManager.Instance;
+        Assert.Equal(0.4f, sounds.sound2D.volume);
+        Assert.Equal(0.4f, sounds.sound3D.volume);
+        sounds.PlaySound2D("BUTTON");
+        Assert.Equal("BUTTON", sounds.sound2D.oneShot.name);
+        sounds.PlaySound3D("CANNON", new Vector3(1, 2, 3));
+        Assert.Equal("CANNON", sounds.sound3D.oneShot.name);
+        Assert.Equal(new Vector3(1, 2, 3), sounds.sound3D.transform.position);
+
+        var other = new GameObject("LevelMusic").AddComponent<AudioSource>();
+        other.gameObject.AddComponent<MusicVolumeHelper>();
+        PlayerLoop.Step();
+        Assert.Equal(0.3f, other.volume);
+        PlayerPrefs.SetFloat("MUSIC_VOLUME", 0.7f);
+        SettingsViewController.OnChangeMusicVolume();
+        Assert.Equal(0.7f, other.volume);
+        Assert.Equal(0.7f, music.volume);
+    }
 }
