@@ -90,6 +90,13 @@ namespace UnityEngine
         }
 
         class Done : AsyncOperation { public Done() { SetDone(); } }
-        public static AsyncOperation UnloadUnusedAssets() => new Done();
+
+        // Blank art is held by nothing but the cache, so it goes; the next Load makes it anew.
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            lock (cache)
+                foreach (var key in cache.Keys.Where(k => k.Item2 != typeof(void) && k.Item2 != typeof(TextAsset)).ToList()) cache.Remove(key);
+            return new Done();
+        }
     }
 }

@@ -206,4 +206,16 @@ public class MenuTests
         Assert.Equal(0.7f, other.volume);
         Assert.Equal(0.7f, music.volume);
     }
+    [Fact]
+    public void ArtByNameIsABlankWhereMissingAndStaysCachedUntilUnloadAll()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        UIArtManager art = UIArtManager.Instance;
+        Sprite gems = art.GetSprite("Shop/gems1");
+        Assert.Equal("gems1", gems.name);
+        Assert.Same(gems, art.GetSprite("Shop/gems1"));
+        art.UnloadAll();
+        Assert.NotSame(gems, art.GetSprite("Shop/gems1"));
+    }
 }
