@@ -59,6 +59,8 @@ public class Backend : MonoSingleton<Backend>
 	{
 		get
 		{
+			if (!string.IsNullOrEmpty(OverrideDeviceId))
+				return OverrideDeviceId;
 			if (!string.IsNullOrEmpty(OverrideSteamId))
 				return OverrideSteamId;
 			return  NORDERIO.SteamHandler.Instance.Initialized ? NORDERIO.SteamHandler.Instance.UserIDString : SystemInfo.deviceUniqueIdentifier;

@@ -22,6 +22,7 @@ public partial class BackendServer
     public class Request
     {
         public string Path;
+        public string Query;
         public Match Match;
         public string Body;
         public JObject Authorization;
@@ -139,7 +140,7 @@ public partial class BackendServer
             http.InputStream.CopyTo(buffer);
             raw = Decompress(buffer.ToArray(), http.Headers["content-encoding"]);
         }
-        var request = new Request { Path = http.Url.AbsolutePath, Body = Encoding.UTF8.GetString(raw) };
+        var request = new Request { Path = http.Url.AbsolutePath, Query = http.Url.Query, Body = Encoding.UTF8.GetString(raw) };
         Reply reply = Answer(request, http.RawUrl, http.Headers["authorization"]);
         Console.WriteLine(http.HttpMethod + " " + http.RawUrl + " -> " + reply.Status);
 

@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class AccountTests
+{
+    // Logs in as a device of its own, so the server's user is this test's alone.
+    static string BeginAsNewDevice()
+    {
+        TestWorld.Begin();
+        string device = "account-" + Guid.NewGuid().ToString("N");
+        Backend.Instance.OverrideDeviceId = device;
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        return device;
+    }
+
+    static void Click(Component view, string child)
+    {
+        view.transform.Find(child).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static void OpenState(string state)
+    {
+        MenuStateController.Instance.OpenState(state);
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    static void OpenPlay()
+    {
+        UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PLAY_VIEW" && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    // Another player, made by a login of its own device; its stored data then set on the server.
+    static JObject OtherPlayer(string name, int trophies, int crowns, string country)
+    {
+        using var http = new HttpClient();
+        string url = "http://127.0.0.1:" + Environment.GetEnvironmentVariable("BACKEND_PORT") + "/user/login";
+        var body = new StringContent(new JObject { ["DeviceId"] = Guid.NewGuid().ToString("N") }.ToString(), Encoding.UTF8, "application/json");
+        var reply = JObject.Parse(http.PostAsync(url, body).Result.Content.ReadAsStringAsync().Result);
+        JObject user = TestWorld.Server.UserById((int)reply["User"]["Id"]);
+        user["Username"] = name;
+        user["SkillRating"] = trophies;
+        user["Crowns"] = crowns;
+        user["Country"] = country;
+        return user;
+    }
+
+    [Fact]
+    public void GivenDeviceIdIsTheOneSentAndKnownToTheServer()
+    {
+        string device = BeginAsNewDevice();
+        Assert.Equal(device, Backend.Instance.DeviceId);
+        Assert.Equal(device, (string)TestWorld.Server.UserById(User.Me.Id)["DeviceId"]);
+    }
+
+    [Fact]
+    public void ProfileShowsLevelXpTrophiesCrownsAndAnotherPlayersProfile()
+    {
+        BeginAsNewDevice();
+        User.Me.Experience = 130;
+        User.Me.SkillRating = 42;
+        User.Me.Crowns = 3;
+        OpenPlay();
+        UnityEngine.Object.FindObjectsOfType<MenuLink>().First(l => l.menuState == "PROFILE_VIEW").GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PROFILE_VIEW" && !MenuStateController.Instance.IsOpeningState);
+
+        var profile = UnityEngine.Object.FindObjectOfType<ProfileViewController>();
+        Assert.Equal("2", profile.playerLevel.text);
+        Assert.Equal("30/150", profile.playerXP.text);
+        Assert.Equal(-320f, profile.xpProgress.offsetMax.x, 3);
+        Assert.Equal("42", profile.playerRank.text);
+        Assert.Equal("3", profile.playerCrowns.text);
+
+        JObject other = OtherPlayer("Rival", 77, 5, "FI");
+        User fetched = null;
+        new User { Id = (int)other["Id"] }.FetchUserData(u => fetched = u);
+        TestWorld.RunUntil(() => fetched != null);
+        Assert.Equal("Rival", fetched.Username);
+        Assert.Equal(77, fetched.SkillRating);
+        Assert.Equal(5, fetched.Crowns);
+        Assert.Null(fetched.Token);
+        Assert.NotEqual("Rival", User.Me.Username);
+    }
+}
