@@ -87,4 +87,51 @@ public class AccountTests
         Assert.Null(fetched.Token);
         Assert.NotEqual("Rival", User.Me.Username);
     }
+
+    static NameChangePopupHelper OpenNamePopup(ProfileViewController profile)
+    {
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("NameChangePopup") && !PopupManager.Instance.IsPopupOpen("InfoPopup"));
+        Click(profile, "NameButton");
+        Assert.True(PopupManager.Instance.IsPopupOpen("NameChangePopup"));
+        return UnityEngine.Object.FindObjectOfType<NameChangePopupHelper>();
+    }
+
+    [Fact]
+    public void NameChangeRefusesShortNameIsFreeOnceThenCostsGemsAndShowsOnPlay()
+    {
+        BeginAsNewDevice();
+        OpenPlay();
+        OpenState("PROFILE_VIEW");
+        var profile = UnityEngine.Object.FindObjectOfType<ProfileViewController>();
+        int gems = User.Me.GetBalance("gems");
+
+        var popup = OpenNamePopup(profile);
+        Assert.True(popup.freeRoot.activeSelf);
+        Assert.False(popup.costRoot.activeSelf);
+        popup.inputField.text = "Bob";
+        Click(popup, "Free");
+        Assert.True(PopupManager.Instance.IsPopupOpen("InfoPopup"));
+        Assert.Equal("NAME_TOO_LONG", UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == "InfoPopup").content.text);
+        PopupManager.Instance.ClosePopup("InfoPopup");
+        Assert.Equal(1, PlayerPrefs.GetInt("FREE_NAME_CHANGE", 1));
+
+        popup = OpenNamePopup(profile);
+        popup.inputField.text = "Bobby";
+        Click(popup, "Free");
+        TestWorld.RunUntil(() => profile.playerName.text == "Bobby");
+        Assert.Equal(0, PlayerPrefs.GetInt("FREE_NAME_CHANGE", 1));
+        Assert.Equal(gems, User.Me.GetBalance("gems"));
+
+        popup = OpenNamePopup(profile);
+        Assert.True(popup.costRoot.activeSelf);
+        Assert.False(popup.freeRoot.activeSelf);
+        popup.inputField.text = "Bobby2";
+        Click(popup, "Cost");
+        TestWorld.RunUntil(() => profile.playerName.text == "Bobby2");
+        Assert.Equal(gems - BackendServer.NameChangePrice, User.Me.GetBalance("gems"));
+        Assert.Equal("Bobby2", (string)TestWorld.Server.UserById(User.Me.Id)["Username"]);
+
+        OpenState("PLAY_VIEW");
+        Assert.Equal("Bobby2", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
+    }
 }
