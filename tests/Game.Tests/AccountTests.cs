@@ -134,4 +134,47 @@ public class AccountTests
         OpenState("PLAY_VIEW");
         Assert.Equal("Bobby2", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
     }
+
+    // The rows on screen (those not yet destroyed): name, score and flag.
+    static string[] Rows(RankingViewController view)
+    {
+        return Enumerable.Range(0, view.itemRoot.childCount).Select(i => view.itemRoot.GetChild(i).GetComponent<RankItemHelper>())
+            .Where(r => r != null).Select(r => r.playerName.text + " " + r.rankLabel.text + " " + r.flagIcon.sprite.name).ToArray();
+    }
+
+    [Fact]
+    public void LeaderboardsListTrophyAndCrownRanksGlobalAndOfTheCountryWithFlagsAndCacheForThirtySeconds()
+    {
+        BeginAsNewDevice();
+        User.Me.Country = "FI";
+        JObject me = TestWorld.Server.UserById(User.Me.Id);
+        me["Country"] = "FI";
+        me["Username"] = "Mé";
+        me["Crowns"] = 2000000;
+        JObject alpha = OtherPlayer("Alpha", 2000002, 5, "FI");
+        OtherPlayer("Beta", 2000001, 3000000, "SE");
+        OtherPlayer("Gamma", 2000000, 0, "ZZ");
+
+        OpenPlay();
+        OpenState("RANKING_VIEW");
+        var view = UnityEngine.Object.FindObjectOfType<RankingViewController>();
+        TestWorld.RunUntil(() => Rows(view).Length > 0);
+        Assert.Equal(new[] { "Alpha 2000002 FI", "Beta 2000001 SE", "Gamma 2000000 default" }, Rows(view).Take(3));
+        Assert.True(Rows(view).Length <= 100);
+
+        Click(view, "CrownButton");
+        TestWorld.RunUntil(() => Rows(view).FirstOrDefault() == "Beta 3000000 SE");
+        Assert.Equal("M 2000000 FI", Rows(view)[1]);
+
+        Click(view, "FilterButton");
+        Assert.Equal("LOCAL", view.filterText.text);
+        TestWorld.RunUntil(() => Rows(view).FirstOrDefault() == "M 2000000 FI");
+        Assert.Equal("Alpha 5 FI", Rows(view)[1]);
+        Assert.All(Rows(view), r => Assert.EndsWith(" FI", r));
+
+        alpha["Crowns"] = 9000000;
+        Click(view, "CrownButton");
+        TestWorld.RunUntil(() => Rows(view).Length > 0);
+        Assert.Equal("M 2000000 FI", Rows(view).First());
+    }
 }
