@@ -177,4 +177,30 @@ public class AccountTests
         TestWorld.RunUntil(() => Rows(view).Length > 0);
         Assert.Equal("M 2000000 FI", Rows(view).First());
     }
+
+    [Fact]
+    public void NewsListsTheServersNewsAndTheBadgeShowsUntilTheyAreSeen()
+    {
+        string device = BeginAsNewDevice();
+        OpenPlay();
+        PlayerLoop.Step();
+        var badge = UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot;
+        Assert.True(badge.activeSelf);
+
+        UnityEngine.Object.FindObjectsOfType<MenuLink>().First(l => l.menuState == "NEWS_VIEW").GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "NEWS_VIEW");
+        var view = UnityEngine.Object.FindObjectOfType<NewsViewController>();
+        TestWorld.RunUntil(() => view.itemRoot.childCount > 0);
+        var items = view.itemRoot.GetComponentsInChildren<NewsItemHelper>();
+        Assert.Equal(new[] { "Season 2", "Welcome" }, items.Select(i => i.header.text));
+        Assert.Equal("2026-12-01", items[0].timestamp.text);
+        Assert.False(badge.activeSelf);
+
+        TestWorld.Begin();
+        Backend.Instance.OverrideDeviceId = device;
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        OpenPlay();
+        PlayerLoop.Step();
+        Assert.False(UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot.activeSelf);
+    }
 }
