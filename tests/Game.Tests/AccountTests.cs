@@ -1,0 +1,206 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class AccountTests
+{
+    // Logs in as a device of its own, so the server's user is this test's alone.
+    static string BeginAsNewDevice()
+    {
+        TestWorld.Begin();
+        string device = "account-" + Guid.NewGuid().ToString("N");
+        Backend.Instance.OverrideDeviceId = device;
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        return device;
+    }
+
+    static void Click(Component view, string child)
+    {
+        view.transform.Find(child).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static void OpenState(string state)
+    {
+        MenuStateController.Instance.OpenState(state);
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    static void OpenPlay()
+    {
+        UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PLAY_VIEW" && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    // Another player, made by a login of its own device; its stored data then set on the server.
+    static JObject OtherPlayer(string name, int trophies, int crowns, string country)
+    {
+        using var http = new HttpClient();
+        string url = "http://127.0.0.1:" + Environment.GetEnvironmentVariable("BACKEND_PORT") + "/user/login";
+        var body = new StringContent(new JObject { ["DeviceId"] = Guid.NewGuid().ToString("N") }.ToString(), Encoding.UTF8, "application/json");
+        var reply = JObject.Parse(http.PostAsync(url, body).Result.Content.ReadAsStringAsync().Result);
+        JObject user = TestWorld.Server.UserById((int)reply["User"]["Id"]);
+        user["Username"] = name;
+        user["SkillRating"] = trophies;
+        user["Crowns"] = crowns;
+        user["Country"] = country;
+        return user;
+    }
+
+    [Fact]
+    public void GivenDeviceIdIsTheOneSentAndKnownToTheServer()
+    {
+        string device = BeginAsNewDevice();
+        Assert.Equal(device, Backend.Instance.DeviceId);
+        Assert.Equal(device, (string)TestWorld.Server.UserById(User.Me.Id)["DeviceId"]);
+    }
+
+    [Fact]
+    public void ProfileShowsLevelXpTrophiesCrownsAndAnotherPlayersProfile()
+    {
+        BeginAsNewDevice();
+        User.Me.Experience = 130;
+        User.Me.SkillRating = 42;
+        User.Me.Crowns = 3;
+        OpenPlay();
+        UnityEngine.Object.FindObjectsOfType<MenuLink>().First(l => l.menuState == "PROFILE_VIEW").GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PROFILE_VIEW" && !MenuStateController.Instance.IsOpeningState);
+
+        var profile = UnityEngine.Object.FindObjectOfType<ProfileViewController>();
+        Assert.Equal("2", profile.playerLevel.text);
+        Assert.Equal("30/150", profile.playerXP.text);
+        Assert.Equal(-320f, profile.xpProgress.offsetMax.x, 3);
+        Assert.Equal("42", profile.playerRank.text);
+        Assert.Equal("3", profile.playerCrowns.text);
+
+        JObject other = OtherPlayer("Rival", 77, 5, "FI");
+        User fetched = null;
+        new User { Id = (int)other["Id"] }.FetchUserData(u => fetched = u);
+        TestWorld.RunUntil(() => fetched != null);
+        Assert.Equal("Rival", fetched.Username);
+        Assert.Equal(77, fetched.SkillRating);
+        Assert.Equal(5, fetched.Crowns);
+        Assert.Null(fetched.Token);
+        Assert.NotEqual("Rival", User.Me.Username);
+    }
+
+    static NameChangePopupHelper OpenNamePopup(ProfileViewController profile)
+    {
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("NameChangePopup") && !PopupManager.Instance.IsPopupOpen("InfoPopup"));
+        Click(profile, "NameButton");
+        Assert.True(PopupManager.Instance.IsPopupOpen("NameChangePopup"));
+        return UnityEngine.Object.FindObjectOfType<NameChangePopupHelper>();
+    }
+
+    [Fact]
+    public void NameChangeRefusesShortNameIsFreeOnceThenCostsGemsAndShowsOnPlay()
+    {
+        BeginAsNewDevice();
+        OpenPlay();
+        OpenState("PROFILE_VIEW");
+        var profile = UnityEngine.Object.FindObjectOfType<ProfileViewController>();
+        int gems = User.Me.GetBalance("gems");
+
+        var popup = OpenNamePopup(profile);
+        Assert.True(popup.freeRoot.activeSelf);
+        Assert.False(popup.costRoot.activeSelf);
+        popup.inputField.text = "Bob";
+        Click(popup, "Free");
+        Assert.True(PopupManager.Instance.IsPopupOpen("InfoPopup"));
+        Assert.Equal("NAME_TOO_LONG", UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == "InfoPopup").content.text);
+        PopupManager.Instance.ClosePopup("InfoPopup");
+        Assert.Equal(1, PlayerPrefs.GetInt("FREE_NAME_CHANGE", 1));
+
+        popup = OpenNamePopup(profile);
+        popup.inputField.text = "Bobby";
+        Click(popup, "Free");
+        TestWorld.RunUntil(() => profile.playerName.text == "Bobby");
+        Assert.Equal(0, PlayerPrefs.GetInt("FREE_NAME_CHANGE", 1));
+        Assert.Equal(gems, User.Me.GetBalance("gems"));
+
+        popup = OpenNamePopup(profile);
+        Assert.True(popup.costRoot.activeSelf);
+        Assert.False(popup.freeRoot.activeSelf);
+        popup.inputField.text = "Bobby2";
+        Click(popup, "Cost");
+        TestWorld.RunUntil(() => profile.playerName.text == "Bobby2");
+        Assert.Equal(gems - BackendServer.NameChangePrice, User.Me.GetBalance("gems"));
+        Assert.Equal("Bobby2", (string)TestWorld.Server.UserById(User.Me.Id)["Username"]);
+
+        OpenState("PLAY_VIEW");
+        Assert.Equal("Bobby2", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
+    }
+
+    // The rows on screen (those not yet destroyed): name, score and flag.
+    static string[] Rows(RankingViewController view)
+    {
+        return Enumerable.Range(0, view.itemRoot.childCount).Select(i => view.itemRoot.GetChild(i).GetComponent<RankItemHelper>())
+            .Where(r => r != null).Select(r => r.playerName.text + " " + r.rankLabel.text + " " + r.flagIcon.sprite.name).ToArray();
+    }
+
+    [Fact]
+    public void LeaderboardsListTrophyAndCrownRanksGlobalAndOfTheCountryWithFlagsAndCacheForThirtySeconds()
+    {
+        BeginAsNewDevice();
+        User.Me.Country = "FI";
+        JObject me = TestWorld.Server.UserById(User.Me.Id);
+        me["Country"] = "FI";
+        me["Username"] = "Mé";
+        me["Crowns"] = 2000000;
+        JObject alpha = OtherPlayer("Alpha", 2000002, 5, "FI");
+        OtherPlayer("Beta", 2000001, 3000000, "SE");
+        OtherPlayer("Gamma", 2000000, 0, "ZZ");
+
+        OpenPlay();
+        OpenState("RANKING_VIEW");
+        var view = UnityEngine.Object.FindObjectOfType<RankingViewController>();
+        TestWorld.RunUntil(() => Rows(view).Length > 0);
+        Assert.Equal(new[] { "Alpha 2000002 FI", "Beta 2000001 SE", "Gamma 2000000 default" }, Rows(view).Take(3));
+        Assert.True(Rows(view).Length <= 100);
+
+        Click(view, "CrownButton");
+        TestWorld.RunUntil(() => Rows(view).FirstOrDefault() == "Beta 3000000 SE");
+        Assert.Equal("M 2000000 FI", Rows(view)[1]);
+
+        Click(view, "FilterButton");
+        Assert.Equal("LOCAL", view.filterText.text);
+        TestWorld.RunUntil(() => Rows(view).FirstOrDefault() == "M 2000000 FI");
+        Assert.Equal("Alpha 5 FI", Rows(view)[1]);
+        Assert.All(Rows(view), r => Assert.EndsWith(" FI", r));
+
+        alpha["Crowns"] = 9000000;
+        Click(view, "CrownButton");
+        TestWorld.RunUntil(() => Rows(view).Length > 0);
+        Assert.Equal("M 2000000 FI", Rows(view).First());
+    }
+
+    [Fact]
+    public void NewsListsTheServersNewsAndTheBadgeShowsUntilTheyAreSeen()
+    {
+        string device = BeginAsNewDevice();
+        OpenPlay();
+        PlayerLoop.Step();
+        var badge = UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot;
+        Assert.True(badge.activeSelf);
+
+        UnityEngine.Object.FindObjectsOfType<MenuLink>().First(l => l.menuState == "NEWS_VIEW").GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "NEWS_VIEW");
+        var view = UnityEngine.Object.FindObjectOfType<NewsViewController>();
+        TestWorld.RunUntil(() => view.itemRoot.childCount > 0);
+        var items = view.itemRoot.GetComponentsInChildren<NewsItemHelper>();
+        Assert.Equal(new[] { "Season 2", "Welcome" }, items.Select(i => i.header.text));
+        Assert.Equal("2026-12-01", items[0].timestamp.text);
+        Assert.False(badge.activeSelf);
+
+        TestWorld.Begin();
+        Backend.Instance.OverrideDeviceId = device;
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        OpenPlay();
+        PlayerLoop.Step();
+        Assert.False(UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot.activeSelf);
+    }
+}
