@@ -1,0 +1,71 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EconomyTests
+{
+    static void LogInToPlay()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        MenuStateController.Instance.OpenState("PLAY_VIEW");
+        WaitForState("PLAY_VIEW");
+    }
+
+    static void WaitForState(string state)
+    {
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            PlayerLoop.Step();
+    }
+
+    static T Find<T>(System.Func<T, bool> match = null) where T : Object
+    {
+        return Object.FindObjectsOfType<T>().First(c => match == null || match(c));
+    }
+
+    static void Click(string path)
+    {
+        var state = MenuStateController.Instance.menuStateRoot.GetComponentsInChildren<MenuState>()
+            .First(s => s.state == MenuStateController.Instance.GetCurrentState());
+        state.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static string Label(Component tile, string field)
+    {
+        return ((TextMeshProUGUI)tile.GetType().GetField(field).GetValue(tile)).text;
+    }
+
+    [Fact]
+    public void ShopListsCategoriesPricesAndOfferOpensAtItsPageAndTabsScroll()
+    {
+        LogInToPlay();
+        Click("ShopButton");
+        WaitForState("SHOP_VIEW_NEW");
+        Frames(2);
+
+        var shop = Find<ShopViewController>();
+        Assert.Equal(0.5f, shop.scrollRect.horizontalNormalizedPosition);
+        Assert.Equal(3, shop.categoryRoot.childCount);
+        var drops = Object.FindObjectsOfType<SkinPurchaseHelper>().OrderBy(d => d.tier).ToList();
+        Assert.Equal(new[] { "COMMON", "RARE", "EPIC" }, drops.Select(d => d.purchaseID));
+        Assert.Equal(new[] { "50", "150", "300" }, drops.Select(d => d.priceLabel.text));
+        Assert.Single(Object.FindObjectsOfType<FreeRewardsHelper>(), f => f.spinID == "FREE_SPIN");
+        var tiles = Object.FindObjectsOfType<ShopItemHelper>();
+        Assert.Equal(7, tiles.Length);
+        Assert.Contains(tiles, t => Label(t, "header") == "DUST_PACK1" && Label(t, "priceLabel") == "50");
+        Assert.Contains(tiles, t => Label(t, "header") == "OFFER_PACK1");
+        Assert.Equal("offer_pack1", ShopViewController.GetOffer().offerID);
+        Assert.StartsWith("ENDS_IN 23h 59m", Find<ShopTimerHelper>().timerLabel.text);
+
+        Find<ShopTabController>().OnButtonClick(2);
+        TestWorld.RunUntil(() => ShopViewController.setScrollPos == 0);
+        Assert.True(shop.scrollRect.horizontalNormalizedPosition > 0.99f);
+    }
+}
