@@ -366,7 +366,7 @@ public class ShopViewController : MonoBehaviour
 		}
 		// The rebuild is skipped while these popups are open, so that items under them are not
 		// destroyed.
-		if (MonoSingleton<PopupManager>.Instance.IsPopupOpen("SKinBuyPopup") == true)
+		if (MonoSingleton<PopupManager>.Instance.IsPopupOpen("SkinBuyPopup") == true)
 		{
 			return;
 		}

@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,6 +38,19 @@ public class EconomyTests
         state.transform.Find(path).GetComponent<Button>().onClick.Invoke();
     }
 
+    static JObject ServerUser()
+    {
+        var auth = new JObject { ["DeviceId"] = Backend.Instance.DeviceId, ["Token"] = User.Me.Token };
+        return TestWorld.Server.FindUser(new BackendServer.Request { Authorization = auth });
+    }
+
+    static void OpenShop()
+    {
+        Click("ShopButton");
+        WaitForState("SHOP_VIEW_NEW");
+        Frames(2);
+    }
+
     static string Label(Component tile, string field)
     {
         return ((TextMeshProUGUI)tile.GetType().GetField(field).GetValue(tile)).text;
@@ -46,9 +60,7 @@ public class EconomyTests
     public void ShopListsCategoriesPricesAndOfferOpensAtItsPageAndTabsScroll()
     {
         LogInToPlay();
-        Click("ShopButton");
-        WaitForState("SHOP_VIEW_NEW");
-        Frames(2);
+        OpenShop();
 
         var shop = Find<ShopViewController>();
         Assert.Equal(0.5f, shop.scrollRect.horizontalNormalizedPosition);
@@ -67,5 +79,30 @@ public class EconomyTests
         Find<ShopTabController>().OnButtonClick(2);
         TestWorld.RunUntil(() => ShopViewController.setScrollPos == 0);
         Assert.True(shop.scrollRect.horizontalNormalizedPosition > 0.99f);
+    }
+
+    [Fact]
+    public void SkinDropsBoughtWithGemsOpenTheWheelAndTooFewGemsOpenTheShopPopup()
+    {
+        LogInToPlay();
+        OpenShop();
+        var popups = PopupManager.Instance;
+        Find<SkinPurchaseHelper>(d => d.purchaseID == "EPIC").GetComponent<Button>().onClick.Invoke();
+        Assert.True(popups.IsPopupOpen("SkinBuyPopup"));
+        Find<SkinPopupHelper>().transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => popups.IsPopupOpen("ShopPopup"));
+        Assert.Equal(100, User.Me.GetBalance("gems"));
+        popups.ClosePopup("ShopPopup");
+
+        Find<SkinPurchaseHelper>(d => d.purchaseID == "COMMON").GetComponent<Button>().onClick.Invoke();
+        var buy = Find<SkinPopupHelper>();
+        buy.amountSlider.value = 2;
+        Assert.Equal("100", buy.priceLabel.text);
+        buy.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
+        WaitForState("SPIN_VIEW");
+        Assert.Equal(0, User.Me.GetBalance("gems"));
+        Assert.Equal(0, (int)ServerUser()["Balances"].First(b => (string)b["Name"] == "gems")["Amount"]);
+        var rewards = User.Me.Rewards;
+        Assert.Equal(2, rewards.Where((r, i) => !(r.TypeInfo == "dust" && i > 0 && rewards[i - 1].Type == RewardType.SKIN)).Count());
     }
 }

@@ -35,7 +35,7 @@ namespace UnityEngine.Events
 
         public List<PersistentCall> calls = new List<PersistentCall>();
 
-        protected void InvokePersistent()
+        protected void InvokePersistent(params object[] dynamicArgs)
         {
             foreach (var call in calls)
             {
@@ -43,15 +43,21 @@ namespace UnityEngine.Events
                 // A GameObject target stands for the component of its that has the method.
                 var targets = call.target is GameObject go ? (IEnumerable<Object>)go.GetComponents<Component>() : new[] { call.target };
                 foreach (var target in targets)
-                    if (Call(target, call)) break;
+                    if (Call(target, call, dynamicArgs)) break;
             }
         }
 
-        static bool Call(Object target, PersistentCall call)
+        // A call without an argument of its own may take the event's arguments (Unity's dynamic call).
+        static bool Call(Object target, PersistentCall call, object[] dynamicArgs)
         {
             foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
             {
                 var ps = m.GetParameters();
+                if (m.Name == call.method && string.IsNullOrEmpty(call.argument) && ps.Length > 0 && ps.Length == dynamicArgs.Length)
+                {
+                    m.Invoke(target, dynamicArgs);
+                    return true;
+                }
                 if (m.Name != call.method || ps.Length != (string.IsNullOrEmpty(call.argument) ? 0 : 1)) continue;
                 m.Invoke(target, ps.Length == 0 ? null : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType) });
                 return true;
@@ -79,6 +85,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             ((UnityAction<T0>)listeners)?.Invoke(arg0);
         }
     }
