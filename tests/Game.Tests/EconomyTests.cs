@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using TMPro;
@@ -104,5 +105,40 @@ public class EconomyTests
         Assert.Equal(0, (int)ServerUser()["Balances"].First(b => (string)b["Name"] == "gems")["Amount"]);
         var rewards = User.Me.Rewards;
         Assert.Equal(2, rewards.Where((r, i) => !(r.TypeInfo == "dust" && i > 0 && rewards[i - 1].Type == RewardType.SKIN)).Count());
+    }
+
+    static Texture ShownTexture(SkinHelper helper)
+    {
+        return helper.skins[0].charRoot.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture;
+    }
+
+    [Fact]
+    public void WheelLandsOnTheRewardShowsDuplicateRefundEquipsItAndClaimDisplayShowsIt()
+    {
+        LogInToPlay();
+        User.Me.Rewards = new List<BackendReward> {
+            new BackendReward { Type = RewardType.SKIN, TypeInfo = "SKIN2", Amount = 1 },
+            new BackendReward { Type = RewardType.CURRENCY, TypeInfo = "dust", Amount = 20 } };
+        SpinViewController.Setup("COMMON", 1);
+        MenuStateController.Instance.OpenState("SPIN_VIEW");
+        var spin = Find<SpinViewController>();
+        Assert.Equal(32, spin.spinner.itemRoot.childCount);
+        Assert.Equal("common", spin.spinner.itemRoot.GetChild(0).GetComponent<SpinItemHelper>().header.text);
+        float started = Time.time;
+        TestWorld.RunUntil(() => !spin.spinner.gameObject.activeSelf);
+        Assert.True(Time.time - started >= 10f);
+        Assert.Equal("DUPLICATE", spin.rarityHelper.upperText.text);
+        Assert.Equal("20", spin.duplicateCount.text);
+        Assert.True(spin.convertButton.activeSelf);
+        Assert.False(spin.okButton.activeSelf);
+        Click("Buttons/EquipButton");
+        Assert.Equal("SKIN2", PlayerPrefs.GetString("USER_SKIN"));
+        Assert.True(spin.equippedItem.activeSelf);
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper));
+
+        MenuStateController.Instance.OpenState("PURCHASE_VIEW", true);
+        WaitForState("PURCHASE_VIEW");
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper));
+        Assert.NotNull(SkinManager.Instance.GetTexture("skin2_texture"));
     }
 }
