@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -27,9 +28,9 @@ public class EconomyTests
             PlayerLoop.Step();
     }
 
-    static T Find<T>(System.Func<T, bool> match = null) where T : Object
+    static T Find<T>(Func<T, bool> match = null) where T : UnityEngine.Object
     {
-        return Object.FindObjectsOfType<T>().First(c => match == null || match(c));
+        return UnityEngine.Object.FindObjectsOfType<T>().First(c => match == null || match(c));
     }
 
     static void Click(string path)
@@ -43,6 +44,17 @@ public class EconomyTests
     {
         var auth = new JObject { ["DeviceId"] = Backend.Instance.DeviceId, ["Token"] = User.Me.Token };
         return TestWorld.Server.FindUser(new BackendServer.Request { Authorization = auth });
+    }
+
+    // Sets a balance on the server and brings the client's copy up to date.
+    static void SetServerBalance(string name, int amount)
+    {
+        JObject user = ServerUser();
+        lock (user)
+            user["Balances"].First(b => (string)b["Name"] == name)["Amount"] = amount;
+        HttpRequest reply = null;
+        Backend.Instance.RefreshEconomy(r => reply = r);
+        TestWorld.RunUntil(() => reply != null);
     }
 
     static void OpenShop()
@@ -66,11 +78,11 @@ public class EconomyTests
         var shop = Find<ShopViewController>();
         Assert.Equal(0.5f, shop.scrollRect.horizontalNormalizedPosition);
         Assert.Equal(3, shop.categoryRoot.childCount);
-        var drops = Object.FindObjectsOfType<SkinPurchaseHelper>().OrderBy(d => d.tier).ToList();
+        var drops = UnityEngine.Object.FindObjectsOfType<SkinPurchaseHelper>().OrderBy(d => d.tier).ToList();
         Assert.Equal(new[] { "COMMON", "RARE", "EPIC" }, drops.Select(d => d.purchaseID));
         Assert.Equal(new[] { "50", "150", "300" }, drops.Select(d => d.priceLabel.text));
-        Assert.Single(Object.FindObjectsOfType<FreeRewardsHelper>(), f => f.spinID == "FREE_SPIN");
-        var tiles = Object.FindObjectsOfType<ShopItemHelper>();
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<FreeRewardsHelper>(), f => f.spinID == "FREE_SPIN");
+        var tiles = UnityEngine.Object.FindObjectsOfType<ShopItemHelper>();
         Assert.Equal(7, tiles.Length);
         Assert.Contains(tiles, t => Label(t, "header") == "DUST_PACK1" && Label(t, "priceLabel") == "50");
         Assert.Contains(tiles, t => Label(t, "header") == "OFFER_PACK1");
@@ -140,5 +152,65 @@ public class EconomyTests
         WaitForState("PURCHASE_VIEW");
         Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper));
         Assert.NotNull(SkinManager.Instance.GetTexture("skin2_texture"));
+    }
+
+    [Fact]
+    public void FreePrizeSpinRefreshesOnceWhenOverdueFreeSkinChargeOpensClaimAndDailyOfferBuysItsSkin()
+    {
+        LogInToPlay();
+        Click("FreePrizeButton");
+        WaitForState("SHOP_VIEW_NEW");
+        Frames(2);
+        Assert.Equal(0.5f, Find<ShopViewController>().scrollRect.horizontalNormalizedPosition);
+        var video = Find<VideoPopupController>();
+        Assert.Equal("1/1", video.freeCount.text);
+        video.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
+        WaitForState("SPIN_VIEW");
+        Assert.Equal(2, User.Me.GetBalance("video"));
+
+        int refreshes = 0;
+        Action<HttpRequest> counted = r => { if (r.Path == "/user/refresheconomy") refreshes++; };
+        Backend.OnResponse += counted;
+        try
+        {
+            JObject user = ServerUser();
+            lock (user)
+                user["Balances"].First(b => (string)b["Name"] == "video")["Charged"] = DateTime.UtcNow.AddSeconds(-86410);
+            int index = User.Me.Balances.FindIndex(b => b.Name == "video");
+            User.Me.Balances[index] = new BackendBalance { Name = "video", Amount = 2, MaxAmount = 3, SecondsPerUnit = 86400, SecondsSince = 86410 };
+            TestWorld.RunUntil(() => User.Me.GetBalance("video") == 3);
+            Frames(300);
+        }
+        finally
+        {
+            Backend.OnResponse -= counted;
+        }
+        Assert.Equal(1, refreshes);
+        Assert.Equal("1/1", video.freeCount.text);
+        PopupManager.Instance.ClosePopup("VideoPopup");
+
+        SetServerBalance("skin_charge", 3);
+        MenuStateController.Instance.OpenState("PLAY_VIEW");
+        WaitForState("PLAY_VIEW");
+        Click("FreeSkinButton");
+        WaitForState("PURCHASE_VIEW");
+        Assert.Equal(0, User.Me.GetBalance("skin_charge"));
+        Assert.Equal(100, User.Me.GetBalance("gems"));
+        Assert.Contains("SKIN2", User.Me.Skins);
+
+        SetServerBalance("dust", 200);
+        MenuStateController.Instance.OpenState("SHOP_VIEW_NEW");
+        WaitForState("SHOP_VIEW_NEW");
+        var offer = Find<SpecialSkinOfferHelper>();
+        offer.SetData("SKIN3", 200);
+        Assert.False(offer.ownRoot.activeSelf);
+        Click("SkinOffer");
+        Assert.True(PopupManager.Instance.IsPopupOpen("SkinOfferPopup"));
+        HttpRequest bought = null;
+        Backend.Instance.PurchaseOfferSkin("SKIN3", r => bought = r);
+        TestWorld.RunUntil(() => bought != null);
+        Assert.Equal(0, User.Me.GetBalance("dust"));
+        offer.SetData("SKIN3", 200);
+        Assert.True(offer.ownRoot.activeSelf);
     }
 }
