@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EconomyTests
+{
+    static void LogInToPlay()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        MenuStateController.Instance.OpenState("PLAY_VIEW");
+        WaitForState("PLAY_VIEW");
+    }
+
+    static void WaitForState(string state)
+    {
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            PlayerLoop.Step();
+    }
+
+    static T Find<T>(Func<T, bool> match = null) where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().First(c => match == null || match(c));
+    }
+
+    static void Click(string path)
+    {
+        var state = MenuStateController.Instance.menuStateRoot.GetComponentsInChildren<MenuState>()
+            .First(s => s.state == MenuStateController.Instance.GetCurrentState());
+        state.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static JObject ServerUser()
+    {
+        var auth = new JObject { ["DeviceId"] = Backend.Instance.DeviceId, ["Token"] = User.Me.Token };
+        return TestWorld.Server.FindUser(new BackendServer.Request { Authorization = auth });
+    }
+
+    // Sets a balance on the server and brings the client's copy up to date.
+    static void SetServerBalance(string name, int amount)
+    {
+        JObject user = ServerUser();
+        lock (user)
+            user["Balances"].First(b => (string)b["Name"] == name)["Amount"] = amount;
+        HttpRequest reply = null;
+        Backend.Instance.RefreshEconomy(r => reply = r);
+        TestWorld.RunUntil(() => reply != null);
+    }
+
+    static void OpenShop()
+    {
+        Click("ShopButton");
+        WaitForState("SHOP_VIEW_NEW");
+        Frames(2);
+    }
+
+    static string Label(Component tile, string field)
+    {
+        return ((TextMeshProUGUI)tile.GetType().GetField(field).GetValue(tile)).text;
+    }
+
+    [Fact]
+    public void ShopListsCategoriesPricesAndOfferOpensAtItsPageAndTabsScroll()
+    {
+        LogInToPlay();
+        OpenShop();
+
+        var shop = Find<ShopViewController>();
+        Assert.Equal(0.5f, shop.scrollRect.horizontalNormalizedPosition);
+        Assert.Equal(3, shop.categoryRoot.childCount);
+        var drops = UnityEngine.Object.FindObjectsOfType<SkinPurchaseHelper>().OrderBy(d => d.tier).ToList();
+        Assert.Equal(new[] { "COMMON", "RARE", "EPIC" }, drops.Select(d => d.purchaseID));
+        Assert.Equal(new[] { "50", "150", "300" }, drops.Select(d => d.priceLabel.text));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<FreeRewardsHelper>(), f => f.spinID == "FREE_SPIN");
+        var tiles = UnityEngine.Object.FindObjectsOfType<ShopItemHelper>();
+        Assert.Equal(7, tiles.Length);
+        Assert.Contains(tiles, t => Label(t, "header") == "DUST_PACK1" && Label(t, "priceLabel") == "50");
+        Assert.Contains(tiles, t => Label(t, "header") == "OFFER_PACK1");
+        Assert.Equal("offer_pack1", ShopViewController.GetOffer().offerID);
+        Assert.StartsWith("ENDS_IN 23h 59m", Find<ShopTimerHelper>().timerLabel.text);
+
+        Find<ShopTabController>().OnButtonClick(2);
+        TestWorld.RunUntil(() => ShopViewController.setScrollPos == 0);
+        Assert.True(shop.scrollRect.horizontalNormalizedPosition > 0.99f);
+    }
+
+    [Fact]
+    public void SkinDropsBoughtWithGemsOpenTheWheelAndTooFewGemsOpenTheShopPopup()
+    {
+        LogInToPlay();
+        OpenShop();
+        var popups = PopupManager.Instance;
+        Find<SkinPurchaseHelper>(d => d.purchaseID == "EPIC").GetComponent<Button>().onClick.Invoke();
+        Assert.True(popups.IsPopupOpen("SkinBuyPopup"));
+        Find<SkinPopupHelper>().transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
+        TestWorld.RunUntil(() => popups.IsPopupOpen("ShopPopup"));
+        Assert.Equal(100, User.Me.GetBalance("gems"));
+        popups.ClosePopup("ShopPopup");
+
+        Find<SkinPurchaseHelper>(d => d.purchaseID == "COMMON").GetComponent<Button>().onClick.Invoke();
+        var buy = Find<SkinPopupHelper>();
+        buy.amountSlider.value = 2;
+        Assert.Equal("100", buy.priceLabel.text);
+        buy.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
+        WaitForState("SPIN_VIEW");
+        Assert.Equal(0, User.Me.GetBalance("gems"));
+        Assert.Equal(0, (int)ServerUser()["Balances"].First(b => (string)b["Name"] == "gems")["Amount"]);
+        var rewards = User.Me.Rewards;
+        Assert.Equal(2, rewards.Where((r, i) => !(r.TypeInfo == "dust" && i > 0 && rewards[i - 1].Type == RewardType.SKIN)).Count());
+    }
+
+    static Texture ShownTexture(SkinHelper helper)
+    {
+        return helper.skins[0].charRoot.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture;
+    }
+
+    [Fact]
+    public void WheelLandsOnTheRewardShowsDuplicateRefundEquipsItAndClaimDisplayShowsIt()
+    {
+        LogInToPlay();
+        User.Me.Rewards = new List<BackendReward> {
+            new BackendReward { Type = RewardType.SKIN, TypeInfo = "SKIN2", Amount = 1 },
+            new BackendReward { Type = RewardType.CURRENCY, TypeInfo = "dust", Amount = 20 } };
+        SpinViewController.Setup("COMMON", 1);
+        MenuStateController.Instance.OpenState("SPIN_VIEW");
+        var spin = Find<SpinViewController>();
+        Assert.Equal(32, spin.spinner.itemRoot.childCount);
+        Assert.Equal("common", spin.spinner.itemRoot.GetChild(0).GetComponent<SpinItemHelper>().header.text);
+        float started = Time.time;
+        TestWorld.RunUntil(() => !spin.spinner.gameObject.activeSelf);
+        Assert.True(Time.time - started >= 10f);
+        Assert.Equal("DUPLICATE", spin.rarityHelper.upperText.text);
+        Assert.Equal("20", spin.duplicateCount.text);
+        Assert.True(spin.convertButton.activeSelf);
+        Assert.False(spin.okButton.activeSelf);
+        Click("Buttons/EquipButton");
+        Assert.Equal("SKIN2", PlayerPrefs.GetString("USER_SKIN"));
+        Assert.True(spin.equippedItem.activeSelf);
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper));
+
+        MenuStateController.Instance.OpenState("PURCHASE_VIEW", true);
+        WaitForState("PURCHASE_VIEW");
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper));
+        Assert.NotNull(SkinManager.Instance.GetTexture("skin2_texture"));
+    }
+
+    [Fact]
+    public void FreePrizeSpinRefreshesOnceWhenOverdueFreeSkinChargeOpensClaimAndDailyOfferBuysItsSkin()
+    {
+        LogInToPlay();
+        Click("FreePrizeButton");
+        WaitForState("SHOP_VIEW_NEW");
+        Frames(2);
+        Assert.Equal(0.5f, Find<ShopViewController>().scrollRect.horizontalNormalizedPosition);
+        var video = Find<VideoPopupController>();
+        Assert.Equal("1/1", video.freeCount.text);
+        video.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
+        WaitForState("SPIN_VIEW");
+        Assert.Equal(2, User.Me.GetBalance("video"));
+
+        int refreshes = 0;
+        Action<HttpRequest> counted = r => { if (r.Path == "/user/refresheconomy") refreshes++; };
+        Backend.OnResponse += counted;
+        try
+        {
+            JObject user = ServerUser();
+            lock (user)
+                user["Balances"].First(b => (string)b["Name"] == "video")["Charged"] = DateTime.UtcNow.AddSeconds(-86410);
+            int index = User.Me.Balances.FindIndex(b => b.Name == "video");
+            User.Me.Balances[index] = new BackendBalance { Name = "video", Amount = 2, MaxAmount = 3, SecondsPerUnit = 86400, SecondsSince = 86410 };
+            TestWorld.RunUntil(() => User.Me.GetBalance("video") == 3);
+            Frames(300);
+        }
+        finally
+        {
+            Backend.OnResponse -= counted;
+        }
+        Assert.Equal(1, refreshes);
+        Assert.Equal("1/1", video.freeCount.text);
+        PopupManager.Instance.ClosePopup("VideoPopup");
+
+        SetServerBalance("skin_charge", 3);
+        MenuStateController.Instance.OpenState("PLAY_VIEW");
+        WaitForState("PLAY_VIEW");
+        Click("FreeSkinButton");
+        WaitForState("PURCHASE_VIEW");
+        Assert.Equal(0, User.Me.GetBalance("skin_charge"));
+        Assert.Equal(100, User.Me.GetBalance("gems"));
+        Assert.Contains("SKIN2", User.Me.Skins);
+
+        SetServerBalance("dust", 200);
+        MenuStateController.Instance.OpenState("SHOP_VIEW_NEW");
+        WaitForState("SHOP_VIEW_NEW");
+        var offer = Find<SpecialSkinOfferHelper>();
+        offer.SetData("SKIN3", 200);
+        Assert.False(offer.ownRoot.activeSelf);
+        Click("SkinOffer");
+        Assert.True(PopupManager.Instance.IsPopupOpen("SkinOfferPopup"));
+        HttpRequest bought = null;
+        Backend.Instance.PurchaseOfferSkin("SKIN3", r => bought = r);
+        TestWorld.RunUntil(() => bought != null);
+        Assert.Equal(0, User.Me.GetBalance("dust"));
+        offer.SetData("SKIN3", 200);
+        Assert.True(offer.ownRoot.activeSelf);
+    }
+}
