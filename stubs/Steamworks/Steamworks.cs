@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET with the Steam client not running: the licence check always asks for a relaunch
-// through Steam, Init fails, and no callback ever comes unless a test posts one.
+// through Steam, Init fails unless a test has signed a Steam user in, and no callback ever comes unless a test posts one.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -101,6 +101,8 @@ namespace Steamworks
     public static class SteamAPI
     {
         private static readonly List<Action> posted = new List<Action>();
+        internal static CSteamID user;
+        internal static string personaName;
 
         // The licence check: without a running Steam client it always asks to relaunch through Steam.
         public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
@@ -111,7 +113,7 @@ namespace Steamworks
 
         public static bool Init()
         {
-            return false;
+            return user.m_SteamID != 0;
         }
 
         public static void RunCallbacks()
@@ -127,6 +129,14 @@ namespace Steamworks
         public static void Shutdown()
         {
             posted.Clear();
+            SignInForTest(0, null);
+        }
+
+        // For tests only: a running Steam client with this user signed in, until Shutdown.
+        public static void SignInForTest(ulong steamId, string persona)
+        {
+            user = new CSteamID(steamId);
+            personaName = persona;
         }
 
         // For tests only: queues a callback, as the Steam client would send it, for the next RunCallbacks.
@@ -140,7 +150,7 @@ namespace Steamworks
     {
         public static CSteamID GetSteamID()
         {
-            return new CSteamID(0);
+            return SteamAPI.user;
         }
 
         public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
@@ -158,7 +168,7 @@ namespace Steamworks
     {
         public static string GetPersonaName()
         {
-            return string.Empty;
+            return SteamAPI.personaName ?? string.Empty;
         }
     }
 
