@@ -174,17 +174,11 @@ public abstract class AnalyticsCollector<T> : MonoSingleton<AnalyticsCollector<T
                 Debug.Log($"Save {currentData.Count} analytics events to {filename}");
                 var timer = new Stopwatch();
                 timer.Start();
+                // copy list and empty current -> file contains the events as the list contained when SaveFile was called
+                string json = SerializePacket();
+                currentData = new List<T>();
                 return Task.Run(() =>
                 {
-                    // copy list and empty current -> file contains the events as the list contained when task started
-                    string json;
-                    lock (lockObject)
-                    {
-                        // Serializing and swapping the list under the same lock means events added
-                        // meanwhile go into the new list, not the file.
-                        json = SerializePacket();
-                        currentData = new List<T>();
-                    }
                     File.WriteAllText(filename, json);
                     // Queued only after the write finishes, so Upload never reads a partial file.
                     uploadQueue.Enqueue(filename);

@@ -53,7 +53,7 @@ public partial class BackendServer
         Route(@"^/shared/(-?\d+)/([^/]+)$", GetShared);
         Route(@"^/user/login$", Login);
         Route(@"^/onlinecheck$", r => Text(200, "OK"));
-        Route(@"^/raw_events$", r => Text(200, "OK"));
+        Route(@"^/raw_events$", TakeRawEvents);
         AccountRoutes();
         EconomyRoutes();
         StoreRoutes();

@@ -1,12 +1,11 @@
-// Stand-in for Firebase's FirebaseApp: answers as a machine without Google Play services, so Firebase never becomes available.
+// Stand-in for Firebase's FirebaseApp: a desktop machine has no Google Play services to check, so the dependencies are available at once.
 using System.Threading.Tasks;
 
 namespace Firebase
 {
     public enum DependencyStatus
     {
-        Available,
-        UnavailableOther
+        Available
     }
 
     public class FirebaseApp
@@ -20,7 +19,7 @@ namespace Firebase
 
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
         {
-            return Task.FromResult(DependencyStatus.UnavailableOther);
+            return Task.FromResult(DependencyStatus.Available);
         }
     }
 }

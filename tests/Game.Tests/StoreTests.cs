@@ -1,8 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
+using Firebase.Analytics;
+using GameAnalyticsSDK;
 using Newtonsoft.Json.Linq;
 using NORDERIO;
+using Quantum;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -49,6 +54,63 @@ public class StoreTests
             Backend.OnResponse -= seen;
             I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
             ShopViewController.cachedIAPProductID = string.Empty;
+        }
+    }
+
+    [Fact]
+    public void AnalyticsReachBothServicesAndUploadInHashedBatchesOfTwentyOnceTheServerAnswers()
+    {
+        _ = TestWorld.Server;
+        GameAnalytics.Events.Clear();
+        FirebaseAnalytics.Events.Clear();
+        Environment.SetEnvironmentVariable("ANALYTICS_PORT", TestWorld.FreePort().ToString());
+        try
+        {
+            TestWorld.Begin();
+            Shared.Instance.sharedData.UseFirebase = true;
+            TestWorld.RunUntil(() => TestWorld.LoggedIn() && FirebaseAnalytics.Events.Contains("login"));
+            Assert.Contains(GameAnalytics.Events, e => e.StartsWith("Design BACKEND:SUCCESS:USER_LOGIN "));
+            Assert.Contains("app_open", FirebaseAnalytics.Events);
+
+            var analytics = AnalyticsManager.Instance;
+            analytics.EarnCurrencyEvent("gems", "free_claim", 5, "reward");
+            analytics.SpendCurrencyEvent("gems", "name_change", 100, "purchase");
+            var runner = QuantumRunner.StartGame("analytics", new QuantumRunner.StartParameters { PlayerCount = 2 });
+            runner.Game.RaiseEvent(new EventGameStart { RoundNumber = 3 });
+            runner.Game.RaiseEvent(new EventPlayerEliminated { Player = 1, RoundNumber = 3 });
+            runner.Game.RaiseEvent(new EventPlayerFinished { Player = 0, RoundNumber = 3 });
+            runner.Game.RaiseEvent(new EventGameEnd { RoundNumber = 3 });
+            TestWorld.RunUntil(() => FirebaseAnalytics.Events.Contains("ROUND_END ROUND_NUMBER=3"));
+            Assert.Contains("earn_virtual_currency virtual_currency_name=gems value=5 SOURCE_ID=free_claim SOURCE_TYPE=reward", FirebaseAnalytics.Events);
+            Assert.Contains("spend_virtual_currency item_name=name_change virtual_currency_name=gems value=100 TYPE=purchase", FirebaseAnalytics.Events);
+            Assert.Contains("PLAYER_QUALIFIED ROUND_NUMBER=3", FirebaseAnalytics.Events);
+            Assert.Contains("PLAYER_WON", FirebaseAnalytics.Events);
+            Assert.DoesNotContain(FirebaseAnalytics.Events, e => e.StartsWith("PLAYER_ELIMINATED"));
+
+            var collector = (AnalyticsCollector)AnalyticsCollector.Instance;
+            string folder = Path.Combine(Application.persistentDataPath, "analytics", collector.Database, collector.Collection);
+            for (int i = 0; i < 20; i++)
+                analytics.Event("TEST_EVENT");
+            TestWorld.RunUntil(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length > 0);
+            var failed = collector.Upload();
+            TestWorld.RunUntil(() => failed.IsCompleted);
+            Assert.NotEmpty(Directory.GetFiles(folder));
+
+            int taken = TestWorld.Server.RawEvents.Count;
+            Environment.SetEnvironmentVariable("ANALYTICS_PORT", null);
+            TestWorld.RunUntil(() => Directory.GetFiles(folder).Length == 0);
+            var packets = TestWorld.Server.RawEvents.Skip(taken).Select(p => p.ToObject<AnalyticsPacket>()).ToList();
+            Assert.All(packets, p => Assert.Equal(20, p.Events.Count));
+            Assert.All(packets, p => Assert.True(p.CheckHash()));
+            var sent = packets.SelectMany(p => p.Events).Select(e => e.EventData).ToList();
+            Assert.Contains("EARN_CURRENCY", sent);
+            Assert.Contains("ROUND_START", sent);
+            Assert.Contains("backend_response", sent);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("ANALYTICS_PORT", null);
+            QuantumRunner.ShutdownAll(true);
         }
     }
 }
