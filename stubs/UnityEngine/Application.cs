@@ -39,7 +39,8 @@ namespace UnityEngine
             }
         }
 
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+        public static string LastOpenedURL { get; private set; }
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + (LastOpenedURL = url));
         public static void Quit()
         {
             if (!PlayerLoop.QuitRequested) quitting?.Invoke();

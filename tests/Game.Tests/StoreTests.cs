@@ -10,6 +10,7 @@ using NORDERIO;
 using Quantum;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class StoreTests
@@ -23,6 +24,24 @@ public class StoreTests
         var steam = SteamHandler.Instance;
         typeof(SteamHandler).GetProperty("Initialized").SetValue(steam, true);
         return steam;
+    }
+
+    // A screen's controller whose buttons a test presses without opening the screen.
+    static T Unopened<T>() where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        return go.AddComponent<T>();
+    }
+
+    static PopupController Popup(string id)
+    {
+        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
+    }
+
+    static void Press(string popup, string button)
+    {
+        Popup(popup).transform.Find(button).GetComponent<Button>().onClick.Invoke();
     }
 
     [Fact]
@@ -112,5 +131,28 @@ public class StoreTests
             Environment.SetEnvironmentVariable("ANALYTICS_PORT", null);
             QuantumRunner.ShutdownAll(true);
         }
+    }
+
+    [Fact]
+    public void PrivacyPopupOpensPolicyAndConsentFormAndShowsErrorsWhereNoServiceAnswers()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        var settings = Unopened<SettingsViewController>();
+        settings.OnPrivacyButton();
+        Assert.True(PopupManager.Instance.IsPopupOpen("PrivacySteamPopup"));
+        Press("PrivacySteamPopup", "PrivacyPolicyButton");
+        Assert.Equal("http://www.gamestudio.example/privacy-policy/", Application.LastOpenedURL);
+
+        Press("PrivacySteamPopup", "DataPrivacyButton");
+        TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("UnityLinkErrorPopup") && !PopupManager.Instance.IsPopupOpen("PrivacySteamPopup"));
+        Assert.Equal("UNITY_PRIVACY_FAIL_CONTENT\nAnalytics service is not available", Popup("UnityLinkErrorPopup").content.text);
+
+        settings.OnPrivacyButton();
+        Press("PrivacySteamPopup", "ChangeConsentsButton");
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("PrivacySteamPopup"));
+
+        Unopened<FreeSkinButtonController>().OnVideo();
+        Assert.True(PopupManager.Instance.IsPopupOpen("ConsentErrorPopup"));
     }
 }
