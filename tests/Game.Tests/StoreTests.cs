@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -154,5 +155,20 @@ public class StoreTests
 
         Unopened<FreeSkinButtonController>().OnVideo();
         Assert.True(PopupManager.Instance.IsPopupOpen("ConsentErrorPopup"));
+    }
+
+    [Fact]
+    public void AppleSignInFailsOnThisMachineAndKeepsNoAppleId()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        var apple = AppleLoginManager.Instance;
+        var results = new List<bool>();
+        apple.AttemptQuickLogin(results.Add);
+        apple.SignInWithApple(results.Add);
+        TestWorld.RunUntil(() => results.Count == 2);
+        Assert.Equal(new[] { false, false }, results);
+        Assert.False(apple.IsLoggedIn());
+        Assert.False(apple.HasKeyInPlayerPrefs());
     }
 }
