@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Firebase.Analytics;
+using GameAnalyticsSDK;
+using Newtonsoft.Json.Linq;
+using NORDERIO;
+using Quantum;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class StoreTests
+{
+    // Steam as Init leaves it: the licence check always asks for a relaunch, so the test takes up after
+    // it, with a Steam user signed in on the stand-in. Shutdown (on the next Reset) signs the user out.
+    static SteamHandler SteamUp(ulong steamId, string persona)
+    {
+        SteamAPI.SignInForTest(steamId, persona);
+        Assert.True(SteamAPI.Init());
+        var steam = SteamHandler.Instance;
+        typeof(SteamHandler).GetProperty("Initialized").SetValue(steam, true);
+        return steam;
+    }
+
+    // A screen's controller whose buttons a test presses without opening the screen.
+    static T Unopened<T>() where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        return go.AddComponent<T>();
+    }
+
+    static PopupController Popup(string id)
+    {
+        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
+    }
+
+    static void Press(string popup, string button)
+    {
+        Popup(popup).transform.Find(button).GetComponent<Button>().onClick.Invoke();
+    }
+
+    [Fact]
+    public void SteamUserLogsInUnderSteamIdAndShopSendsSteamLanguageName()
+    {
+        HttpRequest init = null;
+        Action<HttpRequest> seen = r => { if (r.Path.StartsWith("/economy/steam/inittxnv3")) init = r; };
+        Backend.OnResponse += seen;
+        try
+        {
+            TestWorld.Begin();
+            var steam = SteamUp(76561198000000042, "Tester");
+            TestWorld.RunUntil(TestWorld.LoggedIn);
+            Assert.Equal("steam_76561198000000042", User.Me.DeviceId);
+            Assert.Equal("Tester", steam.UserNickname);
+
+            I2.Loc.LocalizationManager.CurrentLanguageCode = "de";
+            var tile = new GameObject("Tile").AddComponent<ShopItemHelper>();
+            typeof(ShopItemHelper).GetField("productID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tile, "gem_pack1");
+            tile.BuyItem();
+            TestWorld.RunUntil(() => init != null);
+            var body = JObject.Parse(Encoding.UTF8.GetString(init.RequestBody));
+            Assert.Equal("gem_pack1", (string)body["IapName"]);
+            Assert.Equal("german", (string)body["LanguageCode"]);
+            Assert.Equal("de", steam.ConvertToLanguageCode((string)body["LanguageCode"]));
+        }
+        finally
+        {
+            Backend.OnResponse -= seen;
+            I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+            ShopViewController.cachedIAPProductID = string.Empty;
+        }
+    }
+
+    [Fact]
+    public void AnalyticsReachBothServicesAndUploadInHashedBatchesOfTwentyOnceTheServerAnswers()
+    {
+        _ = TestWorld.Server;
+        GameAnalytics.Events.Clear();
+        FirebaseAnalytics.Events.Clear();
+        Environment.SetEnvironmentVariable("ANALYTICS_PORT", TestWorld.FreePort().ToString());
+        try
+        {
+            TestWorld.Begin();
+            Shared.Instance.sharedData.UseFirebase = true;
+            TestWorld.RunUntil(() => TestWorld.LoggedIn() && FirebaseAnalytics.Events.Contains("login"));
+            Assert.Contains(GameAnalytics.Events, e => e.StartsWith("Design BACKEND:SUCCESS:USER_LOGIN "));
+            Assert.Contains("app_open", FirebaseAnalytics.Events);
+
+            var analytics = AnalyticsManager.Instance;
+            analytics.EarnCurrencyEvent("gems", "free_claim", 5, "reward");
+            analytics.SpendCurrencyEvent("gems", "name_change", 100, "purchase");
+            var runner = QuantumRunner.StartGame("analytics", new QuantumRunner.StartParameters { PlayerCount = 2 });
+            runner.Game.RaiseEvent(new EventGameStart { RoundNumber = 3 });
+            runner.Game.RaiseEvent(new EventPlayerEliminated { Player = 1, RoundNumber = 3 });
+            runner.Game.RaiseEvent(new EventPlayerFinished { Player = 0, RoundNumber = 3 });
+            runner.Game.RaiseEvent(new EventGameEnd { RoundNumber = 3 });
+            TestWorld.RunUntil(() => FirebaseAnalytics.Events.Contains("ROUND_END ROUND_NUMBER=3"));
+            Assert.Contains("earn_virtual_currency virtual_currency_name=gems value=5 SOURCE_ID=free_claim SOURCE_TYPE=reward", FirebaseAnalytics.Events);
+            Assert.Contains("spend_virtual_currency item_name=name_change virtual_currency_name=gems value=100 TYPE=purchase", FirebaseAnalytics.Events);
+            Assert.Contains("PLAYER_QUALIFIED ROUND_NUMBER=3", FirebaseAnalytics.Events);
+            Assert.Contains("PLAYER_WON", FirebaseAnalytics.Events);
+            Assert.DoesNotContain(FirebaseAnalytics.Events, e => e.StartsWith("PLAYER_ELIMINATED"));
+
+            var collector = (AnalyticsCollector)AnalyticsCollector.Instance;
+            string folder = Path.Combine(Application.persistentDataPath, "analytics", collector.Database, collector.Collection);
+            for (int i = 0; i < 20; i++)
+                analytics.Event("TEST_EVENT");
+            TestWorld.RunUntil(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length > 0);
+            var failed = collector.Upload();
+            TestWorld.RunUntil(() => failed.IsCompleted);
+            Assert.NotEmpty(Directory.GetFiles(folder));
+
+            int taken = TestWorld.Server.RawEvents.Count;
+            Environment.SetEnvironmentVariable("ANALYTICS_PORT", null);
+            TestWorld.RunUntil(() => Directory.GetFiles(folder).Length == 0);
+            var packets = TestWorld.Server.RawEvents.Skip(taken).Select(p => p.ToObject<AnalyticsPacket>()).ToList();
+            Assert.All(packets, p => Assert.Equal(20, p.Events.Count));
+            Assert.All(packets, p => Assert.True(p.CheckHash()));
+            var sent = packets.SelectMany(p => p.Events).Select(e => e.EventData).ToList();
+            Assert.Contains("EARN_CURRENCY", sent);
+            Assert.Contains("ROUND_START", sent);
+            Assert.Contains("backend_response", sent);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("ANALYTICS_PORT", null);
+            QuantumRunner.ShutdownAll(true);
+        }
+    }
+
+    [Fact]
+    public void PrivacyPopupOpensPolicyAndConsentFormAndShowsErrorsWhereNoServiceAnswers()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        var settings = Unopened<SettingsViewController>();
+        settings.OnPrivacyButton();
+        Assert.True(PopupManager.Instance.IsPopupOpen("PrivacySteamPopup"));
+        Press("PrivacySteamPopup", "PrivacyPolicyButton");
+        Assert.Equal("http://www.gamestudio.example/privacy-policy/", Application.LastOpenedURL);
+
+        Press("PrivacySteamPopup", "DataPrivacyButton");
+        TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("UnityLinkErrorPopup") && !PopupManager.Instance.IsPopupOpen("PrivacySteamPopup"));
+        Assert.Equal("UNITY_PRIVACY_FAIL_CONTENT\nAnalytics service is not available", Popup("UnityLinkErrorPopup").content.text);
+
+        settings.OnPrivacyButton();
+        Press("PrivacySteamPopup", "ChangeConsentsButton");
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("PrivacySteamPopup"));
+
+        Unopened<FreeSkinButtonController>().OnVideo();
+        Assert.True(PopupManager.Instance.IsPopupOpen("ConsentErrorPopup"));
+    }
+
+    [Fact]
+    public void AppleSignInFailsOnThisMachineAndKeepsNoAppleId()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        var apple = AppleLoginManager.Instance;
+        var results = new List<bool>();
+        apple.AttemptQuickLogin(results.Add);
+        apple.SignInWithApple(results.Add);
+        TestWorld.RunUntil(() => results.Count == 2);
+        Assert.Equal(new[] { false, false }, results);
+        Assert.False(apple.IsLoggedIn());
+        Assert.False(apple.HasKeyInPlayerPrefs());
+    }
+}
