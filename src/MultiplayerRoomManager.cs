@@ -81,6 +81,10 @@ public class MultiplayerRoomManager : MonoSingleton<MultiplayerRoomManager>, ICo
     void OnDestroy()
     {
         SceneManager.sceneLoaded -= OnSceneLoaded;
+        if (client != null)
+        {
+            client.Disconnect();
+        }
     }
 
     void Update()

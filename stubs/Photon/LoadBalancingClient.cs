@@ -143,6 +143,19 @@ namespace Photon.Realtime
             Enqueue(() => ApplyDisconnected(DisconnectCause.DisconnectByClientLogic));
         }
 
+        // The connection drops as a lost network would: the server lets the player go and the client learns of it
+        // on its next Service().
+        public void SimulateConnectionLoss(bool simulateTimeout)
+        {
+            if (!IsConnected)
+            {
+                return;
+            }
+            DropPending();
+            InProcessServer.Leave(this);
+            Enqueue(() => ApplyDisconnected(DisconnectCause.ClientTimeout));
+        }
+
         public bool OpCreateRoom(EnterRoomParams enterRoomParams)
         {
             if (!BeginJoin())

@@ -26,7 +26,8 @@ namespace Photon.Realtime
     {
         None,
         DisconnectByClientLogic,
-        InvalidRegion
+        InvalidRegion,
+        ClientTimeout
     }
 
     public enum MatchmakingMode

@@ -1,0 +1,147 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Photon.Realtime;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PartyTests
+{
+    // A second player in the same process: another MultiplayerRoomManager, kept off the scene (its object is
+    // inactive, so it is no rival singleton), whose frame the test runs; it connects under its own name.
+    public class Peer : IDisposable
+    {
+        static readonly MethodInfo update = typeof(MultiplayerRoomManager).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic);
+        static readonly FieldInfo clientField = typeof(MultiplayerRoomManager).GetField("client", BindingFlags.Instance | BindingFlags.NonPublic);
+        readonly GameObject holder;
+        public readonly MultiplayerRoomManager Manager;
+        public readonly string Name;
+
+        public Peer(string name)
+        {
+            Name = name;
+            holder = new GameObject("Peer");
+            holder.SetActive(false);
+            Manager = holder.AddComponent<MultiplayerRoomManager>();
+        }
+
+        public LoadBalancingClient Client => (LoadBalancingClient)clientField.GetValue(Manager);
+
+        public void As(Action action)
+        {
+            string own = User.Me.Username;
+            User.Me.Username = Name;
+            try { action(); }
+            finally { User.Me.Username = own; }
+        }
+
+        public void Step()
+        {
+            update.Invoke(Manager, null);
+        }
+
+        public void Dispose()
+        {
+            Manager.Disconnect();
+            Step();
+        }
+    }
+
+    public static void OpenPlayView()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
+        WaitState("PLAY_VIEW");
+    }
+
+    public static void WaitState(string state, Peer peer = null)
+    {
+        TestWorld.RunUntil(() =>
+        {
+            peer?.Step();
+            return MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState;
+        });
+    }
+
+    public static void Click(string name)
+    {
+        UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name).onClick.Invoke();
+    }
+
+    static PartyViewController OpenPartyView(Peer peer = null)
+    {
+        WaitState("PARTY_VIEW", peer);
+        TestWorld.RunUntil(() =>
+        {
+            peer?.Step();
+            return !PopupManager.Instance.IsPopupOpen("WaitPopup");
+        });
+        return UnityEngine.Object.FindObjectOfType<PartyViewController>();
+    }
+
+    public static PopupController Popup(string id)
+    {
+        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
+    }
+
+    static string[] Names(PartyViewController view)
+    {
+        return view.itemRoot.GetComponentsInChildren<PlayerItemHelper>().Select(i => i.name.text).OrderBy(n => n).ToArray();
+    }
+
+    [Fact]
+    public void CreateButtonMakesPartyRoomAndPartyViewShowsCodeVersionAndServer()
+    {
+        OpenPlayView();
+        Click("PartyButton");
+        WaitState("PARTY_INIT");
+        Click("CreateButton");
+        Assert.True(PopupManager.Instance.IsPopupOpen("WaitPopup"));
+
+        var view = OpenPartyView();
+        string code = MultiplayerRoomManager.Instance.GetPartyCode();
+        Assert.Matches("^[0-9]{5}$", code);
+        Assert.True(MultiplayerRoomManager.Instance.InPartyRoom());
+        Assert.Equal(code, view.partyCode.text);
+        Assert.Equal("GAME_VERSION" + Application.version, view.version.text);
+        Assert.Equal("Server: EU", view.server.text);
+        Assert.Equal(User.Me.Username, MultiplayerRoomManager.Instance.GetPartyMaster());
+    }
+
+    [Fact]
+    public void CodeJoinsTheSameRoomWrongCodeShowsErrorAndLostConnectionRejoins()
+    {
+        OpenPlayView();
+        using (var peer = new Peer("Host"))
+        {
+            peer.As(() => peer.Manager.CreateParty());
+            TestWorld.RunUntil(() => { peer.Step(); return peer.Manager.InPartyRoom(); });
+
+            Click("PartyButton");
+            WaitState("PARTY_INIT");
+            var init = UnityEngine.Object.FindObjectOfType<PartyInitViewController>();
+            init.codeField.text = "1";
+            Click("JoinButton");
+            TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("InfoPopup") && !PopupManager.Instance.IsPopupOpen("WaitPopup"));
+            Assert.Equal("JOIN_PARTY_ERROR", Popup("InfoPopup").content.text);
+            Assert.Equal("PARTY_INIT", MenuStateController.Instance.GetCurrentState());
+
+            init.codeField.text = peer.Manager.GetPartyCode();
+            Click("JoinButton");
+            var view = OpenPartyView(peer);
+            var client = MultiplayerRoomManager.GetPhotonClient();
+            Assert.Equal(peer.Client.CurrentRoom.Name, client.CurrentRoom.Name);
+            Assert.Equal("Host", MultiplayerRoomManager.Instance.GetPartyMaster());
+            TestWorld.RunUntil(() => { peer.Step(); return peer.Client.CurrentRoom.PlayerCount == 2 && view.playerCount.text == "2/32"; });
+
+            client.SimulateConnectionLoss(true);
+            TestWorld.RunUntil(() => { peer.Step(); return view.partyCode.text == "CONNECTION_LOST" && PopupManager.Instance.IsPopupOpen("WaitPopup"); });
+            TestWorld.RunUntil(() => { peer.Step(); return !PopupManager.Instance.IsPopupOpen("WaitPopup") && view.partyCode.text == peer.Manager.GetPartyCode(); });
+            Assert.NotSame(client, MultiplayerRoomManager.GetPhotonClient());
+            Assert.Equal(peer.Client.CurrentRoom.Name, MultiplayerRoomManager.GetPhotonClient().CurrentRoom.Name);
+        }
+    }
+}
