@@ -144,4 +144,47 @@ public class PartyTests
             Assert.Equal(peer.Client.CurrentRoom.Name, MultiplayerRoomManager.GetPhotonClient().CurrentRoom.Name);
         }
     }
+
+    [Fact]
+    public void LobbyListsPlayersMasterAloneCannotStartHandsMasterBackAndKickedPlayerLeaves()
+    {
+        OpenPlayView();
+        using (var peer = new Peer("Host"))
+        {
+            peer.As(() => peer.Manager.CreateParty());
+            TestWorld.RunUntil(() => { peer.Step(); return peer.Manager.InPartyRoom(); });
+            Click("PartyButton");
+            WaitState("PARTY_INIT");
+            UnityEngine.Object.FindObjectOfType<PartyInitViewController>().codeField.text = peer.Manager.GetPartyCode();
+            Click("JoinButton");
+            var view = OpenPartyView(peer);
+            string me = User.Me.Username;
+            TestWorld.RunUntil(() => { peer.Step(); return Names(view).Length == 2; });
+            Assert.Equal(new[] { "Host(HOST)", me }.OrderBy(n => n), Names(view));
+            Assert.False(view.startButton.activeSelf);
+            Assert.All(view.itemRoot.GetComponentsInChildren<PlayerItemHelper>(), i => Assert.False(i.kickButton.activeSelf));
+
+            // The host drops out: this player becomes master, but can't start alone.
+            peer.Manager.Disconnect();
+            TestWorld.RunUntil(() => view.startButton.activeSelf && Names(view).Length == 1);
+            Assert.Equal(me + "(HOST)", Names(view)[0]);
+            Click("StartButton");
+            TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("InfoPopup"));
+            Assert.Equal("AT_LEAST_TWO_PLAYERS", Popup("InfoPopup").content.text);
+
+            // Back in the room, the recorded party master gets the master client back.
+            peer.As(() => peer.Manager.ReconnectToParty());
+            TestWorld.RunUntil(() => { peer.Step(); return peer.Manager.InPartyRoom() && peer.Client.LocalPlayer.IsMasterClient && Names(view).Contains("Host(HOST)"); });
+            Assert.False(view.startButton.activeSelf);
+
+            var item = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Party/PlayerItem")).GetComponent<PlayerItemHelper>();
+            item.SetData(peer.Client.CurrentRoom.Players.Values.First(p => p.NickName == me), true);
+            Assert.True(item.kickButton.activeSelf);
+            item.kickButton.GetComponent<Button>().onClick.Invoke();
+            WaitState("PLAY_VIEW", peer);
+            Assert.Null(MultiplayerRoomManager.Instance.GetPartyCode());
+            Assert.False(MultiplayerRoomManager.GetPhotonClient().IsConnected);
+            TestWorld.RunUntil(() => { peer.Step(); return peer.Client.CurrentRoom.PlayerCount == 1; });
+        }
+    }
 }
