@@ -32,6 +32,14 @@ public class BackboneManager : MonoBehaviour
         });
     }
 
+    // Entering play mode clears the statics, as Unity's domain reload does.
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics()
+    {
+        Client = null;
+        Instance = null;
+    }
+
     private void Update()
     {
         if (Client != null) Client.Tick();

@@ -25,6 +25,10 @@ namespace Nornevia.Backbone
         static BackboneServer instance;
         public static BackboneServer Instance => instance ?? (instance = Load());
 
+        // The service lives in the game's process: a new play session starts it afresh from its data file.
+        [UnityEngine.RuntimeInitializeOnLoadMethod(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+        static void Restart() { instance = null; }
+
         internal static long Viewer => BackboneManager.Client?.User?.UserId ?? 0;
 
         const string CodeChars = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";

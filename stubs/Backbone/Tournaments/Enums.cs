@@ -1,28 +1,32 @@
-// Stand-in for the Backbone SDK's tournament enums: every name the game's files use, each with its own value.
-// The in-memory service (BackboneServer) sets only these: tournaments Pending, Active (sign-up open), RUNNING, Finished,
-// Canceled; users Enrolled, ACTIVE (playing), PartyNotFull, Withdrawn, Finished, party members PartySignUpConfirmed;
-// matches Waiting, Playing, Finished.
+// Stand-in for the Backbone SDK's tournament enums: every name the game's files use. The in-memory service
+// (BackboneServer) sets only these: tournaments Pending, Active (sign-up open), RUNNING, Finished, Canceled; users
+// Enrolled, ACTIVE (playing), PartyNotFull, Withdrawn, Finished, party members PartySignUpConfirmed; matches Waiting,
+// Playing, Finished. The screens name some of these states in another vocabulary: those names, last in each enum,
+// share the value of the state they name (no switch in the game holds two of one value).
 namespace Nornevia.Backbone.Tournaments
 {
     public enum TournamentStatus
     {
-        Pending, Active, SignUp, NotStarted, MyTurn, Scheduled, RUNNING, InProcess, Finished, FINISHED, Ended,
-        Canceled, Failed, Empty
+        Pending, Active, MyTurn, RUNNING, Finished, Canceled, Empty,
+        SignUp = Active, NotStarted = Active, Scheduled = Pending, InProcess = RUNNING, FINISHED = Finished, Ended = Finished,
+        Failed = Canceled
     }
 
     public enum TournamentUserStatus
     {
-        Uninvited, Invited, NotInvited, NotSignedUp, Enrolling, Registering, Entering, Enrolled, SignedUp,
-        PartySignUpConfirmed, PartyNotFull, ACTIVE, Finished, Withdrawn, SignedOut, SigningOut, EnrollmentFailed,
-        RegistrationFailed, EnteringFailed, SigningOutFailed, Removed
+        Uninvited, Invited, NotInvited, NotSignedUp, Enrolling, Registering, Entering, Enrolled,
+        PartySignUpConfirmed, PartyNotFull, ACTIVE, Finished, Withdrawn, SigningOut, EnrollmentFailed,
+        RegistrationFailed, EnteringFailed, SigningOutFailed, Removed,
+        SignedUp = Enrolled, SignedOut = Withdrawn
     }
 
     public enum TournamentMatchStatus
     {
         TBD, Registration, RegistrationStarting, CREATED, Scheduled, Waiting, QUEUEING, SEARCHING, PAIRING_COMPLETED,
-        CheckedIn, Starting, STARTED, Playing, HeadToHead, Equalized, PROGRESSING, AwaitingResult, PlayingStopped,
-        AwaitingConfirmation, RETRY, ERROR, WEBERRORSTRIKE, Finished, FINISHED, MATCH_FINISHED, WALKOVER_OCCURED,
-        Concluded, Done, Canceled
+        CheckedIn, Starting, Playing, HeadToHead, Equalized, AwaitingResult, PlayingStopped,
+        AwaitingConfirmation, RETRY, ERROR, WEBERRORSTRIKE, Finished, MATCH_FINISHED, WALKOVER_OCCURED,
+        Concluded, Done, Canceled,
+        STARTED = Waiting, PROGRESSING = Playing, FINISHED = Finished
     }
 
     public enum TournamentPhaseType
@@ -33,10 +37,11 @@ namespace Nornevia.Backbone.Tournaments
 
     public enum TournamentHubStatus
     {
-        REGISTRATION_FILLING, REGISTRATION_FULL, REGISTRATION_CLOSED, CheckInStart, Seeding, SeedingEnd, ResultsUsers,
+        REGISTRATION_FILLING, REGISTRATION_FULL, REGISTRATION_CLOSED, ResultsUsers,
         FirstRoundSeeding, Start, TOURNAMENT_READY, TOURNAMENT_STARTING, TOURNAMENT_STARTED, TOURNAMENT_IN_PROGRESS,
         TOURNAMENT_IN_PROGRESS_PHASE_ENDING, MATCH_LOADED, MATCH_PAIRING_TIME_EXHAUSTED, MATCH_IN_PROGRESS, MATCH_READY,
-        KICKED_OUT, TOURNAMENT_FINISHED, TOURNAMENT_DESTRUCTING, TOURNAMENT_DESTRUCTED
+        KICKED_OUT, TOURNAMENT_FINISHED, TOURNAMENT_DESTRUCTING, TOURNAMENT_DESTRUCTED,
+        CheckInStart = REGISTRATION_FILLING, Seeding = REGISTRATION_FULL, SeedingEnd = REGISTRATION_CLOSED
     }
 
     public enum TournamentHubMatchStatus
