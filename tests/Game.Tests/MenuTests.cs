@@ -117,6 +117,19 @@ public class MenuTests
         Assert.Equal("Renamed", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
     }
     [Fact]
+    public void WhileAScreenSlidesInOtherOpensAndBackAreRefusedUnlessForced()
+    {
+        BeginOnPlay();
+        Menu.OpenState("DEBUG_VIEW");
+        Menu.OpenState("LOGIN_VIEW");
+        Menu.BackInHierarchy();
+        Assert.Equal("DEBUG_VIEW", Menu.GetCurrentState());
+        Menu.BackInHierarchy(true);
+        Settle("PLAY_VIEW");
+        Assert.False(Screen("DEBUG_VIEW").activeSelf);
+    }
+
+    [Fact]
     public void PopupLoadsOnceShowsShadowAndEscapeClosesItBeforeTheMenuGoesBackButNotAWaitPopup()
     {
         BeginOnPlay();
@@ -146,6 +159,7 @@ public class MenuTests
         TestWorld.RunUntil(() => !wait.gameObject.activeSelf);
 
         Assert.Same(info, popups.OpenPopup("InfoPopup"));
+        Assert.Null(popups.OpenPopup("UpdatePopup"));
         info.Close();
         TestWorld.RunUntil(() => !info.gameObject.activeSelf);
         Press(KeyCode.Escape);
