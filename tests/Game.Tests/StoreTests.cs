@@ -8,11 +8,13 @@ using Firebase.Analytics;
 using GameAnalyticsSDK;
 using Newtonsoft.Json.Linq;
 using NORDERIO;
+using NORDERIO.Utility;
 using Quantum;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Input = UnityEngine.Input;
 
 public class StoreTests
 {
@@ -170,5 +172,93 @@ public class StoreTests
         Assert.Equal(new[] { false, false }, results);
         Assert.False(apple.IsLoggedIn());
         Assert.False(apple.HasKeyInPlayerPrefs());
+    }
+
+    static Image Glyph<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectOfType<T>().transform.Find("m_imageSymbol").GetComponent<Image>();
+    }
+
+    static void Press(KeyCode key, Func<bool> until)
+    {
+        Input.SetKey(key, true);
+        TestWorld.RunUntil(until);
+        Input.SetKey(key, false);
+    }
+
+    [Fact]
+    public void LastInputPicksKeyboardOrGamepadAndItsGlyphsSensitivityCursorAndWheelFollow()
+    {
+        var padY = KeyCode.Joystick1Button0 + 3;
+        try
+        {
+            TestWorld.Begin();
+            TestWorld.RunUntil(TestWorld.LoggedIn);
+            UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
+            TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PLAY_VIEW" && !MenuStateController.Instance.IsOpeningState);
+            var input = InputHandler.Instance;
+            var changes = new List<ControllerType>();
+            input.OnControllerChanged += changes.Add;
+            Assert.Equal("m_keyboardAndMouse", Glyph<UpdateSymbolByDevice>().sprite.name);
+            Assert.False(Glyph<ShowInputSymbol>().gameObject.activeSelf);
+            Press(KeyCode.W, () => input.GetMovementInput() == new Vector2(0, 1));
+            Press(KeyCode.Alpha2, () => input.GetEmoteInput() == SelectedEmote.emote2);
+            Press(KeyCode.Space, input.GetJumpInput);
+
+            var settings = Unopened<SettingsViewController>();
+            settings.gamepadSensitivitySlider = new GameObject("Slider").AddComponent<Slider>();
+            settings.gamepadSensitivitySlider.maxValue = 4;
+            settings.gamepadSensitivitySlider.value = 4;
+            settings.OnControllerSensitivityChanged();
+
+            Input.SetJoystickNames("Controller (Xbox One For Windows)");
+            Press(padY, () => input.CurrentControllertype == ControllerType.XboxController);
+            Assert.Equal(new[] { ControllerType.XboxController }, changes);
+            Assert.Equal("XboxOne_A", Glyph<ShowInputSymbol>().sprite.name);
+            Assert.True(Glyph<ShowInputSymbol>().gameObject.activeSelf);
+            Assert.Equal("m_xboxController", Glyph<UpdateSymbolByDevice>().sprite.name);
+
+            Input.SetAxis("Horizontal", 0.5f);
+            Input.SetAxis("HorizontalLook", -2f);
+            Input.SetAxis("XboxDpadVertical", 1f);
+            TestWorld.RunUntil(() => input.GetDpadDirection() == DpadDirection.up);
+            Assert.Equal(SelectedEmote.emote1, input.GetEmoteInput());
+            Assert.Equal(new Vector2(0.5f, 0), input.GetMovementInput());
+            Vector2 camera = Vector2.zero;
+            float sensitivity = 0;
+            input.GetCameraInput(ref camera, ref sensitivity);
+            Assert.Equal(new Vector2(-1, 0), camera);
+            Assert.Equal(1.5f, sensitivity);
+            Input.SetKey(KeyCode.Joystick1Button0, true);
+            Assert.True(input.GetOkButtonInput() && input.GetJumpInput() && !input.GetCancelButtonInput() && !input.GetStartButtonInput());
+
+            input.SetActiveGameplayState(true);
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+            Assert.False(Cursor.visible);
+            input.SetActiveGameplayState(false);
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+
+            Press(KeyCode.A, () => input.CurrentControllertype == ControllerType.KeyboardAndMouse);
+            Assert.Equal(new[] { ControllerType.XboxController, ControllerType.KeyboardAndMouse }, changes);
+            Assert.Equal("m_keyboardAndMouse", Glyph<UpdateSymbolByDevice>().sprite.name);
+
+            var list = new GameObject("List").AddComponent<ScrollRect>();
+            list.horizontal = false;
+            list.gameObject.AddComponent<ScrollRectConfig>();
+            Input.mouseScrollDelta = new Vector2(0, -1);
+            PlayerLoop.Step();
+            Input.mouseScrollDelta = Vector2.zero;
+            Assert.True(list.velocity.y > 0);
+            TestWorld.RunUntil(() => list.velocity == Vector2.zero && list.decelerationRate == 0.135f);
+        }
+        finally
+        {
+            Input.SetJoystickNames();
+            Input.SetKey(KeyCode.Joystick1Button0, false);
+            Input.SetAxis("Horizontal", 0);
+            Input.SetAxis("HorizontalLook", 0);
+            Input.SetAxis("XboxDpadVertical", 0);
+            Input.mouseScrollDelta = Vector2.zero;
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input: no device is attached, so every key is up and every axis is 0 until a caller presses keys or sets axes.
+// Stand-in for Unity's Input: no device is attached, so every key is up and every axis is 0 until a caller presses keys, sets axes or plugs joysticks in.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,14 +9,21 @@ namespace UnityEngine
         static readonly Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly HashSet<string> buttons = new HashSet<string>();
+        static string[] joysticks = new string[0];
 
         public static Vector2 mouseScrollDelta { get; set; }
 
+        // A button of joystick k (JoystickkButtonN) is also button N of any joystick (JoystickButtonN), as in Unity.
         public static void SetKey(KeyCode key, bool down)
         {
             if (!down) held.Remove(key);
             else if (!held.ContainsKey(key)) held[key] = -1;
+            int button = key - KeyCode.Joystick1Button0;
+            if (button >= 0 && button < 160) SetKey(KeyCode.JoystickButton0 + button % 20, down);
         }
+
+        // The names of the joysticks plugged in, by slot; "" is an unplugged slot.
+        public static void SetJoystickNames(params string[] names) => joysticks = names;
 
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
@@ -38,7 +45,7 @@ namespace UnityEngine
 
         public static bool GetButton(string buttonName) => buttons.Contains(buttonName);
 
-        public static string[] GetJoystickNames() => new string[0];
+        public static string[] GetJoystickNames() => (string[])joysticks.Clone();
     }
 
     public enum CursorLockMode { None, Locked, Confined }
