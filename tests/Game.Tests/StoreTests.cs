@@ -90,9 +90,10 @@ public class StoreTests
         {
             TestWorld.Begin();
             Shared.Instance.sharedData.UseFirebase = true;
-            TestWorld.RunUntil(() => TestWorld.LoggedIn() && FirebaseAnalytics.Events.Contains("login"));
+            TestWorld.RunUntil(() => TestWorld.LoggedIn() && FirebaseAnalytics.Events.Contains("app_open"));
             Assert.Contains(GameAnalytics.Events, e => e.StartsWith("Design BACKEND:SUCCESS:USER_LOGIN "));
-            Assert.Contains("app_open", FirebaseAnalytics.Events);
+            Backend.Instance.Request("/tests/missing", null);
+            TestWorld.RunUntil(() => GameAnalytics.Events.Any(e => e.StartsWith("Design BACKEND:FAILED:TESTS_MISSING ")));
 
             var analytics = AnalyticsManager.Instance;
             analytics.EarnCurrencyEvent("gems", "free_claim", 5, "reward");
