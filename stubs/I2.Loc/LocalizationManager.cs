@@ -1,5 +1,6 @@
 // Stand-in for I2 Localization's LocalizationManager: the language source is not here, so a term
-// translates to itself; the languages on offer come from languages.txt beside this file.
+// translates to itself; the languages on offer come from languages.txt beside this file, the chosen one is
+// kept in PlayerPrefs.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -8,29 +9,28 @@ namespace I2.Loc
 {
     public static class LocalizationManager
     {
-        private static string currentLanguage = "English";
-        private static string currentLanguageCode = "en";
+        // The chosen language is kept in PlayerPrefs, so it is the same at the next start.
+        private const string LanguageKey = "Language";
         private static List<KeyValuePair<string, string>> languages;
 
         public static string CurrentLanguage
         {
-            get { return currentLanguage; }
-            set
-            {
-                currentLanguage = value;
-                foreach (var l in Languages())
-                    if (l.Key == value) currentLanguageCode = l.Value;
-            }
+            get { return PlayerPrefs.GetString(LanguageKey, "English"); }
+            set { PlayerPrefs.SetString(LanguageKey, value); }
         }
 
         public static string CurrentLanguageCode
         {
-            get { return currentLanguageCode; }
+            get
+            {
+                foreach (var l in Languages())
+                    if (l.Key == CurrentLanguage) return l.Value;
+                return "en";
+            }
             set
             {
-                currentLanguageCode = value;
                 foreach (var l in Languages())
-                    if (l.Value == value) currentLanguage = l.Key;
+                    if (l.Value == value) CurrentLanguage = l.Key;
             }
         }
 

@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -202,5 +203,74 @@ public class AccountTests
         OpenPlay();
         PlayerLoop.Step();
         Assert.False(UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot.activeSelf);
+    }
+
+    static PopupController Popup(string id)
+    {
+        Assert.True(PopupManager.Instance.IsPopupOpen(id));
+        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
+    }
+
+    static SettingsViewController OpenSettings()
+    {
+        OpenPlay();
+        OpenState("SETTINGS_VIEW");
+        PlayerLoop.Step();
+        return UnityEngine.Object.FindObjectOfType<SettingsViewController>();
+    }
+
+    [Fact]
+    public void SettingsAreSavedAndShownAgainInANewMenuAndDebugOnlyOnATestServer()
+    {
+        BeginAsNewDevice();
+        var settings = OpenSettings();
+        Assert.False(settings.debugButton.activeSelf);
+
+        Click(settings, "OnRegionButton");
+        Click(Popup("RegionPopup"), "US");
+        Assert.Equal("Server: US", settings.regionDisplay.text);
+        Click(settings, "OnLanguageButton");
+        Click(Popup("LanguagePopup"), "German");
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("LanguagePopup"));
+        PlayerLoop.Step();
+        Assert.Equal("German", settings.languageDisplay.text);
+        Click(settings, "OnPrivacyButton");
+        Click(Popup("PrivacySteamPopup"), "PrivacyPolicy");
+
+        settings.soundVolumeSlider.value = 0.25f;
+        Assert.Equal(0.25f, SoundManager.Instance.sound2D.volume);
+        settings.musicVolumeSlider.value = 0.5f;
+        Click(settings, "Button_NextAntialiasing");
+        Click(settings, "ToggleVsync");
+        Click(settings, "Button_NextFPSMode");
+        Click(settings, "ToggleFullscreen");
+        Click(settings, "Button_NextControllerGlyphType");
+        string glyphs = settings.controllerIconsText.text;
+        settings.gamepadSensitivitySlider.value = 4;
+        Click(settings, "OnTogglePlayerNames");
+        Click(settings, "OnToggleShadowsUp");
+        OpenState("PLAY_VIEW");
+
+        SceneManager.LoadScene("menu");
+        var first = settings;
+        settings = OpenSettings();
+        Assert.NotSame(first, settings);
+        Assert.Equal("Server: US", settings.regionDisplay.text);
+        Assert.Equal("German", settings.languageDisplay.text);
+        Assert.Equal(0.25f, settings.soundVolumeSlider.value);
+        Assert.Equal(0.5f, settings.musicVolumeSlider.value);
+        Assert.Equal("4x", settings.antialiasingText.text);
+        Assert.Equal("DISABLED", settings.VsyncText.text);
+        Assert.Equal("75", settings.targetFPSText.text);
+        Assert.Equal("DISABLED", settings.FullscreenText.text);
+        Assert.Equal(glyphs, settings.controllerIconsText.text);
+        Assert.Equal(4f, settings.gamepadSensitivitySlider.value);
+        Assert.Equal("OFF", settings.nameValueText.text);
+        Assert.Equal("HIGH", settings.shadowsValueText.text);
+
+        OpenState("PLAY_VIEW");
+        Backend.Instance.ServerInfo.serverType = ServerType.TEST;
+        OpenState("SETTINGS_VIEW");
+        Assert.True(settings.debugButton.activeSelf);
     }
 }

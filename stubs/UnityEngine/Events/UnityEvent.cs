@@ -79,6 +79,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent();
             ((UnityAction<T0>)listeners)?.Invoke(arg0);
         }
     }
