@@ -154,7 +154,7 @@ public class AccountTests
         me["Country"] = "FI";
         me["Username"] = "Mé";
         me["Crowns"] = 2000000;
-        JObject alpha = OtherPlayer("Alpha", 2000002, 5, "FI");
+        JObject alpha = OtherPlayer("Alpha", 2000002, 1000005, "FI");
         OtherPlayer("Beta", 2000001, 3000000, "SE");
         OtherPlayer("Gamma", 2000000, 0, "ZZ");
 
@@ -172,7 +172,7 @@ public class AccountTests
         Click(view, "FilterButton");
         Assert.Equal("LOCAL", view.filterText.text);
         TestWorld.RunUntil(() => Rows(view).FirstOrDefault() == "M 2000000 FI");
-        Assert.Equal("Alpha 5 FI", Rows(view)[1]);
+        Assert.Equal("Alpha 1000005 FI", Rows(view)[1]);
         Assert.All(Rows(view), r => Assert.EndsWith(" FI", r));
 
         alpha["Crowns"] = 9000000;
