@@ -237,7 +237,7 @@ public class AccountTests
         PlayerLoop.Step();
         Assert.Equal("German", settings.languageDisplay.text);
         Click(settings, "OnPrivacyButton");
-        Click(Popup("PrivacySteamPopup"), "PrivacyPolicy");
+        Click(Popup("PrivacySteamPopup"), "PrivacyPolicyButton");
 
         settings.soundVolumeSlider.value = 0.25f;
         Assert.Equal(0.25f, SoundManager.Instance.sound2D.volume);

@@ -2,6 +2,7 @@
 // and first the persistent calls that a view gives (Unity's serialized listeners).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine.Events
@@ -24,7 +25,8 @@ namespace UnityEngine.Events
             listeners = null;
         }
 
-        // A view's listener: {"target": {"ref": "."}, "method": "ActivateLink", "argument": "PLAY_VIEW"}.
+        // A view's listener: {"target": {"ref": "."}, "method": "ActivateLink", "argument": "PLAY_VIEW"}. Without an
+        // argument, the method gets the event's own arguments (a dynamic call), or none.
         [Serializable]
         public class PersistentCall
         {
@@ -35,7 +37,7 @@ namespace UnityEngine.Events
 
         public List<PersistentCall> calls = new List<PersistentCall>();
 
-        protected void InvokePersistent()
+        protected void InvokePersistent(params object[] args)
         {
             foreach (var call in calls)
             {
@@ -43,17 +45,20 @@ namespace UnityEngine.Events
                 // A GameObject target stands for the component of its that has the method.
                 var targets = call.target is GameObject go ? (IEnumerable<Object>)go.GetComponents<Component>() : new[] { call.target };
                 foreach (var target in targets)
-                    if (Call(target, call)) break;
+                    if (Call(target, call, args)) break;
             }
         }
 
-        static bool Call(Object target, PersistentCall call)
+        static bool Call(Object target, PersistentCall call, object[] args)
         {
             foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
             {
                 var ps = m.GetParameters();
-                if (m.Name != call.method || ps.Length != (string.IsNullOrEmpty(call.argument) ? 0 : 1)) continue;
-                m.Invoke(target, ps.Length == 0 ? null : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType) });
+                bool fixedArgument = !string.IsNullOrEmpty(call.argument);
+                bool dynamic = !fixedArgument && ps.Length > 0 && ps.Length == args.Length &&
+                    ps.Select((p, i) => args[i] == null || p.ParameterType.IsInstanceOfType(args[i])).All(fits => fits);
+                if (m.Name != call.method || ps.Length != (fixedArgument ? 1 : 0) && !dynamic) continue;
+                m.Invoke(target, dynamic ? args : ps.Length == 0 ? null : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType) });
                 return true;
             }
             return false;
@@ -79,7 +84,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            InvokePersistent();
+            InvokePersistent(arg0);
             ((UnityAction<T0>)listeners)?.Invoke(arg0);
         }
     }
@@ -90,6 +95,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent(arg0, arg1);
             ((UnityAction<T0, T1>)listeners)?.Invoke(arg0, arg1);
         }
     }
@@ -100,6 +106,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
+            InvokePersistent(arg0, arg1, arg2);
             ((UnityAction<T0, T1, T2>)listeners)?.Invoke(arg0, arg1, arg2);
         }
     }
