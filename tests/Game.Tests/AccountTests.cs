@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -151,7 +154,7 @@ public class AccountTests
         me["Country"] = "FI";
         me["Username"] = "Mé";
         me["Crowns"] = 2000000;
-        JObject alpha = OtherPlayer("Alpha", 2000002, 5, "FI");
+        JObject alpha = OtherPlayer("Alpha", 2000002, 1000005, "FI");
         OtherPlayer("Beta", 2000001, 3000000, "SE");
         OtherPlayer("Gamma", 2000000, 0, "ZZ");
 
@@ -169,7 +172,7 @@ public class AccountTests
         Click(view, "FilterButton");
         Assert.Equal("LOCAL", view.filterText.text);
         TestWorld.RunUntil(() => Rows(view).FirstOrDefault() == "M 2000000 FI");
-        Assert.Equal("Alpha 5 FI", Rows(view)[1]);
+        Assert.Equal("Alpha 1000005 FI", Rows(view)[1]);
         Assert.All(Rows(view), r => Assert.EndsWith(" FI", r));
 
         alpha["Crowns"] = 9000000;
@@ -202,5 +205,119 @@ public class AccountTests
         OpenPlay();
         PlayerLoop.Step();
         Assert.False(UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot.activeSelf);
+    }
+
+    static PopupController Popup(string id)
+    {
+        Assert.True(PopupManager.Instance.IsPopupOpen(id));
+        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
+    }
+
+    static SettingsViewController OpenSettings()
+    {
+        OpenPlay();
+        OpenState("SETTINGS_VIEW");
+        PlayerLoop.Step();
+        return UnityEngine.Object.FindObjectOfType<SettingsViewController>();
+    }
+
+    [Fact]
+    public void SettingsAreSavedAndShownAgainInANewMenuAndDebugOnlyOnATestServer()
+    {
+        BeginAsNewDevice();
+        var settings = OpenSettings();
+        Assert.False(settings.debugButton.activeSelf);
+
+        Click(settings, "OnRegionButton");
+        Click(Popup("RegionPopup"), "US");
+        Assert.Equal("Server: US", settings.regionDisplay.text);
+        Click(settings, "OnLanguageButton");
+        Click(Popup("LanguagePopup"), "German");
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("LanguagePopup"));
+        PlayerLoop.Step();
+        Assert.Equal("German", settings.languageDisplay.text);
+        Click(settings, "OnPrivacyButton");
+        Click(Popup("PrivacySteamPopup"), "PrivacyPolicyButton");
+
+        settings.soundVolumeSlider.value = 0.25f;
+        Assert.Equal(0.25f, SoundManager.Instance.sound2D.volume);
+        settings.musicVolumeSlider.value = 0.5f;
+        Click(settings, "Button_NextAntialiasing");
+        Click(settings, "ToggleVsync");
+        Click(settings, "Button_NextFPSMode");
+        Click(settings, "ToggleFullscreen");
+        Click(settings, "Button_NextControllerGlyphType");
+        string glyphs = settings.controllerIconsText.text;
+        settings.gamepadSensitivitySlider.value = 4;
+        Click(settings, "OnTogglePlayerNames");
+        Click(settings, "OnToggleShadowsUp");
+        OpenState("PLAY_VIEW");
+
+        SceneManager.LoadScene("menu");
+        var first = settings;
+        settings = OpenSettings();
+        Assert.NotSame(first, settings);
+        Assert.Equal("Server: US", settings.regionDisplay.text);
+        Assert.Equal("German", settings.languageDisplay.text);
+        Assert.Equal(0.25f, settings.soundVolumeSlider.value);
+        Assert.Equal(0.5f, settings.musicVolumeSlider.value);
+        Assert.Equal("4x", settings.antialiasingText.text);
+        Assert.Equal("DISABLED", settings.VsyncText.text);
+        Assert.Equal("75", settings.targetFPSText.text);
+        Assert.Equal("DISABLED", settings.FullscreenText.text);
+        Assert.Equal(glyphs, settings.controllerIconsText.text);
+        Assert.Equal(4f, settings.gamepadSensitivitySlider.value);
+        Assert.Equal("OFF", settings.nameValueText.text);
+        Assert.Equal("HIGH", settings.shadowsValueText.text);
+
+        OpenState("PLAY_VIEW");
+        Backend.Instance.ServerInfo.serverType = ServerType.TEST;
+        OpenState("SETTINGS_VIEW");
+        Assert.True(settings.debugButton.activeSelf);
+    }
+
+    static void Drag(RectTransform control, Vector2 by)
+    {
+        control.GetComponent<UIButton>().OnDrag(new PointerEventData { delta = by * Screen.height / 720f });
+    }
+
+    static RectTransform NewRect()
+    {
+        return new GameObject("Control").AddComponent<RectTransform>();
+    }
+
+    [Fact]
+    public void TouchControlsSavePlacesAndButtonSizeThatTheMatchHudReadsBack()
+    {
+        BeginAsNewDevice();
+        var settings = OpenSettings();
+        Click(settings, "ControlsButton");
+        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "CONTROLS_VIEW" && !MenuStateController.Instance.IsOpeningState);
+        var controls = UnityEngine.Object.FindObjectOfType<ControlsViewController>();
+        Assert.Equal(new Vector2(150, 150), controls.controlVisual.anchoredPosition);
+
+        Drag(controls.controlVisual, new Vector2(60, 30));
+        Drag(controls.jumpVisual, new Vector2(-40, 50));
+        Drag(controls.emoteVisual, new Vector2(-1000, 0));
+        controls.buttonSizeSlider.value = 1.25f;
+        Assert.Equal(new Vector3(1.25f, 1.25f, 1.25f), controls.jumpVisual.localScale);
+
+        var hudObject = new GameObject("HUD");
+        hudObject.SetActive(false);
+        var hud = hudObject.AddComponent<UIController>();
+        hud.control_thumbstick = NewRect();
+        hud.control_jumpButton = NewRect();
+        hud.control_emoteButton = NewRect();
+        hud.emoteSelectRoot = NewRect().gameObject;
+        typeof(UIController).GetMethod("InitControls", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hud, null);
+        Assert.Equal(new Vector2(210, 180), hud.control_thumbstick.anchoredPosition);
+        Assert.Equal(new Vector2(-190, 200), hud.control_jumpButton.anchoredPosition);
+        Assert.Equal(new Vector2(-590, 355), hud.control_emoteButton.anchoredPosition);
+        Assert.Equal(new Vector3(1.25f, 1.25f, 1.25f), hud.control_jumpButton.localScale);
+
+        Click(controls, "ResetButton");
+        PlayerLoop.Step();
+        Assert.Equal(new Vector2(150, 150), controls.controlVisual.anchoredPosition);
+        Assert.Equal(1f, PlayerPrefs.GetFloat("BUTTON_SIZE", 0));
     }
 }
