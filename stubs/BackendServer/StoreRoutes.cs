@@ -1,5 +1,8 @@
-// The game server stand-in's store paths: the analytics upload, kept as it came once its hash holds.
+// The game server stand-in's store paths: Steam prices and orders (an order is paid only when the Steam
+// overlay's answer approves it, and gives its purchase's rewards once), and the analytics upload, kept as
+// it came once its hash holds.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -7,6 +10,66 @@ using Newtonsoft.Json.Linq;
 public partial class BackendServer
 {
     const string AnalyticsSecret = "ANALYTICS_SECRET_PLACEHOLDER";
+
+    // Open Steam orders: the order id and the purchase it names.
+    readonly Dictionary<string, string> steamOrders = new Dictionary<string, string>();
+    long nextSteamOrder = 1000;
+
+    partial void StoreRoutes()
+    {
+        Route(@"^/user/steamprice$", r => SteamPrices(r, true));
+        Route(@"^/user/steampricesv2$", r => SteamPrices(r, false));
+        Route(@"^/economy/steam/inittxn(?:v2/([^/]+)|v3/)$", InitSteamTxn);
+        Route(@"^/economy/steam/finalizetxnv2/(\d+)$", r => Economy(r, (u, g) => FinalizeSteamTxn(u, g, Arg(r, 1))));
+    }
+
+    // Items sold for money, priced in cents in the Steam wallet's currency (here: the user's country's).
+    Reply SteamPrices(Request request, bool first)
+    {
+        JObject user = FindUser(request);
+        if (user == null)
+            return Text(401, "UNAUTHORIZED");
+        string country = (string)user["Country"];
+        string currency = country == "GB" ? "GBP" : country == "US" ? "USD" : "EUR";
+        var prices = new JArray(shared["PurchasableItems"]
+            .Select(i => new { id = (string)i["id"], price = i["prices"].FirstOrDefault(p => (string)p["currency"] == "iap") })
+            .Where(i => i.price != null)
+            .Select(i => new JObject { ["purchaseName"] = i.id, ["priceInCents"] = (int)i.price["amount"], ["currency"] = currency }));
+        if (first)
+            return Text(200, new JObject { ["currency"] = currency, ["amount"] = prices[0]["priceInCents"].ToString() }.ToString(Formatting.None));
+        return Text(200, prices.ToString(Formatting.None));
+    }
+
+    Reply InitSteamTxn(Request request)
+    {
+        string name = Arg(request, 1) ?? (string)JObject.Parse(request.Body)["IapName"];
+        var item = shared["PurchasableItems"].FirstOrDefault(i => (string)i["id"] == name);
+        if (FindUser(request) == null)
+            return Text(401, "UNAUTHORIZED");
+        if (item == null || !item["prices"].Any(p => (string)p["currency"] == "iap"))
+            return Text(400, "NO_ITEM");
+        lock (steamOrders)
+        {
+            string order = (nextSteamOrder++).ToString();
+            steamOrders[order] = name;
+            return Text(200, new JObject { ["OrderId"] = order }.ToString(Formatting.None));
+        }
+    }
+
+    string FinalizeSteamTxn(JObject user, JArray rewards, string order)
+    {
+        string name;
+        lock (steamOrders)
+        {
+            if (!steamOrders.TryGetValue(order, out name))
+                return "NO_ORDER";
+            steamOrders.Remove(order);
+        }
+        var item = shared["PurchasableItems"].First(i => (string)i["id"] == name);
+        foreach (var reward in item["rewards"])
+            Give(user, rewards, (string)reward["type"], (string)reward["typeInfo"], dice.Next((int)reward["min"], (int)reward["max"] + 1));
+        return null;
+    }
 
     // Every analytics packet taken at /raw_events, in the order it came.
     public readonly List<JObject> RawEvents = new List<JObject>();

@@ -86,6 +86,7 @@ namespace Steamworks
         {
             Callback<T> callback = new Callback<T>(func);
             Registered.Add(callback);
+            SteamAPI.registrations.Add(() => Registered.Remove(callback));
             return callback;
         }
 
@@ -101,6 +102,8 @@ namespace Steamworks
     public static class SteamAPI
     {
         private static readonly List<Action> posted = new List<Action>();
+        // Each registered callback's removal, run at Shutdown.
+        internal static readonly List<Action> registrations = new List<Action>();
         internal static CSteamID user;
         internal static string personaName;
 
@@ -129,6 +132,8 @@ namespace Steamworks
         public static void Shutdown()
         {
             posted.Clear();
+            registrations.ForEach(remove => remove());
+            registrations.Clear();
             SignInForTest(0, null);
         }
 

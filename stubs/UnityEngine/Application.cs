@@ -84,13 +84,13 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        // Stable per machine: a hash of the machine and user names.
+        // Stable per install: a hash of the machine and user names and the data folder.
         public static string deviceUniqueIdentifier
         {
             get
             {
                 using var sha = SHA1.Create();
-                byte[] h = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                byte[] h = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName + "/" + Application.persistentDataPath));
                 return BitConverter.ToString(h).Replace("-", "").ToLowerInvariant();
             }
         }

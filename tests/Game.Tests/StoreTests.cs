@@ -26,6 +26,9 @@ public class StoreTests
         Assert.True(SteamAPI.Init());
         var steam = SteamHandler.Instance;
         typeof(SteamHandler).GetProperty("Initialized").SetValue(steam, true);
+        var overlay = typeof(SteamHandler).GetMethod("onMicrotransactionResponse", BindingFlags.NonPublic | BindingFlags.Instance);
+        Callback<MicroTxnAuthorizationResponse_t>.Create((Callback<MicroTxnAuthorizationResponse_t>.DispatchDelegate)
+            Delegate.CreateDelegate(typeof(Callback<MicroTxnAuthorizationResponse_t>.DispatchDelegate), steam, overlay));
         return steam;
     }
 
@@ -75,6 +78,79 @@ public class StoreTests
         {
             Backend.OnResponse -= seen;
             I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+            ShopViewController.cachedIAPProductID = string.Empty;
+        }
+    }
+
+    static ShopItemHelper OpenShopAt(string productId)
+    {
+        MenuStateController.Instance.OpenState("SHOP_VIEW_NEW");
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ShopItemHelper>().Any(t => ProductOf(t) == productId));
+        return UnityEngine.Object.FindObjectsOfType<ShopItemHelper>().First(t => ProductOf(t) == productId);
+    }
+
+    static string ProductOf(ShopItemHelper tile)
+    {
+        return (string)typeof(ShopItemHelper).GetField("productID", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tile);
+    }
+
+    [Fact]
+    public void ShopShowsTheFixedPricesWithoutSteamAndTheBackendsWithSteam()
+    {
+        TestWorld.Begin();
+        TestWorld.RunUntil(TestWorld.LoggedIn);
+        Assert.Equal("€2.00", OpenShopAt("gem_pack1").priceLabel.text);
+
+        TestWorld.Begin();
+        SteamUp(76561198000000043, "Tester");
+        TestWorld.RunUntil(() => Purchaser.Instance.HasSteamPrice("gem_pack1"));
+        Assert.Equal("€1.99", OpenShopAt("gem_pack1").priceLabel.text);
+    }
+
+    [Fact]
+    public void SteamOrderRefusedOrDeclinedFreesTheShopAndAnApprovedOneGivesItsRewardsOnce()
+    {
+        var orders = new List<string>();
+        Action<HttpRequest> seen = r => { if (r.Path.StartsWith("/economy/steam/inittxn") && r.IsSuccess) orders.Add((string)JObject.Parse(r.Response)["OrderId"]); };
+        Backend.OnResponse += seen;
+        try
+        {
+            TestWorld.Begin();
+            SteamUp(76561198000000044, "Tester");
+            TestWorld.RunUntil(TestWorld.LoggedIn);
+            var tile = OpenShopAt("gem_pack1");
+            int gems = User.Me.GetBalance("gems");
+
+            typeof(ShopItemHelper).GetField("productID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tile, "no_such_pack");
+            tile.BuyItem();
+            TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("InfoPopup"));
+            Assert.Equal(string.Empty, ShopViewController.cachedIAPProductID);
+            PopupManager.Instance.ClosePopup("InfoPopup");
+
+            tile = OpenShopAt("gem_pack1");
+            tile.BuyItem();
+            TestWorld.RunUntil(() => orders.Count == 1);
+            Assert.Equal("gem_pack1", ShopViewController.cachedIAPProductID);
+            SteamAPI.PostCallbackForTest(new MicroTxnAuthorizationResponse_t { m_ulOrderID = ulong.Parse(orders[0]), m_bAuthorized = 0 });
+            TestWorld.RunUntil(() => ShopViewController.cachedIAPProductID == string.Empty);
+
+            tile.BuyItem();
+            TestWorld.RunUntil(() => orders.Count == 2);
+            SteamAPI.PostCallbackForTest(new MicroTxnAuthorizationResponse_t { m_ulOrderID = ulong.Parse(orders[1]), m_bAuthorized = 1 });
+            TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("PurchaseCompletePopup"));
+            Assert.Equal(gems + 100, User.Me.GetBalance("gems"));
+            Assert.Equal("gems", User.Me.Rewards[0].TypeInfo);
+            Assert.Equal(string.Empty, ShopViewController.cachedIAPProductID);
+
+            HttpRequest again = null;
+            Backend.Instance.FinalizeSteamTxnV2(orders[1], r => again = r);
+            TestWorld.RunUntil(() => again != null);
+            Assert.False(again.IsSuccess);
+            Assert.Equal(gems + 100, User.Me.GetBalance("gems"));
+        }
+        finally
+        {
+            Backend.OnResponse -= seen;
             ShopViewController.cachedIAPProductID = string.Empty;
         }
     }
