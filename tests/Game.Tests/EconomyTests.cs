@@ -46,15 +46,20 @@ public class EconomyTests
         return TestWorld.Server.FindUser(new BackendServer.Request { Authorization = auth });
     }
 
-    // Sets a balance on the server and brings the client's copy up to date.
-    static void SetServerBalance(string name, int amount)
+    // Changes the user on the server and brings the client's copy up to date.
+    static void ChangeServerUser(Action<JObject> change)
     {
         JObject user = ServerUser();
         lock (user)
-            user["Balances"].First(b => (string)b["Name"] == name)["Amount"] = amount;
+            change(user);
         HttpRequest reply = null;
         Backend.Instance.RefreshEconomy(r => reply = r);
         TestWorld.RunUntil(() => reply != null);
+    }
+
+    static void SetServerBalance(string name, int amount)
+    {
+        ChangeServerUser(user => user["Balances"].First(b => (string)b["Name"] == name)["Amount"] = amount);
     }
 
     static void OpenShop()
@@ -119,9 +124,9 @@ public class EconomyTests
         Assert.Equal(2, rewards.Where((r, i) => !(r.TypeInfo == "dust" && i > 0 && rewards[i - 1].Type == RewardType.SKIN)).Count());
     }
 
-    static Texture ShownTexture(SkinHelper helper)
+    static Texture ShownTexture(SkinHelper helper, string skin)
     {
-        return helper.skins[0].charRoot.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture;
+        return helper.skins.First(s => s.skinID == skin).charRoot.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture;
     }
 
     [Fact]
@@ -146,11 +151,11 @@ public class EconomyTests
         Click("Buttons/EquipButton");
         Assert.Equal("SKIN2", PlayerPrefs.GetString("USER_SKIN"));
         Assert.True(spin.equippedItem.activeSelf);
-        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper));
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper, "SKIN2"));
 
         MenuStateController.Instance.OpenState("PURCHASE_VIEW", true);
         WaitForState("PURCHASE_VIEW");
-        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper));
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper, "SKIN2"));
         Assert.NotNull(SkinManager.Instance.GetTexture("skin2_texture"));
     }
 
@@ -212,5 +217,72 @@ public class EconomyTests
         Assert.Equal(0, User.Me.GetBalance("dust"));
         offer.SetData("SKIN3", 200);
         Assert.True(offer.ownRoot.activeSelf);
+    }
+
+    static void ClickItem(Transform list, int index)
+    {
+        list.GetChild(index).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static void OpenTab(CustomizeViewController customize, string tab)
+    {
+        Click("Tabs/" + tab);
+        Frames(1);
+        Assert.Equal(tab, customize.currentState);
+    }
+
+    [Fact]
+    public void CustomizeBrowsesByRarityEquipsOwnedCosmeticsAndSetsAnEmoteSlot()
+    {
+        LogInToPlay();
+        ChangeServerUser(user =>
+        {
+            ((JArray)user["Skins"]).Add("SKIN3");
+            ((JArray)user["Animations"]).Add("animation2");
+            ((JArray)user["Footsteps"]).Add("footsteps_fire");
+            ((JArray)user["Emotes"]).Add("emote_dance");
+        });
+        MenuStateController.Instance.OpenState("CUSTOMIZE_VIEW");
+        WaitForState("CUSTOMIZE_VIEW");
+        var customize = Find<CustomizeViewController>();
+        Assert.Equal("SKINS", customize.currentState);
+        Assert.Equal(2, customize.commonRoot.childCount);
+        Assert.Equal(3, customize.notOwnedRoot.childCount);
+        customize.OnFilterButton(3);
+        Frames(1);
+        Assert.Equal(0, customize.commonRoot.childCount);
+        Assert.Equal(1, customize.notOwnedRoot.childCount);
+        customize.OnFilterButton(-1);
+        Frames(1);
+
+        var skinUse = customize.skinSelectionItem.GetComponent<SkinButtonHelper>().useRoot;
+        ClickItem(customize.notOwnedRoot, 0);
+        Assert.False(skinUse.activeSelf);
+        ClickItem(customize.commonRoot, 1);
+        Assert.True(skinUse.activeSelf);
+        Click("Selection/Skin/Use");
+        Assert.Equal("SKIN3", PlayerPrefs.GetString("USER_SKIN"));
+
+        OpenTab(customize, "COLORS");
+        ClickItem(customize.colorRoot, 1);
+        Click("Selection/Color/Use");
+        Assert.Equal("COLOR2", PlayerPrefs.GetString("USER_COLOR"));
+        OpenTab(customize, "ANIMATIONS");
+        ClickItem(customize.animationRoot, 1);
+        Click("Selection/Animation/Use");
+        Assert.Equal("animation2", PlayerPrefs.GetString("USER_ANIMATION"));
+        OpenTab(customize, "FOOTSTEPS");
+        ClickItem(customize.footstepRoot, 1);
+        Click("Selection/Footstep/Use");
+        Assert.Equal("footsteps_fire", PlayerPrefs.GetString("USER_FOOTSTEPS"));
+
+        OpenTab(customize, "EMOTES");
+        Assert.Equal(6, customize.emoteRoot.childCount);
+        ClickItem(customize.emoteRoot, 5);
+        Click("Selection/Emote/Use");
+        var emotes = Find<EmotePopupHelper>();
+        emotes.transform.Find("Slot2").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("emote_dance", PlayerPrefs.GetString("USER_EMOTE2"));
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("EmotePopup"));
     }
 }
