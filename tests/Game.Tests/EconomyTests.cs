@@ -285,4 +285,50 @@ public class EconomyTests
         Assert.Equal("emote_dance", PlayerPrefs.GetString("USER_EMOTE2"));
         TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("EmotePopup"));
     }
+
+    static void ClickIn(Component root, string path)
+    {
+        root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    [Fact]
+    public void BattlePassShowsReachedTierClaimsFreeAndAfterBuyingPremiumAndBuysATier()
+    {
+        LogInToPlay();
+        ChangeServerUser(user => user["BattlePass"]["PassTokens"] = 150);
+        SetServerBalance("gems", 1000);
+        MenuStateController.Instance.OpenState("BATTLEPASS_VIEW");
+        WaitForState("BATTLEPASS_VIEW");
+        var pass = Find<BattlePassViewController>();
+        Assert.Equal(4, pass.TierItems.Count);
+        Assert.Equal("3", pass.TierItems[2].tierLabel.text);
+        Assert.Equal("20", pass.TierItems[1].freeItem.amountLabel.text);
+        Assert.Equal(140 + 3 * 240, pass.progressBar.sizeDelta.x);
+        Assert.True(pass.passButton.activeSelf);
+
+        pass.TierItems[1].freeItem.button.onClick.Invoke();
+        TestWorld.RunUntil(() => User.Me.GetBalance("dust") == 20);
+        Assert.True(pass.TierItems[1].freeItem.claimedRoot.activeSelf);
+        Assert.Equal(new[] { 1 }, User.Me.BattlePass.FreePassRewards);
+
+        Click("PassButton");
+        ClickIn(Find<BattlePassPopupHelper>(), "BuyButton");
+        TestWorld.RunUntil(() => User.Me.BattlePass.HasPurchased);
+        Frames(1);
+        Assert.Equal(500, User.Me.GetBalance("gems"));
+        Assert.False(pass.passButton.activeSelf);
+        pass.TierItems[2].premiumItem.button.onClick.Invoke();
+        WaitForState("SPIN_VIEW");
+        Assert.Equal(RewardType.SKIN, User.Me.Rewards[0].Type);
+        Assert.Contains(User.Me.Rewards[0].TypeInfo, new[] { "SKIN3", "SKIN4", "SKIN5" });
+        Assert.Contains(User.Me.Rewards[0].TypeInfo, User.Me.Skins);
+
+        MenuStateController.Instance.OpenState("BATTLEPASS_VIEW", true);
+        WaitForState("BATTLEPASS_VIEW");
+        Click("PurchaseTierButton");
+        ClickIn(Find<TierPopupHelper>(), "BuyButton");
+        TestWorld.RunUntil(() => User.Me.BattlePass.PassTokens == 300);
+        Assert.Equal(400, User.Me.GetBalance("gems"));
+        Assert.True(BattlePassManager.Instance.CanClaimTier(3));
+    }
 }
