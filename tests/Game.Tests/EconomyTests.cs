@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -330,5 +331,36 @@ public class EconomyTests
         TestWorld.RunUntil(() => User.Me.BattlePass.PassTokens == 300);
         Assert.Equal(400, User.Me.GetBalance("gems"));
         Assert.True(BattlePassManager.Instance.CanClaimTier(3));
+    }
+
+    [Fact]
+    public void RoundRewardsReportWonRoundsShowSharedRewardsLevelUpAndBalancesRoll()
+    {
+        LogInToPlay();
+        typeof(MultiplayerRoomManager).GetField("wonRounds", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MultiplayerRoomManager.Instance, 3);
+        MenuStateController.Instance.OpenState("REWARDS_VIEW");
+        var rewards = Find<RewardsViewController>();
+        Assert.Equal("VICTORY", rewards.roundDescription.text);
+        TestWorld.RunUntil(() => rewards.rewardRoot.activeSelf);
+        Assert.Equal(new[] { "+40", "+150", "+20" }, new[] { rewards.starCount.text, rewards.xpCount.text, rewards.trophyCount.text });
+        Assert.Equal(150, User.Me.Experience);
+        Assert.Equal(20, User.Me.SkillRating);
+        Assert.Equal(40, User.Me.BattlePass.PassTokens);
+        Assert.Equal(1, User.Me.Crowns);
+        Assert.Equal(2, ExperienceManager.Instance.GetLevel(User.Me.Experience));
+        int current, required;
+        ExperienceManager.Instance.GetCurrentExperience(User.Me.Experience, out current, out required);
+        Assert.Equal(new[] { 50, 150 }, new[] { current, required });
+
+        var gems = Find<CurrencyHelper>(c => c.currency.currencyID == "gems");
+        Assert.Equal("100", gems.currencyLabel.text);
+        SetServerBalance("gems", 1000);
+        var shown = new List<int>();
+        TestWorld.RunUntil(() => { shown.Add(int.Parse(gems.currencyLabel.text)); return shown.Last() == 1000; });
+        Assert.Equal(100, shown[0]);
+        Assert.Contains(shown, v => v > 100 && v < 1000);
+
+        Click("ClaimButton");
+        WaitForState("PLAY_VIEW");
     }
 }
