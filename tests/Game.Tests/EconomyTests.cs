@@ -10,9 +10,11 @@ using Xunit;
 
 public class EconomyTests
 {
+    // Each test plays a new user on the shared server.
     static void LogInToPlay()
     {
         TestWorld.Begin();
+        Backend.Instance.OverrideSteamId = Guid.NewGuid().ToString("N");
         TestWorld.RunUntil(TestWorld.LoggedIn);
         MenuStateController.Instance.OpenState("PLAY_VIEW");
         WaitForState("PLAY_VIEW");
@@ -264,18 +266,17 @@ public class EconomyTests
         Click("Selection/Skin/Use");
         Assert.Equal("SKIN3", PlayerPrefs.GetString("USER_SKIN"));
 
-        OpenTab(customize, "COLORS");
-        ClickItem(customize.colorRoot, 1);
-        Click("Selection/Color/Use");
-        Assert.Equal("COLOR2", PlayerPrefs.GetString("USER_COLOR"));
-        OpenTab(customize, "ANIMATIONS");
-        ClickItem(customize.animationRoot, 1);
-        Click("Selection/Animation/Use");
-        Assert.Equal("animation2", PlayerPrefs.GetString("USER_ANIMATION"));
-        OpenTab(customize, "FOOTSTEPS");
-        ClickItem(customize.footstepRoot, 1);
-        Click("Selection/Footstep/Use");
-        Assert.Equal("footsteps_fire", PlayerPrefs.GetString("USER_FOOTSTEPS"));
+        var tabs = new[] {
+            ("COLORS", customize.colorRoot, "Color", "USER_COLOR", "COLOR2"),
+            ("ANIMATIONS", customize.animationRoot, "Animation", "USER_ANIMATION", "animation2"),
+            ("FOOTSTEPS", customize.footstepRoot, "Footstep", "USER_FOOTSTEPS", "footsteps_fire") };
+        foreach (var (tab, list, selection, key, owned) in tabs)
+        {
+            OpenTab(customize, tab);
+            ClickItem(list, 1);
+            Click("Selection/" + selection + "/Use");
+            Assert.Equal(owned, PlayerPrefs.GetString(key));
+        }
 
         OpenTab(customize, "EMOTES");
         Assert.Equal(6, customize.emoteRoot.childCount);
