@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -9,9 +10,11 @@ using Xunit;
 
 public class EconomyTests
 {
+    // Each test plays a new user on the shared server.
     static void LogInToPlay()
     {
         TestWorld.Begin();
+        Backend.Instance.OverrideSteamId = Guid.NewGuid().ToString("N");
         TestWorld.RunUntil(TestWorld.LoggedIn);
         MenuStateController.Instance.OpenState("PLAY_VIEW");
         WaitForState("PLAY_VIEW");
@@ -46,15 +49,20 @@ public class EconomyTests
         return TestWorld.Server.FindUser(new BackendServer.Request { Authorization = auth });
     }
 
-    // Sets a balance on the server and brings the client's copy up to date.
-    static void SetServerBalance(string name, int amount)
+    // Changes the user on the server and brings the client's copy up to date.
+    static void ChangeServerUser(Action<JObject> change)
     {
         JObject user = ServerUser();
         lock (user)
-            user["Balances"].First(b => (string)b["Name"] == name)["Amount"] = amount;
+            change(user);
         HttpRequest reply = null;
         Backend.Instance.RefreshEconomy(r => reply = r);
         TestWorld.RunUntil(() => reply != null);
+    }
+
+    static void SetServerBalance(string name, int amount)
+    {
+        ChangeServerUser(user => user["Balances"].First(b => (string)b["Name"] == name)["Amount"] = amount);
     }
 
     static void OpenShop()
@@ -119,9 +127,9 @@ public class EconomyTests
         Assert.Equal(2, rewards.Where((r, i) => !(r.TypeInfo == "dust" && i > 0 && rewards[i - 1].Type == RewardType.SKIN)).Count());
     }
 
-    static Texture ShownTexture(SkinHelper helper)
+    static Texture ShownTexture(SkinHelper helper, string skin)
     {
-        return helper.skins[0].charRoot.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture;
+        return helper.skins.First(s => s.skinID == skin).charRoot.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture;
     }
 
     [Fact]
@@ -146,11 +154,11 @@ public class EconomyTests
         Click("Buttons/EquipButton");
         Assert.Equal("SKIN2", PlayerPrefs.GetString("USER_SKIN"));
         Assert.True(spin.equippedItem.activeSelf);
-        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper));
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper, "SKIN2"));
 
         MenuStateController.Instance.OpenState("PURCHASE_VIEW", true);
         WaitForState("PURCHASE_VIEW");
-        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper));
+        Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper, "SKIN2"));
         Assert.NotNull(SkinManager.Instance.GetTexture("skin2_texture"));
     }
 
@@ -212,5 +220,148 @@ public class EconomyTests
         Assert.Equal(0, User.Me.GetBalance("dust"));
         offer.SetData("SKIN3", 200);
         Assert.True(offer.ownRoot.activeSelf);
+    }
+
+    static void ClickItem(Transform list, int index)
+    {
+        list.GetChild(index).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static void OpenTab(CustomizeViewController customize, string tab)
+    {
+        Click("Tabs/" + tab);
+        Frames(1);
+        Assert.Equal(tab, customize.currentState);
+    }
+
+    [Fact]
+    public void CustomizeBrowsesByRarityEquipsOwnedCosmeticsAndSetsAnEmoteSlot()
+    {
+        LogInToPlay();
+        ChangeServerUser(user =>
+        {
+            ((JArray)user["Skins"]).Add("SKIN3");
+            ((JArray)user["Animations"]).Add("animation2");
+            ((JArray)user["Footsteps"]).Add("footsteps_fire");
+            ((JArray)user["Emotes"]).Add("emote_dance");
+        });
+        MenuStateController.Instance.OpenState("CUSTOMIZE_VIEW");
+        WaitForState("CUSTOMIZE_VIEW");
+        var customize = Find<CustomizeViewController>();
+        Assert.Equal("SKINS", customize.currentState);
+        Assert.Equal(2, customize.commonRoot.childCount);
+        Assert.Equal(3, customize.notOwnedRoot.childCount);
+        customize.OnFilterButton(3);
+        Frames(1);
+        Assert.Equal(0, customize.commonRoot.childCount);
+        Assert.Equal(1, customize.notOwnedRoot.childCount);
+        customize.OnFilterButton(-1);
+        Frames(1);
+
+        var skinUse = customize.skinSelectionItem.GetComponent<SkinButtonHelper>().useRoot;
+        ClickItem(customize.notOwnedRoot, 0);
+        Assert.False(skinUse.activeSelf);
+        ClickItem(customize.commonRoot, 1);
+        Assert.True(skinUse.activeSelf);
+        Click("Selection/Skin/Use");
+        Assert.Equal("SKIN3", PlayerPrefs.GetString("USER_SKIN"));
+
+        var tabs = new[] {
+            ("COLORS", customize.colorRoot, "Color", "USER_COLOR", "COLOR2"),
+            ("ANIMATIONS", customize.animationRoot, "Animation", "USER_ANIMATION", "animation2"),
+            ("FOOTSTEPS", customize.footstepRoot, "Footstep", "USER_FOOTSTEPS", "footsteps_fire") };
+        foreach (var (tab, list, selection, key, owned) in tabs)
+        {
+            OpenTab(customize, tab);
+            ClickItem(list, 1);
+            Click("Selection/" + selection + "/Use");
+            Assert.Equal(owned, PlayerPrefs.GetString(key));
+        }
+
+        OpenTab(customize, "EMOTES");
+        Assert.Equal(6, customize.emoteRoot.childCount);
+        ClickItem(customize.emoteRoot, 5);
+        Click("Selection/Emote/Use");
+        var emotes = Find<EmotePopupHelper>();
+        emotes.transform.Find("Slot2").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("emote_dance", PlayerPrefs.GetString("USER_EMOTE2"));
+        TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("EmotePopup"));
+    }
+
+    static void ClickIn(Component root, string path)
+    {
+        root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    [Fact]
+    public void BattlePassShowsReachedTierClaimsFreeAndAfterBuyingPremiumAndBuysATier()
+    {
+        LogInToPlay();
+        ChangeServerUser(user => user["BattlePass"]["PassTokens"] = 150);
+        SetServerBalance("gems", 1000);
+        MenuStateController.Instance.OpenState("BATTLEPASS_VIEW");
+        WaitForState("BATTLEPASS_VIEW");
+        var pass = Find<BattlePassViewController>();
+        Assert.Equal(4, pass.TierItems.Count);
+        Assert.Equal("3", pass.TierItems[2].tierLabel.text);
+        Assert.Equal("20", pass.TierItems[1].freeItem.amountLabel.text);
+        Assert.Equal(140 + 3 * 240, pass.progressBar.sizeDelta.x);
+        Assert.True(pass.passButton.activeSelf);
+
+        pass.TierItems[1].freeItem.button.onClick.Invoke();
+        TestWorld.RunUntil(() => User.Me.GetBalance("dust") == 20);
+        Assert.True(pass.TierItems[1].freeItem.claimedRoot.activeSelf);
+        Assert.Equal(new[] { 1 }, User.Me.BattlePass.FreePassRewards);
+
+        Click("PassButton");
+        ClickIn(Find<BattlePassPopupHelper>(), "BuyButton");
+        TestWorld.RunUntil(() => User.Me.BattlePass.HasPurchased);
+        Frames(1);
+        Assert.Equal(500, User.Me.GetBalance("gems"));
+        Assert.False(pass.passButton.activeSelf);
+        pass.TierItems[2].premiumItem.button.onClick.Invoke();
+        WaitForState("SPIN_VIEW");
+        Assert.Equal(RewardType.SKIN, User.Me.Rewards[0].Type);
+        Assert.Contains(User.Me.Rewards[0].TypeInfo, new[] { "SKIN3", "SKIN4", "SKIN5" });
+        Assert.Contains(User.Me.Rewards[0].TypeInfo, User.Me.Skins);
+
+        MenuStateController.Instance.OpenState("BATTLEPASS_VIEW", true);
+        WaitForState("BATTLEPASS_VIEW");
+        Click("PurchaseTierButton");
+        ClickIn(Find<TierPopupHelper>(), "BuyButton");
+        TestWorld.RunUntil(() => User.Me.BattlePass.PassTokens == 300);
+        Assert.Equal(400, User.Me.GetBalance("gems"));
+        Assert.True(BattlePassManager.Instance.CanClaimTier(3));
+    }
+
+    [Fact]
+    public void RoundRewardsReportWonRoundsShowSharedRewardsLevelUpAndBalancesRoll()
+    {
+        LogInToPlay();
+        typeof(MultiplayerRoomManager).GetField("wonRounds", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MultiplayerRoomManager.Instance, 3);
+        MenuStateController.Instance.OpenState("REWARDS_VIEW");
+        var rewards = Find<RewardsViewController>();
+        Assert.Equal("VICTORY", rewards.roundDescription.text);
+        TestWorld.RunUntil(() => rewards.rewardRoot.activeSelf);
+        Assert.Equal(new[] { "+40", "+150", "+20" }, new[] { rewards.starCount.text, rewards.xpCount.text, rewards.trophyCount.text });
+        Assert.Equal(150, User.Me.Experience);
+        Assert.Equal(20, User.Me.SkillRating);
+        Assert.Equal(40, User.Me.BattlePass.PassTokens);
+        Assert.Equal(1, User.Me.Crowns);
+        Assert.Equal(2, ExperienceManager.Instance.GetLevel(User.Me.Experience));
+        int current, required;
+        ExperienceManager.Instance.GetCurrentExperience(User.Me.Experience, out current, out required);
+        Assert.Equal(new[] { 50, 150 }, new[] { current, required });
+
+        var gems = Find<CurrencyHelper>(c => c.currency.currencyID == "gems");
+        Assert.Equal("100", gems.currencyLabel.text);
+        SetServerBalance("gems", 1000);
+        var shown = new List<int>();
+        TestWorld.RunUntil(() => { shown.Add(int.Parse(gems.currencyLabel.text)); return shown.Last() == 1000; });
+        Assert.Equal(100, shown[0]);
+        Assert.Contains(shown, v => v > 100 && v < 1000);
+
+        Click("ClaimButton");
+        WaitForState("PLAY_VIEW");
     }
 }
