@@ -198,12 +198,13 @@ public class EconomyTests
         PopupManager.Instance.ClosePopup("VideoPopup");
 
         SetServerBalance("skin_charge", 3);
+        int gems = User.Me.GetBalance("gems");
         MenuStateController.Instance.OpenState("PLAY_VIEW");
         WaitForState("PLAY_VIEW");
         Click("FreeSkinButton");
         WaitForState("PURCHASE_VIEW");
         Assert.Equal(0, User.Me.GetBalance("skin_charge"));
-        Assert.Equal(100, User.Me.GetBalance("gems"));
+        Assert.Equal(gems, User.Me.GetBalance("gems"));
         Assert.Contains("SKIN2", User.Me.Skins);
 
         SetServerBalance("dust", 200);

@@ -65,9 +65,7 @@ public class StoreTests
             Assert.Equal("Tester", steam.UserNickname);
 
             I2.Loc.LocalizationManager.CurrentLanguageCode = "de";
-            var tile = new GameObject("Tile").AddComponent<ShopItemHelper>();
-            typeof(ShopItemHelper).GetField("productID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tile, "gem_pack1");
-            tile.BuyItem();
+            OpenShopAt("gem_pack1").BuyItem();
             TestWorld.RunUntil(() => init != null);
             var body = JObject.Parse(Encoding.UTF8.GetString(init.RequestBody));
             Assert.Equal("gem_pack1", (string)body["IapName"]);
