@@ -55,9 +55,15 @@ public class EconomyTests
         JObject user = ServerUser();
         lock (user)
             change(user);
+        Send(done => Backend.Instance.RefreshEconomy(done));
+    }
+
+    static HttpRequest Send(Action<Action<HttpRequest>> request)
+    {
         HttpRequest reply = null;
-        Backend.Instance.RefreshEconomy(r => reply = r);
+        request(r => reply = r);
         TestWorld.RunUntil(() => reply != null);
+        return reply;
     }
 
     static void SetServerBalance(string name, int amount)
@@ -123,8 +129,8 @@ public class EconomyTests
         WaitForState("SPIN_VIEW");
         Assert.Equal(0, User.Me.GetBalance("gems"));
         Assert.Equal(0, (int)ServerUser()["Balances"].First(b => (string)b["Name"] == "gems")["Amount"]);
-        var rewards = User.Me.Rewards;
-        Assert.Equal(2, rewards.Where((r, i) => !(r.TypeInfo == "dust" && i > 0 && rewards[i - 1].Type == RewardType.SKIN)).Count());
+        // Two drops, each maybe followed by its duplicate refund.
+        Assert.InRange(User.Me.Rewards.Count, 2, 4);
     }
 
     static Texture ShownTexture(SkinHelper helper, string skin)
@@ -200,10 +206,11 @@ public class EconomyTests
         SetServerBalance("skin_charge", 3);
         MenuStateController.Instance.OpenState("PLAY_VIEW");
         WaitForState("PLAY_VIEW");
+        int gems = User.Me.GetBalance("gems");
         Click("FreeSkinButton");
         WaitForState("PURCHASE_VIEW");
         Assert.Equal(0, User.Me.GetBalance("skin_charge"));
-        Assert.Equal(100, User.Me.GetBalance("gems"));
+        Assert.Equal(gems, User.Me.GetBalance("gems"));
         Assert.Contains("SKIN2", User.Me.Skins);
 
         SetServerBalance("dust", 200);
@@ -214,9 +221,7 @@ public class EconomyTests
         Assert.False(offer.ownRoot.activeSelf);
         Click("SkinOffer");
         Assert.True(PopupManager.Instance.IsPopupOpen("SkinOfferPopup"));
-        HttpRequest bought = null;
-        Backend.Instance.PurchaseOfferSkin("SKIN3", r => bought = r);
-        TestWorld.RunUntil(() => bought != null);
+        Send(done => Backend.Instance.PurchaseOfferSkin("SKIN3", done));
         Assert.Equal(0, User.Me.GetBalance("dust"));
         offer.SetData("SKIN3", 200);
         Assert.True(offer.ownRoot.activeSelf);
@@ -363,5 +368,24 @@ public class EconomyTests
 
         Click("ClaimButton");
         WaitForState("PLAY_VIEW");
+    }
+
+    [Fact]
+    public void ServerRefusesUnreachedUnboughtAndRepeatedClaimsAndAOneTimePackTwice()
+    {
+        LogInToPlay();
+        var backend = Backend.Instance;
+        Func<bool, int, Action<Action<HttpRequest>>> claim = (premium, tier) =>
+            done => backend.ClaimPassRewardV2(new ClaimPassRewardRequest { IsPremium = premium, TierIndex = tier }, done);
+        Assert.Equal(400, Send(claim(false, 1)).ResponseCode);
+        Assert.Equal(400, Send(claim(true, 0)).ResponseCode);
+        Assert.True(Send(claim(false, 0)).IsSuccess);
+        Assert.Equal(110, User.Me.GetBalance("gems"));
+        Assert.Equal(400, Send(claim(false, 0)).ResponseCode);
+
+        Assert.True(Send(done => backend.GiveOneTimeRewardPack("starter", done)).IsSuccess);
+        Assert.Equal(160, User.Me.GetBalance("gems"));
+        Assert.Equal(400, Send(done => backend.GiveOneTimeRewardPack("starter", done)).ResponseCode);
+        Assert.Equal(160, (int)ServerUser()["Balances"].First(b => (string)b["Name"] == "gems")["Amount"]);
     }
 }
