@@ -204,7 +204,6 @@ public class EconomyTests
         PopupManager.Instance.ClosePopup("VideoPopup");
 
         SetServerBalance("skin_charge", 3);
-        int gems = User.Me.GetBalance("gems");
         MenuStateController.Instance.OpenState("PLAY_VIEW");
         WaitForState("PLAY_VIEW");
         int gems = User.Me.GetBalance("gems");
