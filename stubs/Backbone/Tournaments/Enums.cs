@@ -7,8 +7,8 @@ namespace Nornevia.Backbone.Tournaments
 {
     public enum TournamentStatus
     {
-        Pending, Active, MyTurn, RUNNING, Finished, Canceled, Empty,
-        SignUp = Active, NotStarted = Active, Scheduled = Pending, InProcess = RUNNING, FINISHED = Finished, Ended = Finished,
+        Pending, Active, MyTurn, RUNNING, InProcess, Finished, Canceled, Empty,
+        SignUp = Active, NotStarted = Active, Scheduled = Pending, FINISHED = Finished, Ended = Finished,
         Failed = Canceled
     }
 
