@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Nornevia.Backbone;
+using Nornevia.Backbone.Notifications;
 using Nornevia.Backbone.Tournaments;
 using Nornevia.Backbone.User;
 using TMPro;
@@ -48,10 +49,27 @@ public class TournamentTests
 
     static GameObject Child(Component root, string path) => root.transform.Find(path).gameObject;
     static string Text(Component root, string path) => Child(root, path).GetComponent<TMP_Text>().text;
-    static void Click(Component root, string path) => Child(root, path).GetComponent<Button>().onClick.Invoke();
+    static void Click(Component root, string path)
+    {
+        var button = Child(root, path);
+        Assert.True(button.activeInHierarchy, path + " is not shown");
+        button.GetComponent<Button>().onClick.Invoke();
+    }
 
     static List<T> Shown<T>(Component root) where T : Component =>
         root.GetComponentsInChildren<T>(true).Where(c => c.gameObject.activeInHierarchy).ToList();
+
+    static List<string> PartyRows(Component hub) =>
+        Shown<GUITournamentPartyListItem>(Child(hub, "Timeline/Registration/Party").transform).Select(row => Text(row, "Nick")).ToList();
+
+    // Signs the player up for the Duo Cup (parties of two) in its hub.
+    static GUITournamentHubScreen SignUpForDuoCup()
+    {
+        var hub = OpenHub(102);
+        Click(hub, "Timeline/Registration/SignUp");
+        TestWorld.RunUntil(() => PartyRows(hub).Count == 2);
+        return hub;
+    }
 
     static string BackboneLoginId => BackboneManager.Client.User?.GetLoginId(LoginProvider.Platform.CustomExternal);
 
@@ -191,5 +209,135 @@ public class TournamentTests
         Assert.Equal(new[] { "Round 1 in progress", "Round 2 TBD" },
             Shown<GUITournamentRoundListItem>(phases[0]).Select(round => Text(round, "Round") + " " + Text(round, "Status")).ToArray());
         Assert.False(Child(phases[1], "Stats").activeSelf);
+    }
+
+    [Fact]
+    public void RegistrationRefusesWhilePendingAndWithTooFewGemsThenSignsUp()
+    {
+        BeginSignedIn();
+        var hub = OpenHub(107);
+        Click(hub, "Timeline/Registration/SignUp");
+        Assert.True(PopupManager.Instance.IsPopupOpen("InfoPopup"));
+        Assert.StartsWith("not yet open | ", Text(hub, "Timeline/Registration/Status"));
+
+        hub = OpenHub(106);
+        Assert.Equal("500", Text(hub, "Timeline/Registration/Fee/Gems"));
+        Click(hub, "Timeline/Registration/SignUp");
+        TestWorld.RunUntil(() => Child(hub, "Timeline/Registration/Error").activeSelf);
+        Assert.Equal("Registration failed with error: Not enough gems", Text(hub, "Timeline/Registration/Error/Text"));
+        Assert.Null(BackboneManager.Client.Tournaments.GetTournamentById(106).Invite);
+
+        hub = OpenHub(102);
+        Assert.Equal("50", Text(hub, "Timeline/Registration/Fee/Gems"));
+        Click(hub, "Timeline/Registration/SignUp");
+        TestWorld.RunUntil(() => Text(hub, "Timeline/Registration/Status").Contains("Signed up"));
+        Assert.StartsWith("open | ", Text(hub, "Timeline/Registration/Status"));
+        Assert.False(Child(hub, "Timeline/Registration/SignUp").activeSelf);
+        Assert.Equal(TournamentUserStatus.Enrolled, BackboneManager.Client.Tournaments.GetTournamentById(102).Invite.Status);
+    }
+
+    [Fact]
+    public void PartyCodeIsMadeAndSharedAndTheLeaderRemovesThePlayerWhoJoinedWithIt()
+    {
+        BeginSignedIn();
+        var hub = SignUpForDuoCup();
+        Click(hub, "Timeline/Registration/JoinOrCreate/Create");
+        TestWorld.RunUntil(() => Child(hub, "Timeline/Registration/Code").activeSelf && Text(hub, "Timeline/Registration/Code/Text").Length == 6);
+        string code = Text(hub, "Timeline/Registration/Code/Text");
+        Click(hub, "Timeline/Registration/Code/Share");
+        Assert.Equal(code, GUIUtility.systemCopyBuffer);
+
+        Assert.Null(BackboneServer.Instance.Signup(102, 9005));
+        Assert.Equal(TournamentAcceptPartyStatus.Succeeded, BackboneServer.Instance.AcceptPartyCode(102, 9005, code));
+        TestWorld.RunUntil(() => PartyRows(hub).Contains("<b>Oskar</b>"));
+        var oskar = Shown<GUITournamentPartyListItem>(hub).Single(row => Text(row, "Nick") == "<b>Oskar</b>");
+        Assert.False(Child(oskar, "Leave").activeSelf);
+        Click(oskar, "Kick");
+        TestWorld.RunUntil(() => PartyRows(hub).SequenceEqual(new[] { "<b>Player</b> <size=12>(Captain)</size>", "<b>Free slot</b>" }));
+        Assert.Single(BackboneManager.Client.Tournaments.GetTournamentById(102).Party.PartyUsers);
+    }
+
+    [Fact]
+    public void PartyIsJoinedWithASixCharacterCodeAndLeft()
+    {
+        BeginSignedIn();
+        Assert.Null(BackboneServer.Instance.Signup(102, 9005));
+        string code = BackboneServer.Instance.CreatePartyCode(102, 9005);
+        var hub = SignUpForDuoCup();
+        Click(hub, "Timeline/Registration/JoinOrCreate/Join");
+        var input = Child(hub, "PartyJoin/Form/Code").GetComponent<TMP_InputField>();
+        Func<string> error = () => Text(hub, "PartyJoin/Form/Error/Text");
+        input.text = "ABC";
+        Click(hub, "PartyJoin/Form/Join");
+        Assert.Equal("Entered code has invalid format.", error());
+        input.text = "ZZZZZZ";
+        Click(hub, "PartyJoin/Form/Join");
+        TestWorld.RunUntil(() => error() == "Could not join the party because it no longer exists.");
+
+        input.text = code;
+        Click(hub, "PartyJoin/Form/Join");
+        TestWorld.RunUntil(() => !Child(hub, "PartyJoin/Form").activeSelf && PartyRows(hub).Contains("<b>Player</b>"));
+        Assert.Equal("<b>Oskar</b> <size=12>(Captain)</size>", PartyRows(hub)[0]);
+
+        Click(Shown<GUITournamentPartyListItem>(hub).Single(row => Text(row, "Nick") == "<b>Player</b>"), "Leave");
+        TestWorld.RunUntil(() => PartyRows(hub).SequenceEqual(new[] { "<b>Player</b> <size=12>(Captain)</size>", "<b>Free slot</b>" }));
+    }
+
+    [Fact]
+    public void PartyInvitesGoToANickWithTagAndAreDeclinedInTheHubOrAcceptedInTheInvitesScreen()
+    {
+        BeginSignedIn();
+        var me = BackboneManager.Client.User;
+        var hub = SignUpForDuoCup();
+        Click(Shown<GUITournamentPartyListItem>(hub)[1], "Invite");
+        Child(hub, "PartyInvite/Form/Nick").GetComponent<InputField>().text = "Wren#1006";
+        Click(hub, "PartyInvite/Form/Invite");
+        TestWorld.RunUntil(() => !Child(hub, "PartyInvite/Form").activeSelf);
+        Assert.Contains(BackboneServer.Instance.NotificationsOf(9006), n => ((TournamentPartyInviteNotification)n).TournamentId == 102);
+
+        foreach (long inviter in new long[] { 9005, 9008 })
+        {
+            Assert.Null(BackboneServer.Instance.Signup(102, inviter));
+            BackboneServer.Instance.InviteToParty(102, inviter, me.UserNick, int.Parse(me.UserNickHash.TrimStart('#')), out _);
+        }
+        MenuStateController.Instance.Refresh();
+        Func<List<GUITournamentPartyInviteListItem>> hubInvites = () => Shown<GUITournamentPartyInviteListItem>(hub);
+        TestWorld.RunUntil(() => hubInvites().Count == 2);
+        Click(hubInvites().Single(row => Text(row, "Message").Contains("Ivo#")), "Decline");
+        TestWorld.RunUntil(() => hubInvites().Count == 1);
+
+        OpenState("TOURNAMENT_INVITES_VIEW");
+        var screen = Object.FindObjectOfType<GUITournamentInvitesScreen>();
+        TestWorld.RunUntil(() => Shown<GUITournamentPartyInviteListItem>(screen).Count == 1);
+        Assert.Equal("Duo Cup", Text(Shown<GUITournamentPartyInviteListItem>(screen)[0], "Info/Name"));
+        Click(Shown<GUITournamentPartyInviteListItem>(screen)[0], "Accept");
+        TestWorld.RunUntil(() => Shown<GUITournamentPartyInviteListItem>(screen).Count == 0);
+        Assert.Equal(new long[] { 9005, me.UserId }, BackboneManager.Client.Tournaments.GetTournamentById(102).Party.PartyUsers.Select(u => u.UserId));
+    }
+
+    [Fact]
+    public void SeasonStatsShowTheTournamentsPlayedAndWonGamesAndWinnings()
+    {
+        BeginSignedIn();
+        long me = BackboneManager.Client.User.UserId;
+        var service = BackboneServer.Instance;
+        Assert.Null(service.Signup(101, me));
+        service.Tick(DateTime.UtcNow.AddMinutes(11));
+        var match = service.GetTournament(101).AllMatches.Single(m => m.GetMatchUserById(me) != null);
+        service.CheckIn(match, me);
+        var game = service.CreateGameSession(match.Users.Where(u => u.IsCheckedIn), match.Id, 0);
+        game.SetPlace(me, 1);
+        Assert.True(service.SubmitGameSession(game, null));
+        service.Tick(DateTime.UtcNow.AddDays(1));
+
+        OpenState("TOURNAMENT_STATS_VIEW");
+        var screen = Object.FindObjectOfType<GUITournamentSeasonStatsScreen>();
+        TestWorld.RunUntil(() => Child(screen, "Stats").activeSelf);
+        Func<string, string> stat = path => Child(screen, path).GetComponent<Text>().text;
+        Assert.Equal("Tournaments played: <b>1</b>", stat("Stats/Played"));
+        Assert.Equal("Tournaments won: <b>1</b>", stat("Stats/Won"));
+        Assert.Equal("Games played: <b>1</b>", stat("Stats/Games"));
+        var winnings = Shown<GUITournamentSeasonWinningsListItem>(screen).Single();
+        Assert.Equal("External Currency/Points 1 500", string.Join(" ", new[] { "Title", "Id", "Amount" }.Select(c => stat("Stats/Winnings/" + winnings.name + "/" + c))));
     }
 }
