@@ -30,7 +30,20 @@ public class TournamentTests
     static void OpenState(string state)
     {
         MenuStateController.Instance.OpenState(state);
+        WaitForState(state);
+    }
+
+    static void WaitForState(string state)
+    {
         TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    static GUITournamentHubScreen OpenedHub()
+    {
+        WaitForState("TOURNAMENT_HUB_VIEW");
+        var hub = Object.FindObjectOfType<GUITournamentHubScreen>();
+        TestWorld.RunUntil(() => hub.IsInitialized);
+        return hub;
     }
 
     // The hub of a tournament from the loaded list, as the list and the menu button open it.
@@ -41,10 +54,8 @@ public class TournamentTests
         TestWorld.RunUntil(() => load.IsDone);
         GUITournamentHubScreen.PreInitialize(tournamentId);
         if (MenuStateController.Instance.GetCurrentState() == "TOURNAMENT_HUB_VIEW") MenuStateController.Instance.Refresh();
-        else OpenState("TOURNAMENT_HUB_VIEW");
-        var hub = Object.FindObjectOfType<GUITournamentHubScreen>();
-        TestWorld.RunUntil(() => hub.IsInitialized);
-        return hub;
+        else MenuStateController.Instance.OpenState("TOURNAMENT_HUB_VIEW");
+        return OpenedHub();
     }
 
     static GameObject Child(Component root, string path) => root.transform.Find(path).gameObject;
@@ -149,10 +160,7 @@ public class TournamentTests
         Assert.Equal("Daily Arena", Text(button, "Upcoming/Info/Name"));
 
         Click(button, "Upcoming");
-        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "TOURNAMENT_HUB_VIEW");
-        var hub = Object.FindObjectOfType<GUITournamentHubScreen>();
-        TestWorld.RunUntil(() => hub.IsInitialized);
-        Assert.Equal("Daily Arena", Text(hub, "Info/Name"));
+        Assert.Equal("Daily Arena", Text(OpenedHub(), "Info/Name"));
     }
 
     [Fact]
@@ -161,7 +169,7 @@ public class TournamentTests
         BeginSignedIn();
         OpenState("PLAY_VIEW");
         Object.FindObjectOfType<PlayViewController>().OnTournamentButton();
-        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "TOURNAMENT_LIST_VIEW" && !MenuStateController.Instance.IsOpeningState);
+        WaitForState("TOURNAMENT_LIST_VIEW");
         var screen = Object.FindObjectOfType<GUITournamentListScreen>();
         Func<string[]> names = () => Shown<GUITournamentListItem>(screen).Select(item => Text(item, "Info/Name")).ToArray();
         TestWorld.RunUntil(() => Child(screen, "Scroll").activeSelf);
@@ -174,10 +182,7 @@ public class TournamentTests
         Assert.Equal(new[] { "Night Arena", "Spring Open", "Weekend Cup" }, names());
 
         Click(Shown<GUITournamentListItem>(screen)[0], "Open");
-        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "TOURNAMENT_HUB_VIEW");
-        var hub = Object.FindObjectOfType<GUITournamentHubScreen>();
-        TestWorld.RunUntil(() => hub.IsInitialized);
-        Assert.Equal("Night Arena", Text(hub, "Info/Name"));
+        Assert.Equal("Night Arena", Text(OpenedHub(), "Info/Name"));
     }
 
     [Fact]
