@@ -73,9 +73,15 @@ public class TournamentTests
     static List<string> PartyRows(Component hub) =>
         Shown<GUITournamentPartyListItem>(Child(hub, "Timeline/Registration/Party").transform).Select(row => Text(row, "Nick")).ToList();
 
-    // Signs the player up for the Duo Cup (parties of two) in its hub.
+    // The tests share one backend user (one device): each sets the gems the player holds.
+    static void HoldGems(int amount) => User.Me.GetBalanceDef("gems").Amount = amount;
+
+    static string Nick => "<b>" + User.Me.Username + "</b>";
+
+    // Signs the player up for the Duo Cup (parties of two, 50 gems to enter) in its hub.
     static GUITournamentHubScreen SignUpForDuoCup()
     {
+        HoldGems(100);
         var hub = OpenHub(102);
         Click(hub, "Timeline/Registration/SignUp");
         TestWorld.RunUntil(() => PartyRows(hub).Count == 2);
@@ -88,7 +94,7 @@ public class TournamentTests
     public void SdkSignsInOnceTheLevelIsReachedAsTheBackendUserAndKeepsItsName()
     {
         TestWorld.Begin();
-        BackboneIntegration.requiredLevel = 1;
+        BackboneIntegration.requiredLevel = 1000;
         TestWorld.RunUntil(TestWorld.LoggedIn);
         RunFor(3);
         Assert.False(BackboneManager.IsInitialized);
@@ -145,7 +151,7 @@ public class TournamentTests
     public void MenuButtonShowsTheLevelLockThenTheTournamentStartingSoonAndOpensItsHub()
     {
         TestWorld.Begin();
-        BackboneIntegration.requiredLevel = 1;
+        BackboneIntegration.requiredLevel = 1000;
         TestWorld.RunUntil(TestWorld.LoggedIn);
         OpenState("PLAY_VIEW");
         var button = Object.FindObjectOfType<GUITournamentButtonController>();
@@ -220,6 +226,7 @@ public class TournamentTests
     public void RegistrationRefusesWhilePendingAndWithTooFewGemsThenSignsUp()
     {
         BeginSignedIn();
+        HoldGems(100);
         var hub = OpenHub(107);
         Click(hub, "Timeline/Registration/SignUp");
         Assert.True(PopupManager.Instance.IsPopupOpen("InfoPopup"));
@@ -258,7 +265,7 @@ public class TournamentTests
         var oskar = Shown<GUITournamentPartyListItem>(hub).Single(row => Text(row, "Nick") == "<b>Oskar</b>");
         Assert.False(Child(oskar, "Leave").activeSelf);
         Click(oskar, "Kick");
-        TestWorld.RunUntil(() => PartyRows(hub).SequenceEqual(new[] { "<b>Player</b> <size=12>(Captain)</size>", "<b>Free slot</b>" }));
+        TestWorld.RunUntil(() => PartyRows(hub).SequenceEqual(new[] { Nick + " <size=12>(Captain)</size>", "<b>Free slot</b>" }));
         Assert.Single(BackboneManager.Client.Tournaments.GetTournamentById(102).Party.PartyUsers);
     }
 
@@ -281,11 +288,11 @@ public class TournamentTests
 
         input.text = code;
         Click(hub, "PartyJoin/Form/Join");
-        TestWorld.RunUntil(() => !Child(hub, "PartyJoin/Form").activeSelf && PartyRows(hub).Contains("<b>Player</b>"));
+        TestWorld.RunUntil(() => !Child(hub, "PartyJoin/Form").activeSelf && PartyRows(hub).Contains(Nick));
         Assert.Equal("<b>Oskar</b> <size=12>(Captain)</size>", PartyRows(hub)[0]);
 
-        Click(Shown<GUITournamentPartyListItem>(hub).Single(row => Text(row, "Nick") == "<b>Player</b>"), "Leave");
-        TestWorld.RunUntil(() => PartyRows(hub).SequenceEqual(new[] { "<b>Player</b> <size=12>(Captain)</size>", "<b>Free slot</b>" }));
+        Click(Shown<GUITournamentPartyListItem>(hub).Single(row => Text(row, "Nick") == Nick), "Leave");
+        TestWorld.RunUntil(() => PartyRows(hub).SequenceEqual(new[] { Nick + " <size=12>(Captain)</size>", "<b>Free slot</b>" }));
     }
 
     [Fact]
