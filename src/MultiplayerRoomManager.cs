@@ -219,9 +219,10 @@ public class MultiplayerRoomManager : MonoSingleton<MultiplayerRoomManager>, ICo
         }
 
         QuantumRunner.ShutdownAll();
+        MapData map = FindObjectOfType<MapData>();
         QuantumRunner.StartParameters parameters = new QuantumRunner.StartParameters
         {
-            RuntimeConfig = new RuntimeConfig(),
+            RuntimeConfig = new RuntimeConfig { Map = new AssetRef { Id = map.Asset.Settings.Guid } },
             PlayerCount = client.CurrentRoom.MaxPlayers,
             LocalPlayerCount = 1,
             NetworkClient = client

@@ -271,7 +271,7 @@ public class SkinHelper : MonoBehaviour
             string textID = def.skinID.ToLower() + "_texture";
             Texture newMainTex = SkinManager.Instance.GetTexture(textID);
 
-            SkinnedMeshRenderer rend = skinDict[skin].GetComponentInChildren<SkinnedMeshRenderer>();
+            SkinnedMeshRenderer rend = skinDict[skin].GetComponentInChildren<SkinnedMeshRenderer>(true);
             if (def.materialOverride != null)
             {
                 rend.material = def.materialOverride;

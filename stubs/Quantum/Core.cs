@@ -94,6 +94,18 @@ namespace Quantum
         public AssetRef UserAsset;
     }
 
+    // An entity view's settings; EntityViewAsset holds the prefab.
+    [Serializable]
+    public class EntityViewSettings : AssetObject
+    {
+    }
+
+    // The component that gives an entity a view: the EntityViewSettings asset of its prefab.
+    public struct View
+    {
+        public AssetRef Current;
+    }
+
     // What a game starts with: the map to play (Map asset) and the game's own start values.
     [Serializable]
     public partial class RuntimeConfig

@@ -111,6 +111,16 @@ namespace Quantum
             components[typeof(T)] = component;
         }
 
+        // Every entity that has a T, with its T.
+        public IEnumerable<EntityComponentPair<T>> GetComponentIterator<T>() where T : struct
+        {
+            var pairs = new List<EntityComponentPair<T>>();
+            foreach (var pair in entities)
+                if (pair.Value.TryGetValue(typeof(T), out var value))
+                    pairs.Add(new EntityComponentPair<T> { Entity = pair.Key, Component = (T)value });
+            return pairs;
+        }
+
         public void Remove<T>(EntityRef entity) where T : struct
         {
             if (entities.TryGetValue(entity, out var components)) components.Remove(typeof(T));
@@ -143,5 +153,11 @@ namespace Quantum
                 throw new InvalidOperationException("Dictionary " + dictionary.Ptr + " was never allocated in this frame");
             return new QDictionary<K, V>((Dictionary<K, V>)items);
         }
+    }
+
+    public struct EntityComponentPair<T>
+    {
+        public EntityRef Entity;
+        public T Component;
     }
 }

@@ -15,13 +15,29 @@ public abstract class AssetBase : ScriptableObject
 }
 
 // The asset database: the simulation finds assets here by guid (Frame.FindAsset), the view finds an asset's Unity wrapper.
+// It holds every asset under Resources/DB, loaded on the first look-up.
 public static class UnityDB
 {
+    public const string DatabasePath = "DB";
+
     static readonly Dictionary<AssetGuid, AssetObject> assets = new Dictionary<AssetGuid, AssetObject>();
     static readonly Dictionary<AssetObject, AssetBase> wrappers = new Dictionary<AssetObject, AssetBase>();
 
+    static void Load()
+    {
+        if (assets.Count > 0) return;
+        foreach (var wrapper in Resources.LoadAll<AssetBase>(DatabasePath))
+        {
+            var asset = wrapper.AssetObject;
+            if (asset == null) continue;
+            assets[asset.Guid] = asset;
+            wrappers[asset] = wrapper;
+        }
+    }
+
     public static AssetObject FindAssetObject(AssetGuid guid)
     {
+        Load();
         return assets.TryGetValue(guid, out var asset) ? asset : null;
     }
 
@@ -131,4 +147,54 @@ public static class FPMathUtils
     public static FP ToFPRotation2DDegrees(this Quaternion rotation) => ToFP(-rotation.eulerAngles.y);
 
     public static Vector3 ToUnityVector3(this FPVector3 v) => new Vector3(v.X.AsFloat, v.Y.AsFloat, v.Z.AsFloat);
+}
+
+// A level's map: the scene holds its MapData, whose asset names the map that RuntimeConfig.Map points at.
+public class MapAsset : AssetBase
+{
+    public Map Settings;
+
+    public override AssetObject AssetObject => Settings;
+}
+
+public class MapData : MonoBehaviour
+{
+    public MapAsset Asset;
+}
+
+// The view prefab that an entity's View component names.
+public class EntityViewAsset : AssetBase
+{
+    public EntityViewSettings Settings;
+    public EntityView View;
+
+    public override AssetObject AssetObject => Settings;
+}
+
+// Keeps one view per entity that has a View component in the running game's predicted frame: instantiates the
+// named prefab with its EntityRef set, and destroys the view when the entity is gone.
+public class EntityViewUpdater : MonoBehaviour
+{
+    readonly Dictionary<EntityRef, EntityView> views = new Dictionary<EntityRef, EntityView>();
+
+    void Update()
+    {
+        var frame = QuantumRunner.Default?.Game?.Frames.Predicted;
+        if (frame == null) return;
+        foreach (var pair in frame.GetComponentIterator<View>())
+        {
+            if (views.ContainsKey(pair.Entity)) continue;
+            var asset = UnityDB.FindAsset<EntityViewAsset>(frame.FindAsset<EntityViewSettings>(pair.Component.Current.Id));
+            if (asset == null || asset.View == null) continue;
+            var view = Instantiate(asset.View);
+            view.EntityRef = pair.Entity;
+            views[pair.Entity] = view;
+        }
+        foreach (var pair in new List<KeyValuePair<EntityRef, EntityView>>(views))
+        {
+            if (frame.Exists(pair.Key)) continue;
+            if (pair.Value != null) Destroy(pair.Value.gameObject);
+            views.Remove(pair.Key);
+        }
+    }
 }
