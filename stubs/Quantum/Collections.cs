@@ -27,6 +27,8 @@ namespace Quantum
 
         public bool Contains(T item) => items.Contains(item);
 
+        public void Add(T item) => items.Add(item);
+
         public List<T>.Enumerator GetEnumerator() => items.GetEnumerator();
         IEnumerator<T> IEnumerable<T>.GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();

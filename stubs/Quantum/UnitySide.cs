@@ -172,12 +172,13 @@ public class EntityViewAsset : AssetBase
 }
 
 // Keeps one view per entity that has a View component in the running game's predicted frame: instantiates the
-// named prefab with its EntityRef set, and destroys the view when the entity is gone.
+// named prefab with its EntityRef set, and destroys the view when the entity is gone. Views are made after the
+// frame's updates, so they start before anything finds them.
 public class EntityViewUpdater : MonoBehaviour
 {
     readonly Dictionary<EntityRef, EntityView> views = new Dictionary<EntityRef, EntityView>();
 
-    void Update()
+    void LateUpdate()
     {
         var frame = QuantumRunner.Default?.Game?.Frames.Predicted;
         if (frame == null) return;

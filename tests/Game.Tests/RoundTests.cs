@@ -51,4 +51,82 @@ public class RoundTests
         Assert.Equal("footsteps_smoke", player.FootstepID);
         Assert.Equal(new[] { 5, 2, 3, 5 }, player.Emotes);
     }
+
+    // In the simulation's place: a player entity with the level's player view.
+    static EntityRef AddPlayer(Frame frame, int player, FallGirl fallGirl)
+    {
+        var entity = frame.Create();
+        fallGirl.Player = player;
+        fallGirl.IsPlayer = true;
+        frame.Set(entity, fallGirl);
+        frame.Set(entity, new PhysicsBody3D());
+        frame.Set(entity, new View { Current = new AssetRef { Id = Resources.Load<EntityViewAsset>("DB/PlayerView").AssetObject.Guid } });
+        return entity;
+    }
+
+    static PlayerVisualController ViewOf(int player)
+    {
+        return Object.FindObjectsOfType<PlayerVisualController>().FirstOrDefault(v => v.GetPlayer() == player);
+    }
+
+    [Fact]
+    public unsafe void RoundSendsCameraTurnedInputShowsPlayersEmotesPowerupPingSpectatesAndLeaves()
+    {
+        PartyTests.OpenPlayView();
+        var game = PlayRound();
+        var frame = game.Frames.Verified;
+        frame.SetPlayerData(1, new RuntimePlayer { Nickname = "Rival", SkinID = "SKIN1", colorID = "COLOR1", AnimationID = "animation1", FootstepID = "footsteps_smoke" });
+        var local = AddPlayer(frame, 0, new FallGirl { Sliding = true });
+        AddPlayer(frame, 1, new FallGirl());
+        TestWorld.RunUntil(() => ViewOf(0) != null && ViewOf(1) != null && GameTargetManager.Instance.GetTarget() == ViewOf(0));
+        PlayerLoop.Step();
+
+        var ui = UIController.Instance;
+        var tags = ui.playerNameRoot.GetComponentsInChildren<PlayerNameHelper>().Select(t => t.GetComponent<TextMeshProUGUI>().text).OrderBy(t => t);
+        Assert.Equal(new[] { "Player", "Rival" }, tags);
+        var skin = ViewOf(0).skinHelper;
+        Assert.True(skin.transform.Find("SKIN1").gameObject.activeSelf);
+        Assert.Equal(Animator.StringToHash("Slide"), skin.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+        Assert.Equal(0, (int)GameTargetManager.Instance.GetLocalPlayerID());
+        Assert.Equal("Ping 21", ui.pingLabel.text);
+
+        UnityEngine.Input.SetKey(KeyCode.W, true);
+        UnityEngine.Input.SetKey(KeyCode.Space, true);
+        PlayerLoop.Step();
+        UnityEngine.Input.SetKey(KeyCode.W, false);
+        UnityEngine.Input.SetKey(KeyCode.Space, false);
+        var forward = Camera.main.transform.forward;
+        var move = frame.GetPlayerInput(0)->MoveInput;
+        Assert.Equal(new Vector2(forward.x, forward.z).normalized.x, move.X.AsFloat, 2);
+        Assert.Equal(new Vector2(forward.x, forward.z).normalized.y, move.Y.AsFloat, 2);
+        Assert.True(frame.GetPlayerInput(0)->Jump);
+
+        game.RaiseEvent(new EventEmoteStateChanged { Player = 0, Active = true });
+        game.RaiseEvent(new EventPowerupCollected { Player = 0, PowerUp = 2 });
+        PlayerLoop.Step();
+        Assert.True(ui.powerupController.powerupIcon.gameObject.activeSelf);
+        Assert.Same(ui.powerupController.jetpackIcon, ui.powerupController.powerupIcon.sprite);
+        UnityEngine.Input.SetKey(KeyCode.Alpha2, true);
+        PlayerLoop.Step();
+        UnityEngine.Input.SetKey(KeyCode.Alpha2, false);
+        var emote = Assert.IsType<CommandEmote>(frame.GetPlayerCommand(0));
+        Assert.Equal(local, emote.fgEntity);
+        Assert.Equal(2, emote.emoteID);
+
+        game.RaiseEvent(new EventPlayerHit { Position = new FPVector3(0, 1, 0) });
+        PlayerLoop.Step();
+        Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "hitEffectPrefab(Clone)");
+
+        // Out of the round: the camera follows the player still running.
+        frame.ResolveList(frame.Global->Eliminated).Add(0);
+        frame.Set(local, new FallGirl { Player = 0, IsPlayer = true, Finished = 1 });
+        game.RaiseEvent(new EventPlayerEliminated { Player = 0 });
+        TestWorld.RunUntil(() => GameTargetManager.Instance.IsSpectating() && GameTargetManager.Instance.GetTarget() == ViewOf(1));
+        Assert.True(GameTargetManager.Instance.IsEliminated());
+        Assert.True(ui.leaveRoot.activeSelf);
+
+        PartyTests.Click("LeaveButton");
+        TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == "menu" && !MultiplayerRoomManager.GetPhotonClient().IsConnected);
+        Assert.Null(QuantumRunner.Default);
+    }
 }
