@@ -129,4 +129,57 @@ public class RoundTests
         TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == "menu" && !MultiplayerRoomManager.GetPhotonClient().IsConnected);
         Assert.Null(QuantumRunner.Default);
     }
+
+    // Ends the round as the simulation would and waits for the results screen.
+    static unsafe RoundResultVisualController EndRound(QuantumGame game, int round, int[] winners, int[] losers)
+    {
+        var frame = game.Frames.Verified;
+        foreach (int w in winners) frame.ResolveList(frame.Global->Winners).Add(w);
+        foreach (int l in losers) frame.ResolveList(frame.Global->Losers).Add(l);
+        frame.Global->GameEnd = true;
+        game.RaiseEvent(new EventGameEnd { RoundNumber = round });
+        PlayerLoop.Step();
+        float ended = Time.time;
+        var results = GameManager.Instance.roundResults;
+        TestWorld.RunUntil(() => results.activeSelf);
+        Assert.True(Time.time - ended >= 4f);
+        Assert.True(GameManager.roundEnd);
+        Assert.False(UIController.Instance.gameObject.activeSelf);
+        Assert.Null(ViewOf(0));
+        return results.GetComponent<RoundResultVisualController>();
+    }
+
+    static QuantumGame PlayingWithRival()
+    {
+        var game = QuantumRunner.Default.Game;
+        game.Frames.Verified.SetPlayerData(1, new RuntimePlayer { Nickname = "Rival", SkinID = "SKIN1", colorID = "COLOR1", AnimationID = "animation1", FootstepID = "footsteps_smoke" });
+        AddPlayer(game.Frames.Verified, 0, new FallGirl());
+        AddPlayer(game.Frames.Verified, 1, new FallGirl());
+        TestWorld.RunUntil(() => ViewOf(0) != null && ViewOf(1) != null);
+        return game;
+    }
+
+    [Fact]
+    public void QualifiedPlayerGoesOnToTheNextRoundAndAPlayerOutGoesBackToTheMenu()
+    {
+        PartyTests.OpenPlayView();
+        PlayRound();
+        var game = PlayingWithRival();
+        // Two qualify: the round's tiles, then the next round's level.
+        var results = EndRound(game, 1, new[] { 0, 1 }, new int[0]);
+        Assert.Equal(2, results.playerRoot.GetComponentsInChildren<RoundResultTileHelper>().Length);
+        TestWorld.RunUntil(() => QuantumRunner.Default != null && QuantumRunner.Default.Game != game);
+        Assert.Equal("level1_race", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, MultiplayerRoomManager.Instance.GetWonRounds());
+
+        // One winner, not this player: the winner screen, then back to the menu, which opens the rewards.
+        game = PlayingWithRival();
+        Assert.False(GameManager.roundEnd);
+        results = EndRound(game, 2, new[] { 1 }, new[] { 0 });
+        Assert.Equal("Rival", results.winnerLabel.text);
+        TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == "menu" && MenuStateController.Instance != null);
+        Assert.Null(QuantumRunner.Default);
+        Assert.Equal(1, MultiplayerRoomManager.Instance.GetWonRounds());
+        Assert.Equal("REWARDS_VIEW", MenuStateController.defaultMenuState);
+    }
 }
