@@ -187,4 +187,36 @@ public class PartyTests
             TestWorld.RunUntil(() => { peer.Step(); return peer.Client.CurrentRoom.PlayerCount == 1; });
         }
     }
+
+    [Fact]
+    public void StartedPartyPlaysARoundAndIsMadeAgainOnTheNextPartyInit()
+    {
+        OpenPlayView();
+        using (var peer = new Peer("Guest"))
+        {
+            Click("PartyButton");
+            WaitState("PARTY_INIT");
+            Click("CreateButton");
+            var view = OpenPartyView();
+            string code = MultiplayerRoomManager.Instance.GetPartyCode();
+            peer.As(() => peer.Manager.JoinParty(code));
+            TestWorld.RunUntil(() => { peer.Step(); return peer.Manager.InPartyRoom() && view.playerCount.text == "2/32"; });
+
+            Click("StartButton");
+            TestWorld.RunUntil(() => MultiplayerRoomManager.Instance.CheckPartyNext() && MenuStateController.Instance.GetCurrentState() == "MATCHMAKING");
+            TestWorld.RunUntil(() => QuantumRunner.Default != null && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "level1_race");
+            Assert.False(MultiplayerRoomManager.GetPhotonClient().CurrentRoom.IsOpen);
+
+            // Everyone leaves the round's room; the next PARTY_INIT makes the party again under its code.
+            peer.Manager.Disconnect();
+            MultiplayerRoomManager.Instance.ManualLeave();
+            TestWorld.RunUntil(() => MenuStateController.Instance != null);
+            MenuStateController.Instance.OpenState("PARTY_INIT");
+            Assert.Equal("RECONNECTING_TO_PARTY", Popup("WaitPopup").header.text);
+            Assert.False(MultiplayerRoomManager.Instance.CheckPartyNext());
+            view = OpenPartyView();
+            Assert.Equal(code, view.partyCode.text);
+            Assert.True(view.startButton.activeSelf);
+        }
+    }
 }
