@@ -1,4 +1,4 @@
-// Stand-in for Quantum's Unity-side SDK helpers: asset wrappers and their database, authoring components, and conversions between Unity and fixed-point values.
+// Stand-in for Quantum's Unity-side SDK helpers: asset wrappers and their database (the assets under Resources/DB), a level's map data, the entity view updater, authoring components, and conversions between Unity and fixed-point values.
 using System;
 using System.Collections.Generic;
 using Photon.Deterministic;

@@ -144,6 +144,10 @@ public class RoundTests
         TestWorld.RunUntil(() => results.activeSelf);
         Assert.True(Time.time - ended >= 4f);
         Assert.True(GameManager.roundEnd);
+        UnityEngine.Input.SetKey(KeyCode.W, true);
+        PlayerLoop.Step();
+        UnityEngine.Input.SetKey(KeyCode.W, false);
+        Assert.Equal(0f, frame.GetPlayerInput(0)->MoveInput.Magnitude.AsFloat);
         Assert.False(UIController.Instance.gameObject.activeSelf);
         Assert.Null(ViewOf(0));
         return results.GetComponent<RoundResultVisualController>();
