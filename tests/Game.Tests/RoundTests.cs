@@ -113,8 +113,18 @@ public class RoundTests
         Assert.Equal(local, emote.fgEntity);
         Assert.Equal(2, emote.emoteID);
 
+        // A map obstacle's view: the door shows open on its own event.
+        var door = new GameObject("Door").AddComponent<DoorVisualController>();
+        door.doorView = door.gameObject.AddComponent<EntityView>();
+        door.doorView.EntityRef = frame.Create();
+        door.closedIndicator = new GameObject("Closed");
+        door.openIndicator = new GameObject("Open");
+        PlayerLoop.Step();
+        game.RaiseEvent(new EventDoorOpened { Door = door.doorView.EntityRef, IsFake = false });
         game.RaiseEvent(new EventPlayerHit { Position = new FPVector3(0, 1, 0) });
         PlayerLoop.Step();
+        Assert.True(door.openIndicator.activeSelf);
+        Assert.False(door.closedIndicator.activeSelf);
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "hitEffectPrefab(Clone)");
 
         // Out of the round: the camera follows the player still running.
