@@ -218,6 +218,10 @@ public class MultiplayerRoomManager : MonoSingleton<MultiplayerRoomManager>, ICo
             return;
         }
 
+        if (playingRound == 1)
+        {
+            GameTargetManager.Instance.Init();
+        }
         QuantumRunner.ShutdownAll();
         MapData map = FindObjectOfType<MapData>();
         QuantumRunner.StartParameters parameters = new QuantumRunner.StartParameters

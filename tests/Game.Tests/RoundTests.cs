@@ -32,6 +32,27 @@ public class RoundTests
         PartyTests.WaitState("PLAY_VIEW");
         Assert.False(MultiplayerRoomManager.GetPhotonClient().IsConnected);
 
+        // The pad's cancel: a first press makes the pad the input, the next one cancels.
+        PartyTests.Click("PlayButton");
+        PartyTests.WaitState("MATCHMAKING");
+        var padCancel = KeyCode.Joystick1Button0 + 1;
+        UnityEngine.Input.SetJoystickNames("Controller (Xbox One For Windows)");
+        try
+        {
+            TestWorld.RunUntil(() =>
+            {
+                UnityEngine.Input.SetKey(padCancel, !UnityEngine.Input.GetKey(padCancel));
+                return MenuStateController.Instance.GetCurrentState() == "PLAY_VIEW";
+            });
+        }
+        finally
+        {
+            UnityEngine.Input.SetKey(padCancel, false);
+            UnityEngine.Input.SetJoystickNames();
+        }
+        PartyTests.WaitState("PLAY_VIEW");
+        Assert.False(MultiplayerRoomManager.GetPhotonClient().IsConnected);
+
         PartyTests.Click("PlayButton");
         PartyTests.WaitState("MATCHMAKING");
         TestWorld.RunUntil(() => MultiplayerRoomManager.GetPhotonClient().InRoom);
@@ -138,6 +159,13 @@ public class RoundTests
         PartyTests.Click("LeaveButton");
         TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == "menu" && !MultiplayerRoomManager.GetPhotonClient().IsConnected);
         Assert.Null(QuantumRunner.Default);
+
+        // The next match starts with nobody out.
+        PartyTests.WaitState("REWARDS_VIEW");
+        MenuStateController.Instance.OpenState("PLAY_VIEW");
+        PartyTests.WaitState("PLAY_VIEW");
+        PlayRound();
+        Assert.False(GameTargetManager.Instance.IsEliminated());
     }
 
     // Ends the round as the simulation would and waits for the results screen.
@@ -195,5 +223,9 @@ public class RoundTests
         Assert.Null(QuantumRunner.Default);
         Assert.Equal(1, MultiplayerRoomManager.Instance.GetWonRounds());
         Assert.Equal("REWARDS_VIEW", MenuStateController.defaultMenuState);
+        PartyTests.WaitState("REWARDS_VIEW");
+        var rewards = Object.FindObjectOfType<RewardsViewController>();
+        TestWorld.RunUntil(() => rewards.rewardRoot.activeSelf);
+        Assert.Equal("+" + User.Me.Experience, rewards.xpCount.text);
     }
 }
