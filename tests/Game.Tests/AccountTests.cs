@@ -27,18 +27,6 @@ public class AccountTests
         view.transform.Find(child).GetComponent<Button>().onClick.Invoke();
     }
 
-    static void OpenState(string state)
-    {
-        MenuStateController.Instance.OpenState(state);
-        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
-    }
-
-    static void OpenPlay()
-    {
-        UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
-        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PLAY_VIEW" && !MenuStateController.Instance.IsOpeningState);
-    }
-
     // Another player, made by a login of its own device; its stored data then set on the server.
     static JObject OtherPlayer(string name, int trophies, int crowns, string country)
     {
@@ -69,7 +57,7 @@ public class AccountTests
         User.Me.Experience = 130;
         User.Me.SkillRating = 42;
         User.Me.Crowns = 3;
-        OpenPlay();
+        TestWorld.OpenState("PLAY_VIEW");
         UnityEngine.Object.FindObjectsOfType<MenuLink>().First(l => l.menuState == "PROFILE_VIEW").GetComponent<Button>().onClick.Invoke();
         TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PROFILE_VIEW" && !MenuStateController.Instance.IsOpeningState);
 
@@ -103,8 +91,8 @@ public class AccountTests
     public void NameChangeRefusesShortNameIsFreeOnceThenCostsGemsAndShowsOnPlay()
     {
         BeginAsNewDevice();
-        OpenPlay();
-        OpenState("PROFILE_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
+        TestWorld.OpenState("PROFILE_VIEW");
         var profile = UnityEngine.Object.FindObjectOfType<ProfileViewController>();
         int gems = User.Me.GetBalance("gems");
 
@@ -134,7 +122,7 @@ public class AccountTests
         Assert.Equal(gems - BackendServer.NameChangePrice, User.Me.GetBalance("gems"));
         Assert.Equal("Bobby2", (string)TestWorld.Server.UserById(User.Me.Id)["Username"]);
 
-        OpenState("PLAY_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
         Assert.Equal("Bobby2", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
     }
 
@@ -158,8 +146,8 @@ public class AccountTests
         OtherPlayer("Beta", 2000001, 3000000, "SE");
         OtherPlayer("Gamma", 2000000, 0, "ZZ");
 
-        OpenPlay();
-        OpenState("RANKING_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
+        TestWorld.OpenState("RANKING_VIEW");
         var view = UnityEngine.Object.FindObjectOfType<RankingViewController>();
         TestWorld.RunUntil(() => Rows(view).Length > 0);
         Assert.Equal(new[] { "Alpha 2000002 FI", "Beta 2000001 SE", "Gamma 2000000 default" }, Rows(view).Take(3));
@@ -185,7 +173,7 @@ public class AccountTests
     public void NewsListsTheServersNewsAndTheBadgeShowsUntilTheyAreSeen()
     {
         string device = BeginAsNewDevice();
-        OpenPlay();
+        TestWorld.OpenState("PLAY_VIEW");
         PlayerLoop.Step();
         var badge = UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot;
         Assert.True(badge.activeSelf);
@@ -202,21 +190,15 @@ public class AccountTests
         TestWorld.Begin();
         Backend.Instance.OverrideDeviceId = device;
         TestWorld.RunUntil(TestWorld.LoggedIn);
-        OpenPlay();
+        TestWorld.OpenState("PLAY_VIEW");
         PlayerLoop.Step();
         Assert.False(UnityEngine.Object.FindObjectOfType<NewsChecker>().displayRoot.activeSelf);
     }
 
-    static PopupController Popup(string id)
-    {
-        Assert.True(PopupManager.Instance.IsPopupOpen(id));
-        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
-    }
-
     static SettingsViewController OpenSettings()
     {
-        OpenPlay();
-        OpenState("SETTINGS_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
+        TestWorld.OpenState("SETTINGS_VIEW");
         PlayerLoop.Step();
         return UnityEngine.Object.FindObjectOfType<SettingsViewController>();
     }
@@ -229,15 +211,15 @@ public class AccountTests
         Assert.False(settings.debugButton.activeSelf);
 
         Click(settings, "OnRegionButton");
-        Click(Popup("RegionPopup"), "US");
+        Click(TestWorld.Popup("RegionPopup"), "US");
         Assert.Equal("Server: US", settings.regionDisplay.text);
         Click(settings, "OnLanguageButton");
-        Click(Popup("LanguagePopup"), "German");
+        Click(TestWorld.Popup("LanguagePopup"), "German");
         TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("LanguagePopup"));
         PlayerLoop.Step();
         Assert.Equal("German", settings.languageDisplay.text);
         Click(settings, "OnPrivacyButton");
-        Click(Popup("PrivacySteamPopup"), "PrivacyPolicyButton");
+        Click(TestWorld.Popup("PrivacySteamPopup"), "PrivacyPolicyButton");
 
         settings.soundVolumeSlider.value = 0.25f;
         Assert.Equal(0.25f, SoundManager.Instance.sound2D.volume);
@@ -251,7 +233,7 @@ public class AccountTests
         settings.gamepadSensitivitySlider.value = 4;
         Click(settings, "OnTogglePlayerNames");
         Click(settings, "OnToggleShadowsUp");
-        OpenState("PLAY_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
 
         SceneManager.LoadScene("menu");
         var first = settings;
@@ -270,9 +252,9 @@ public class AccountTests
         Assert.Equal("OFF", settings.nameValueText.text);
         Assert.Equal("HIGH", settings.shadowsValueText.text);
 
-        OpenState("PLAY_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
         Backend.Instance.ServerInfo.serverType = ServerType.TEST;
-        OpenState("SETTINGS_VIEW");
+        TestWorld.OpenState("SETTINGS_VIEW");
         Assert.True(settings.debugButton.activeSelf);
     }
 

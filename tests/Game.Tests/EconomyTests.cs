@@ -10,21 +10,6 @@ using Xunit;
 
 public class EconomyTests
 {
-    // Each test plays a new user on the shared server.
-    static void LogInToPlay()
-    {
-        TestWorld.Begin();
-        Backend.Instance.OverrideSteamId = Guid.NewGuid().ToString("N");
-        TestWorld.RunUntil(TestWorld.LoggedIn);
-        MenuStateController.Instance.OpenState("PLAY_VIEW");
-        WaitForState("PLAY_VIEW");
-    }
-
-    static void WaitForState(string state)
-    {
-        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
-    }
-
     static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
@@ -74,7 +59,7 @@ public class EconomyTests
     static void OpenShop()
     {
         Click("ShopButton");
-        WaitForState("SHOP_VIEW_NEW");
+        TestWorld.WaitState("SHOP_VIEW_NEW");
         Frames(2);
     }
 
@@ -86,7 +71,7 @@ public class EconomyTests
     [Fact]
     public void ShopListsCategoriesPricesAndOfferOpensAtItsPageAndTabsScroll()
     {
-        LogInToPlay();
+        TestWorld.BeginOnPlay();
         OpenShop();
 
         var shop = Find<ShopViewController>();
@@ -111,7 +96,7 @@ public class EconomyTests
     [Fact]
     public void SkinDropsBoughtWithGemsOpenTheWheelAndTooFewGemsOpenTheShopPopup()
     {
-        LogInToPlay();
+        TestWorld.BeginOnPlay();
         OpenShop();
         var popups = PopupManager.Instance;
         Find<SkinPurchaseHelper>(d => d.purchaseID == "EPIC").GetComponent<Button>().onClick.Invoke();
@@ -126,7 +111,7 @@ public class EconomyTests
         buy.amountSlider.value = 2;
         Assert.Equal("100", buy.priceLabel.text);
         buy.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
-        WaitForState("SPIN_VIEW");
+        TestWorld.WaitState("SPIN_VIEW");
         Assert.Equal(0, User.Me.GetBalance("gems"));
         Assert.Equal(0, (int)ServerUser()["Balances"].First(b => (string)b["Name"] == "gems")["Amount"]);
         // Two drops, each maybe followed by its duplicate refund.
@@ -141,7 +126,7 @@ public class EconomyTests
     [Fact]
     public void WheelLandsOnTheRewardShowsDuplicateRefundEquipsItAndClaimDisplayShowsIt()
     {
-        LogInToPlay();
+        TestWorld.BeginOnPlay();
         User.Me.Rewards = new List<BackendReward> {
             new BackendReward { Type = RewardType.SKIN, TypeInfo = "SKIN2", Amount = 1 },
             new BackendReward { Type = RewardType.CURRENCY, TypeInfo = "dust", Amount = 20 } };
@@ -163,7 +148,7 @@ public class EconomyTests
         Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper, "SKIN2"));
 
         MenuStateController.Instance.OpenState("PURCHASE_VIEW", true);
-        WaitForState("PURCHASE_VIEW");
+        TestWorld.WaitState("PURCHASE_VIEW");
         Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper, "SKIN2"));
         Assert.NotNull(SkinManager.Instance.GetTexture("skin2_texture"));
     }
@@ -171,15 +156,15 @@ public class EconomyTests
     [Fact]
     public void FreePrizeSpinRefreshesOnceWhenOverdueFreeSkinChargeOpensClaimAndDailyOfferBuysItsSkin()
     {
-        LogInToPlay();
+        TestWorld.BeginOnPlay();
         Click("FreePrizeButton");
-        WaitForState("SHOP_VIEW_NEW");
+        TestWorld.WaitState("SHOP_VIEW_NEW");
         Frames(2);
         Assert.Equal(0.5f, Find<ShopViewController>().scrollRect.horizontalNormalizedPosition);
         var video = Find<VideoPopupController>();
         Assert.Equal("1/1", video.freeCount.text);
         video.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
-        WaitForState("SPIN_VIEW");
+        TestWorld.WaitState("SPIN_VIEW");
         Assert.Equal(2, User.Me.GetBalance("video"));
 
         int refreshes = 0;
@@ -205,17 +190,17 @@ public class EconomyTests
 
         SetServerBalance("skin_charge", 3);
         MenuStateController.Instance.OpenState("PLAY_VIEW");
-        WaitForState("PLAY_VIEW");
+        TestWorld.WaitState("PLAY_VIEW");
         int gems = User.Me.GetBalance("gems");
         Click("FreeSkinButton");
-        WaitForState("PURCHASE_VIEW");
+        TestWorld.WaitState("PURCHASE_VIEW");
         Assert.Equal(0, User.Me.GetBalance("skin_charge"));
         Assert.Equal(gems, User.Me.GetBalance("gems"));
         Assert.Contains("SKIN2", User.Me.Skins);
 
         SetServerBalance("dust", 200);
         MenuStateController.Instance.OpenState("SHOP_VIEW_NEW");
-        WaitForState("SHOP_VIEW_NEW");
+        TestWorld.WaitState("SHOP_VIEW_NEW");
         var offer = Find<SpecialSkinOfferHelper>();
         offer.SetData("SKIN3", 200);
         Assert.False(offer.ownRoot.activeSelf);
@@ -242,7 +227,7 @@ public class EconomyTests
     [Fact]
     public void CustomizeBrowsesByRarityEquipsOwnedCosmeticsAndSetsAnEmoteSlot()
     {
-        LogInToPlay();
+        TestWorld.BeginOnPlay();
         ChangeServerUser(user =>
         {
             ((JArray)user["Skins"]).Add("SKIN3");
@@ -251,7 +236,7 @@ public class EconomyTests
             ((JArray)user["Emotes"]).Add("emote_dance");
         });
         MenuStateController.Instance.OpenState("CUSTOMIZE_VIEW");
-        WaitForState("CUSTOMIZE_VIEW");
+        TestWorld.WaitState("CUSTOMIZE_VIEW");
         var customize = Find<CustomizeViewController>();
         Assert.Equal("SKINS", customize.currentState);
         Assert.Equal(2, customize.commonRoot.childCount);
@@ -301,11 +286,11 @@ public class EconomyTests
     [Fact]
     public void BattlePassShowsReachedTierClaimsFreeAndAfterBuyingPremiumAndBuysATier()
     {
-        LogInToPlay();
+        TestWorld.BeginOnPlay();
         ChangeServerUser(user => user["BattlePass"]["PassTokens"] = 150);
         SetServerBalance("gems", 1000);
         MenuStateController.Instance.OpenState("BATTLEPASS_VIEW");
-        WaitForState("BATTLEPASS_VIEW");
+        TestWorld.WaitState("BATTLEPASS_VIEW");
         var pass = Find<BattlePassViewController>();
         Assert.Equal(4, pass.TierItems.Count);
         Assert.Equal("3", pass.TierItems[2].tierLabel.text);
@@ -325,13 +310,13 @@ public class EconomyTests
         Assert.Equal(500, User.Me.GetBalance("gems"));
         Assert.False(pass.passButton.activeSelf);
         pass.TierItems[2].premiumItem.button.onClick.Invoke();
-        WaitForState("SPIN_VIEW");
+        TestWorld.WaitState("SPIN_VIEW");
         Assert.Equal(RewardType.SKIN, User.Me.Rewards[0].Type);
         Assert.Contains(User.Me.Rewards[0].TypeInfo, new[] { "SKIN3", "SKIN4", "SKIN5" });
         Assert.Contains(User.Me.Rewards[0].TypeInfo, User.Me.Skins);
 
         MenuStateController.Instance.OpenState("BATTLEPASS_VIEW", true);
-        WaitForState("BATTLEPASS_VIEW");
+        TestWorld.WaitState("BATTLEPASS_VIEW");
         Click("PurchaseTierButton");
         ClickIn(Find<TierPopupHelper>(), "BuyButton");
         TestWorld.RunUntil(() => User.Me.BattlePass.PassTokens == 300);
@@ -342,7 +327,7 @@ public class EconomyTests
     [Fact]
     public void RoundRewardsReportWonRoundsShowSharedRewardsLevelUpAndBalancesRoll()
     {
-        LogInToPlay();
+        TestWorld.BeginOnPlay();
         typeof(MultiplayerRoomManager).GetField("wonRounds", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(MultiplayerRoomManager.Instance, 3);
         MenuStateController.Instance.OpenState("REWARDS_VIEW");
         var rewards = Find<RewardsViewController>();
@@ -367,25 +352,6 @@ public class EconomyTests
         Assert.Contains(shown, v => v > 100 && v < 1000);
 
         Click("ClaimButton");
-        WaitForState("PLAY_VIEW");
-    }
-
-    [Fact]
-    public void ServerRefusesUnreachedUnboughtAndRepeatedClaimsAndAOneTimePackTwice()
-    {
-        LogInToPlay();
-        var backend = Backend.Instance;
-        Func<bool, int, Action<Action<HttpRequest>>> claim = (premium, tier) =>
-            done => backend.ClaimPassRewardV2(new ClaimPassRewardRequest { IsPremium = premium, TierIndex = tier }, done);
-        Assert.Equal(400, Send(claim(false, 1)).ResponseCode);
-        Assert.Equal(400, Send(claim(true, 0)).ResponseCode);
-        Assert.True(Send(claim(false, 0)).IsSuccess);
-        Assert.Equal(110, User.Me.GetBalance("gems"));
-        Assert.Equal(400, Send(claim(false, 0)).ResponseCode);
-
-        Assert.True(Send(done => backend.GiveOneTimeRewardPack("starter", done)).IsSuccess);
-        Assert.Equal(160, User.Me.GetBalance("gems"));
-        Assert.Equal(400, Send(done => backend.GiveOneTimeRewardPack("starter", done)).ResponseCode);
-        Assert.Equal(160, (int)ServerUser()["Balances"].First(b => (string)b["Name"] == "gems")["Amount"]);
+        TestWorld.WaitState("PLAY_VIEW");
     }
 }

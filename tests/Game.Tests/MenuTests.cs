@@ -8,11 +8,6 @@ public class MenuTests
 {
     static MenuStateController Menu => MenuStateController.Instance;
 
-    static void Settle(string state)
-    {
-        TestWorld.RunUntil(() => Menu.GetCurrentState() == state && !Menu.IsOpeningState);
-    }
-
     static GameObject Screen(string state)
     {
         foreach (MenuState s in Menu.menuStateRoot.GetComponentsInChildren<MenuState>(true))
@@ -29,15 +24,6 @@ public class MenuTests
         Input.SetKey(key, false);
     }
 
-    // Logged in, on PLAY_VIEW, opened through LOGIN_VIEW's link.
-    static void BeginOnPlay()
-    {
-        TestWorld.Begin();
-        TestWorld.RunUntil(TestWorld.LoggedIn);
-        Screen("LOGIN_VIEW").GetComponentInChildren<MenuLink>().ActivateLink();
-        Settle("PLAY_VIEW");
-    }
-
     [Fact]
     public void TabOpensScreenAndEscapeAndBackLinkReturnThroughTheHierarchy()
     {
@@ -46,7 +32,7 @@ public class MenuTests
         MenuStateController.OnStateChanged += changed;
         try
         {
-            BeginOnPlay();
+            TestWorld.BeginOnPlay();
             var tabs = new GameObject("Tabs").AddComponent<TabController>();
             tabs.buttonRoot = tabs.transform;
             tabs.selectedColor = Color.red;
@@ -56,13 +42,13 @@ public class MenuTests
             tab.bg = tab.gameObject.AddComponent<Image>();
 
             tab.OnTabButton();
-            Settle("DEBUG_VIEW");
+            TestWorld.WaitState("DEBUG_VIEW");
             Assert.True(Screen("DEBUG_VIEW").activeSelf);
             Assert.False(Screen("PLAY_VIEW").activeSelf);
             Assert.Equal(Color.red, tab.bg.color);
 
             Press(KeyCode.Escape);
-            Settle("PLAY_VIEW");
+            TestWorld.WaitState("PLAY_VIEW");
             Assert.True(Screen("PLAY_VIEW").activeSelf);
             Assert.False(Screen("DEBUG_VIEW").activeSelf);
 
@@ -72,9 +58,9 @@ public class MenuTests
             Assert.Equal("PLAY_VIEW", Menu.GetCurrentState());
 
             tab.OnTabButton();
-            Settle("DEBUG_VIEW");
+            TestWorld.WaitState("DEBUG_VIEW");
             Screen("DEBUG_VIEW").transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
-            Settle("PLAY_VIEW");
+            TestWorld.WaitState("PLAY_VIEW");
             Assert.False(Screen("DEBUG_VIEW").activeSelf);
             Assert.Equal(new[] { "LOGIN_VIEW", "PLAY_VIEW", "DEBUG_VIEW", "PLAY_VIEW", "DEBUG_VIEW", "PLAY_VIEW" }, changes.ToArray());
         }
@@ -87,11 +73,11 @@ public class MenuTests
     [Fact]
     public void EarlierStateCutsTheBackStackTournamentRedirectsPlayAndRefreshReloadsTheScreen()
     {
-        BeginOnPlay();
+        TestWorld.BeginOnPlay();
         Menu.OpenState("DEBUG_VIEW");
-        Settle("DEBUG_VIEW");
+        TestWorld.WaitState("DEBUG_VIEW");
         Menu.OpenState("LOGIN_VIEW");
-        Settle("LOGIN_VIEW");
+        TestWorld.WaitState("LOGIN_VIEW");
         // Nothing left above LOGIN_VIEW to go back to.
         Menu.BackInHierarchy();
         PlayerLoop.Step();
@@ -101,7 +87,7 @@ public class MenuTests
         try
         {
             Menu.OpenState("PLAY_VIEW");
-            Settle("TOURNAMENT_HUB_VIEW");
+            TestWorld.WaitState("TOURNAMENT_HUB_VIEW");
             Assert.True(Screen("TOURNAMENT_HUB_VIEW").activeSelf);
             Assert.False(Screen("LOGIN_VIEW").activeSelf);
         }
@@ -111,7 +97,7 @@ public class MenuTests
         }
 
         Menu.OpenState("PLAY_VIEW");
-        Settle("PLAY_VIEW");
+        TestWorld.WaitState("PLAY_VIEW");
         User.Me.Username = "Renamed";
         Menu.Refresh();
         Assert.Equal("Renamed", UnityEngine.Object.FindObjectOfType<PlayViewController>().playerName.text);
@@ -119,22 +105,22 @@ public class MenuTests
     [Fact]
     public void WhileAScreenSlidesInOtherOpensAndBackAreRefusedUnlessForced()
     {
-        BeginOnPlay();
+        TestWorld.BeginOnPlay();
         Menu.OpenState("DEBUG_VIEW");
         Menu.OpenState("LOGIN_VIEW");
         Menu.BackInHierarchy();
         Assert.Equal("DEBUG_VIEW", Menu.GetCurrentState());
         Menu.BackInHierarchy(true);
-        Settle("PLAY_VIEW");
+        TestWorld.WaitState("PLAY_VIEW");
         Assert.False(Screen("DEBUG_VIEW").activeSelf);
     }
 
     [Fact]
     public void PopupLoadsOnceShowsShadowAndEscapeClosesItBeforeTheMenuGoesBackButNotAWaitPopup()
     {
-        BeginOnPlay();
+        TestWorld.BeginOnPlay();
         Menu.OpenState("DEBUG_VIEW");
-        Settle("DEBUG_VIEW");
+        TestWorld.WaitState("DEBUG_VIEW");
         var popups = PopupManager.Instance;
         PopupController info = popups.OpenPopup("InfoPopup");
         info.SetHeaderAndContent("Header", "Text");
@@ -163,7 +149,7 @@ public class MenuTests
         info.Close();
         TestWorld.RunUntil(() => !info.gameObject.activeSelf);
         Press(KeyCode.Escape);
-        Settle("PLAY_VIEW");
+        TestWorld.WaitState("PLAY_VIEW");
         // On PLAY_VIEW, which blocks back, Escape asks whether to quit instead.
         Press(KeyCode.Escape);
         Assert.True(popups.IsPopupOpen("ExitPopup"));

@@ -49,14 +49,6 @@ public class PartyTests
         }
     }
 
-    public static void OpenPlayView()
-    {
-        TestWorld.Begin();
-        TestWorld.RunUntil(TestWorld.LoggedIn);
-        UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
-        WaitState("PLAY_VIEW");
-    }
-
     public static void WaitState(string state, Peer peer = null)
     {
         TestWorld.RunUntil(() =>
@@ -82,11 +74,6 @@ public class PartyTests
         return UnityEngine.Object.FindObjectOfType<PartyViewController>();
     }
 
-    public static PopupController Popup(string id)
-    {
-        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
-    }
-
     static string[] Names(PartyViewController view)
     {
         return view.itemRoot.GetComponentsInChildren<PlayerItemHelper>().Select(i => i.name.text).OrderBy(n => n).ToArray();
@@ -95,7 +82,7 @@ public class PartyTests
     [Fact]
     public void CreateButtonMakesPartyRoomAndPartyViewShowsCodeVersionAndServer()
     {
-        OpenPlayView();
+        TestWorld.BeginOnPlay();
         Click("PartyButton");
         WaitState("PARTY_INIT");
         Click("CreateButton");
@@ -114,7 +101,7 @@ public class PartyTests
     [Fact]
     public void CodeJoinsTheSameRoomWrongCodeShowsErrorAndLostConnectionRejoins()
     {
-        OpenPlayView();
+        TestWorld.BeginOnPlay();
         using (var peer = new Peer("Host"))
         {
             peer.As(() => peer.Manager.CreateParty());
@@ -126,7 +113,7 @@ public class PartyTests
             init.codeField.text = "1";
             Click("JoinButton");
             TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("InfoPopup") && !PopupManager.Instance.IsPopupOpen("WaitPopup"));
-            Assert.Equal("JOIN_PARTY_ERROR", Popup("InfoPopup").content.text);
+            Assert.Equal("JOIN_PARTY_ERROR", TestWorld.Popup("InfoPopup").content.text);
             Assert.Equal("PARTY_INIT", MenuStateController.Instance.GetCurrentState());
 
             init.codeField.text = peer.Manager.GetPartyCode();
@@ -148,7 +135,7 @@ public class PartyTests
     [Fact]
     public void LobbyListsPlayersMasterAloneCannotStartHandsMasterBackAndKickedPlayerLeaves()
     {
-        OpenPlayView();
+        TestWorld.BeginOnPlay();
         using (var peer = new Peer("Host"))
         {
             peer.As(() => peer.Manager.CreateParty());
@@ -170,7 +157,7 @@ public class PartyTests
             Assert.Equal(me + "(HOST)", Names(view)[0]);
             Click("StartButton");
             TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("InfoPopup"));
-            Assert.Equal("AT_LEAST_TWO_PLAYERS", Popup("InfoPopup").content.text);
+            Assert.Equal("AT_LEAST_TWO_PLAYERS", TestWorld.Popup("InfoPopup").content.text);
 
             // Back in the room, the recorded party master gets the master client back.
             peer.As(() => peer.Manager.ReconnectToParty());
@@ -191,7 +178,7 @@ public class PartyTests
     [Fact]
     public void StartedPartyPlaysARoundAndIsMadeAgainOnTheNextPartyInit()
     {
-        OpenPlayView();
+        TestWorld.BeginOnPlay();
         using (var peer = new Peer("Guest"))
         {
             Click("PartyButton");
@@ -212,7 +199,7 @@ public class PartyTests
             MultiplayerRoomManager.Instance.ManualLeave();
             TestWorld.RunUntil(() => MenuStateController.Instance != null);
             MenuStateController.Instance.OpenState("PARTY_INIT");
-            Assert.Equal("RECONNECTING_TO_PARTY", Popup("WaitPopup").header.text);
+            Assert.Equal("RECONNECTING_TO_PARTY", TestWorld.Popup("WaitPopup").header.text);
             Assert.False(MultiplayerRoomManager.Instance.CheckPartyNext());
             view = OpenPartyView();
             Assert.Equal(code, view.partyCode.text);

@@ -13,7 +13,7 @@ public class RoundTests
     static QuantumGame PlayRound()
     {
         PartyTests.Click("PlayButton");
-        PartyTests.WaitState("MATCHMAKING");
+        TestWorld.WaitState("MATCHMAKING");
         TestWorld.RunUntil(() => QuantumRunner.Default != null && SceneManager.GetActiveScene().name == "level1_race", 30);
         return QuantumRunner.Default.Game;
     }
@@ -21,20 +21,20 @@ public class RoundTests
     [Fact]
     public void PlayConnectsShowsStatusCancelGoesBackAndAFullCountdownStartsTheLevelWithSavedLooks()
     {
-        PartyTests.OpenPlayView();
+        TestWorld.BeginOnPlay();
         PlayerPrefs.SetString("USER_EMOTE0", "emote_gg");
         PlayerPrefs.SetString("USER_FOOTSTEPS", "footsteps_smoke");
         PartyTests.Click("PlayButton");
-        PartyTests.WaitState("MATCHMAKING");
+        TestWorld.WaitState("MATCHMAKING");
         var matchmaking = Object.FindObjectOfType<MatchmakingMenuController>();
         TestWorld.RunUntil(() => matchmaking.statusLabel.text == "Players 1/32 - starting in 15s");
         PartyTests.Click("CancelButton");
-        PartyTests.WaitState("PLAY_VIEW");
+        TestWorld.WaitState("PLAY_VIEW");
         Assert.False(MultiplayerRoomManager.GetPhotonClient().IsConnected);
 
         // The pad's cancel: a first press makes the pad the input, the next one cancels.
         PartyTests.Click("PlayButton");
-        PartyTests.WaitState("MATCHMAKING");
+        TestWorld.WaitState("MATCHMAKING");
         var padCancel = KeyCode.Joystick1Button0 + 1;
         UnityEngine.Input.SetJoystickNames("Controller (Xbox One For Windows)");
         try
@@ -50,11 +50,11 @@ public class RoundTests
             UnityEngine.Input.SetKey(padCancel, false);
             UnityEngine.Input.SetJoystickNames();
         }
-        PartyTests.WaitState("PLAY_VIEW");
+        TestWorld.WaitState("PLAY_VIEW");
         Assert.False(MultiplayerRoomManager.GetPhotonClient().IsConnected);
 
         PartyTests.Click("PlayButton");
-        PartyTests.WaitState("MATCHMAKING");
+        TestWorld.WaitState("MATCHMAKING");
         TestWorld.RunUntil(() => MultiplayerRoomManager.GetPhotonClient().InRoom);
         float joined = Time.time;
         TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "LOADING", 30);
@@ -93,7 +93,7 @@ public class RoundTests
     [Fact]
     public unsafe void RoundSendsCameraTurnedInputShowsPlayersEmotesPowerupPingSpectatesAndLeaves()
     {
-        PartyTests.OpenPlayView();
+        TestWorld.BeginOnPlay();
         var game = PlayRound();
         var frame = game.Frames.Verified;
         frame.SetPlayerData(1, new RuntimePlayer { Nickname = "Rival", SkinID = "SKIN1", colorID = "COLOR1", AnimationID = "animation1", FootstepID = "footsteps_smoke" });
@@ -161,9 +161,9 @@ public class RoundTests
         Assert.Null(QuantumRunner.Default);
 
         // The next match starts with nobody out.
-        PartyTests.WaitState("REWARDS_VIEW");
+        TestWorld.WaitState("REWARDS_VIEW");
         MenuStateController.Instance.OpenState("PLAY_VIEW");
-        PartyTests.WaitState("PLAY_VIEW");
+        TestWorld.WaitState("PLAY_VIEW");
         PlayRound();
         Assert.False(GameTargetManager.Instance.IsEliminated());
     }
@@ -204,7 +204,7 @@ public class RoundTests
     [Fact]
     public void QualifiedPlayerGoesOnToTheNextRoundAndAPlayerOutGoesBackToTheMenu()
     {
-        PartyTests.OpenPlayView();
+        TestWorld.BeginOnPlay();
         PlayRound();
         var game = PlayingWithRival();
         // Two qualify: the round's tiles, then the next round's level.
@@ -223,7 +223,7 @@ public class RoundTests
         Assert.Null(QuantumRunner.Default);
         Assert.Equal(1, MultiplayerRoomManager.Instance.GetWonRounds());
         Assert.Equal("REWARDS_VIEW", MenuStateController.defaultMenuState);
-        PartyTests.WaitState("REWARDS_VIEW");
+        TestWorld.WaitState("REWARDS_VIEW");
         var rewards = Object.FindObjectOfType<RewardsViewController>();
         TestWorld.RunUntil(() => rewards.rewardRoot.activeSelf);
         Assert.Equal("+" + User.Me.Experience, rewards.xpCount.text);

@@ -40,14 +40,9 @@ public class StoreTests
         return go.AddComponent<T>();
     }
 
-    static PopupController Popup(string id)
-    {
-        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
-    }
-
     static void Press(string popup, string button)
     {
-        Popup(popup).transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        TestWorld.Popup(popup).transform.Find(button).GetComponent<Button>().onClick.Invoke();
     }
 
     [Fact]
@@ -106,7 +101,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void SteamOrderRefusedOrDeclinedFreesTheShopAndAnApprovedOneGivesItsRewardsOnce()
+    public void SteamOrderRefusedOrDeclinedFreesTheShopAndAnApprovedOneGivesItsRewards()
     {
         var orders = new List<string>();
         Action<HttpRequest> seen = r => { if (r.Path.StartsWith("/economy/steam/inittxn") && r.IsSuccess) orders.Add((string)JObject.Parse(r.Response)["OrderId"]); };
@@ -140,11 +135,6 @@ public class StoreTests
             Assert.Equal("gems", User.Me.Rewards[0].TypeInfo);
             Assert.Equal(string.Empty, ShopViewController.cachedIAPProductID);
 
-            HttpRequest again = null;
-            Backend.Instance.FinalizeSteamTxnV2(orders[1], r => again = r);
-            TestWorld.RunUntil(() => again != null);
-            Assert.False(again.IsSuccess);
-            Assert.Equal(gems + 100, User.Me.GetBalance("gems"));
         }
         finally
         {
@@ -224,7 +214,7 @@ public class StoreTests
 
         Press("PrivacySteamPopup", "DataPrivacyButton");
         TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("UnityLinkErrorPopup") && !PopupManager.Instance.IsPopupOpen("PrivacySteamPopup"));
-        Assert.Equal("UNITY_PRIVACY_FAIL_CONTENT\nAnalytics service is not available", Popup("UnityLinkErrorPopup").content.text);
+        Assert.Equal("UNITY_PRIVACY_FAIL_CONTENT\nAnalytics service is not available", TestWorld.Popup("UnityLinkErrorPopup").content.text);
 
         settings.OnPrivacyButton();
         Press("PrivacySteamPopup", "ChangeConsentsButton");

@@ -2,9 +2,11 @@
 // backend stand-in runs in-process on a free loopback port. Tests run one at a time.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -61,5 +63,31 @@ public static class TestWorld
     public static void RunUntil(Func<bool> condition, double seconds = 20)
     {
         Assert.True(PlayerLoop.RunUntil(condition, seconds), "condition not reached in time");
+    }
+
+    // The menu on this screen, once it has slid in.
+    public static void WaitState(string state)
+    {
+        RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
+    }
+
+    public static void OpenState(string state)
+    {
+        MenuStateController.Instance.OpenState(state);
+        WaitState(state);
+    }
+
+    // Logged in, on PLAY_VIEW, opened through LOGIN_VIEW's link.
+    public static void BeginOnPlay()
+    {
+        Begin();
+        RunUntil(LoggedIn);
+        UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
+        WaitState("PLAY_VIEW");
+    }
+
+    public static PopupController Popup(string id)
+    {
+        return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);
     }
 }

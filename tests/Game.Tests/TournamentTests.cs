@@ -27,20 +27,9 @@ public class TournamentTests
         TestWorld.RunUntil(() => BackboneManager.IsUserLoggedIn);
     }
 
-    static void OpenState(string state)
-    {
-        MenuStateController.Instance.OpenState(state);
-        WaitForState(state);
-    }
-
-    static void WaitForState(string state)
-    {
-        TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == state && !MenuStateController.Instance.IsOpeningState);
-    }
-
     static GUITournamentHubScreen OpenedHub()
     {
-        WaitForState("TOURNAMENT_HUB_VIEW");
+        TestWorld.WaitState("TOURNAMENT_HUB_VIEW");
         var hub = Object.FindObjectOfType<GUITournamentHubScreen>();
         TestWorld.RunUntil(() => hub.IsInitialized);
         return hub;
@@ -128,7 +117,7 @@ public class TournamentTests
         TestWorld.Begin();
         typeof(BackboneIntegration).GetField("isEarlyAccessEnabled", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
         TestWorld.RunUntil(TestWorld.LoggedIn);
-        OpenState("TOURNAMENT_LIST_VIEW");
+        TestWorld.OpenState("TOURNAMENT_LIST_VIEW");
         var screen = Object.FindObjectOfType<GUITournamentListScreen>();
         var code = Child(screen, "EarlyAccess/Code").GetComponent<TMP_InputField>();
         Assert.True(code.gameObject.activeInHierarchy);
@@ -153,7 +142,7 @@ public class TournamentTests
         TestWorld.Begin();
         BackboneIntegration.requiredLevel = 1000;
         TestWorld.RunUntil(TestWorld.LoggedIn);
-        OpenState("PLAY_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
         var button = Object.FindObjectOfType<GUITournamentButtonController>();
         RunFor(2);
         Assert.True(Child(button, "Lock").activeSelf);
@@ -173,9 +162,9 @@ public class TournamentTests
     public void ListShowsPremiumUpcomingAndFinishedOfThePlayersRegionAndAnItemOpensItsHub()
     {
         BeginSignedIn();
-        OpenState("PLAY_VIEW");
+        TestWorld.OpenState("PLAY_VIEW");
         Object.FindObjectOfType<PlayViewController>().OnTournamentButton();
-        WaitForState("TOURNAMENT_LIST_VIEW");
+        TestWorld.WaitState("TOURNAMENT_LIST_VIEW");
         var screen = Object.FindObjectOfType<GUITournamentListScreen>();
         Func<string[]> names = () => Shown<GUITournamentListItem>(screen).Select(item => Text(item, "Info/Name")).ToArray();
         TestWorld.RunUntil(() => Child(screen, "Scroll").activeSelf);
@@ -318,7 +307,7 @@ public class TournamentTests
         Click(hubInvites().Single(row => Text(row, "Message").Contains("Ivo#")), "Decline");
         TestWorld.RunUntil(() => hubInvites().Count == 1);
 
-        OpenState("TOURNAMENT_INVITES_VIEW");
+        TestWorld.OpenState("TOURNAMENT_INVITES_VIEW");
         var screen = Object.FindObjectOfType<GUITournamentInvitesScreen>();
         TestWorld.RunUntil(() => Shown<GUITournamentPartyInviteListItem>(screen).Count == 1);
         Assert.Equal("Duo Cup", Text(Shown<GUITournamentPartyInviteListItem>(screen)[0], "Info/Name"));
@@ -342,7 +331,7 @@ public class TournamentTests
         Assert.True(service.SubmitGameSession(game, null));
         service.Tick(DateTime.UtcNow.AddDays(1));
 
-        OpenState("TOURNAMENT_STATS_VIEW");
+        TestWorld.OpenState("TOURNAMENT_STATS_VIEW");
         var screen = Object.FindObjectOfType<GUITournamentSeasonStatsScreen>();
         TestWorld.RunUntil(() => Child(screen, "Stats").activeSelf);
         Func<string, string> stat = path => Child(screen, path).GetComponent<Text>().text;
