@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -33,24 +34,17 @@ public class MenuTests
         try
         {
             TestWorld.BeginOnPlay();
-            var tabs = new GameObject("Tabs").AddComponent<TabController>();
-            tabs.buttonRoot = tabs.transform;
-            tabs.selectedColor = Color.red;
-            var tab = new GameObject("DebugTab").AddComponent<TabButtonHelper>();
-            tab.transform.SetParent(tabs.transform);
-            tab.menuState = "DEBUG_VIEW";
-            tab.bg = tab.gameObject.AddComponent<Image>();
-
-            tab.OnTabButton();
-            TestWorld.WaitState("DEBUG_VIEW");
-            Assert.True(Screen("DEBUG_VIEW").activeSelf);
+            var tab = UnityEngine.Object.FindObjectsOfType<TabButtonHelper>().First(t => t.menuState == "RANKING_VIEW");
+            tab.GetComponent<Button>().onClick.Invoke();
+            TestWorld.WaitState("RANKING_VIEW");
+            Assert.True(Screen("RANKING_VIEW").activeSelf);
             Assert.False(Screen("PLAY_VIEW").activeSelf);
-            Assert.Equal(Color.red, tab.bg.color);
+            Assert.Equal(Color.white, tab.bg.color);
 
             Press(KeyCode.Escape);
             TestWorld.WaitState("PLAY_VIEW");
             Assert.True(Screen("PLAY_VIEW").activeSelf);
-            Assert.False(Screen("DEBUG_VIEW").activeSelf);
+            Assert.False(Screen("RANKING_VIEW").activeSelf);
 
             // PLAY_VIEW blocks back: Escape there leaves the menu where it is.
             Press(KeyCode.Escape);
@@ -58,11 +52,11 @@ public class MenuTests
             Assert.Equal("PLAY_VIEW", Menu.GetCurrentState());
 
             tab.OnTabButton();
-            TestWorld.WaitState("DEBUG_VIEW");
-            Screen("DEBUG_VIEW").transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
+            TestWorld.WaitState("RANKING_VIEW");
+            Screen("RANKING_VIEW").transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
             TestWorld.WaitState("PLAY_VIEW");
-            Assert.False(Screen("DEBUG_VIEW").activeSelf);
-            Assert.Equal(new[] { "LOGIN_VIEW", "PLAY_VIEW", "DEBUG_VIEW", "PLAY_VIEW", "DEBUG_VIEW", "PLAY_VIEW" }, changes.ToArray());
+            Assert.False(Screen("RANKING_VIEW").activeSelf);
+            Assert.Equal(new[] { "LOGIN_VIEW", "PLAY_VIEW", "RANKING_VIEW", "PLAY_VIEW", "RANKING_VIEW", "PLAY_VIEW" }, changes.ToArray());
         }
         finally
         {

@@ -257,10 +257,7 @@ public class StoreTests
         var padY = KeyCode.Joystick1Button0 + 3;
         try
         {
-            TestWorld.Begin();
-            TestWorld.RunUntil(TestWorld.LoggedIn);
-            UnityEngine.Object.FindObjectOfType<MenuLink>().GetComponent<Button>().onClick.Invoke();
-            TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PLAY_VIEW" && !MenuStateController.Instance.IsOpeningState);
+            TestWorld.BeginOnPlay();
             var input = InputHandler.Instance;
             var changes = new List<ControllerType>();
             input.OnControllerChanged += changes.Add;
