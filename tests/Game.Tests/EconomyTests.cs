@@ -302,6 +302,9 @@ public class EconomyTests
         TestWorld.RunUntil(() => User.Me.GetBalance("dust") == 20);
         Assert.True(pass.TierItems[1].freeItem.claimedRoot.activeSelf);
         Assert.Equal(new[] { 1 }, User.Me.BattlePass.FreePassRewards);
+        pass.TierItems[2].premiumItem.button.onClick.Invoke();
+        var notice = NotificationManager.Instance.notification;
+        Assert.Equal("PASS_CLAIM_NOTIFICATION", notice.GetComponentInChildren<TextMeshProUGUI>().text);
 
         Click("PassButton");
         ClickIn(Find<BattlePassPopupHelper>(), "BuyButton");
