@@ -175,14 +175,8 @@ public abstract class AnalyticsCollector<T> : MonoSingleton<AnalyticsCollector<T
                 var timer = new Stopwatch();
                 timer.Start();
                 // copy list and empty current -> file contains the events as the list contained when SaveFile was called
-                string json;
-                lock (lockObject)
-                {
-                    // Serializing and swapping the list under the same lock means events added
-                    // meanwhile go into the new list, not the file.
-                    json = SerializePacket();
-                    currentData = new List<T>();
-                }
+                string json = SerializePacket();
+                currentData = new List<T>();
                 return Task.Run(() =>
                 {
                     File.WriteAllText(filename, json);

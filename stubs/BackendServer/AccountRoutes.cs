@@ -18,7 +18,8 @@ public partial class BackendServer
 
     partial void AccountRoutes()
     {
-        news = JArray.Parse(File.ReadAllText(FindDataFile("News.json")));
+        using (var reader = new StreamReader(typeof(BackendServer).Assembly.GetManifestResourceStream("News.json")))
+            news = JArray.Parse(reader.ReadToEnd());
         defaultUser["AvailableNewsVersion"] = news.Count;
         Route(@"^/user/update$", r => ChangeName(r, 0));
         Route(@"^/user/updateusername$", r => ChangeName(r, NameChangePrice));

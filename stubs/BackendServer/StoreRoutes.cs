@@ -1,6 +1,6 @@
-// The game server stand-in's store paths: Steam prices and orders (an order is paid only when the Steam
-// overlay's answer approves it, and gives its purchase's rewards once), and the analytics upload, kept as
-// it came once its hash holds.
+// The game server stand-in's store paths: Steam prices and orders (an order is paid only once the player
+// approves it in the Steam overlay, which only a test's ApproveSteamOrder does here, and gives its
+// purchase's rewards once), and the analytics upload, kept as it came once its hash holds.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -11,9 +11,16 @@ public partial class BackendServer
 {
     const string AnalyticsSecret = "ANALYTICS_SECRET_PLACEHOLDER";
 
-    // Open Steam orders: the order id and the purchase it names.
-    readonly Dictionary<string, string> steamOrders = new Dictionary<string, string>();
+    // Open Steam orders by id: the purchase, its buyer and whether the overlay approved it.
+    readonly Dictionary<string, JObject> steamOrders = new Dictionary<string, JObject>();
     long nextSteamOrder = 1000;
+
+    // For tests only: the player approves the order in the Steam overlay.
+    public void ApproveSteamOrder(string order)
+    {
+        lock (steamOrders)
+            steamOrders[order]["Approved"] = true;
+    }
 
     partial void StoreRoutes()
     {
@@ -44,27 +51,31 @@ public partial class BackendServer
     {
         string name = Arg(request, 1) ?? (string)JObject.Parse(request.Body)["IapName"];
         var item = shared["PurchasableItems"].FirstOrDefault(i => (string)i["id"] == name);
-        if (FindUser(request) == null)
+        JObject user = FindUser(request);
+        if (user == null)
             return Text(401, "UNAUTHORIZED");
         if (item == null || !item["prices"].Any(p => (string)p["currency"] == "iap"))
             return Text(400, "NO_ITEM");
         lock (steamOrders)
         {
             string order = (nextSteamOrder++).ToString();
-            steamOrders[order] = name;
+            steamOrders[order] = new JObject { ["Name"] = name, ["UserId"] = user["Id"], ["Approved"] = false };
             return Text(200, new JObject { ["OrderId"] = order }.ToString(Formatting.None));
         }
     }
 
     string FinalizeSteamTxn(JObject user, JArray rewards, string order)
     {
-        string name;
+        JObject open;
         lock (steamOrders)
         {
-            if (!steamOrders.TryGetValue(order, out name))
+            if (!steamOrders.TryGetValue(order, out open) || (int)open["UserId"] != (int)user["Id"])
                 return "NO_ORDER";
+            if (!(bool)open["Approved"])
+                return "NOT_APPROVED";
             steamOrders.Remove(order);
         }
+        string name = (string)open["Name"];
         var item = shared["PurchasableItems"].First(i => (string)i["id"] == name);
         foreach (var reward in item["rewards"])
             Give(user, rewards, (string)reward["type"], (string)reward["typeInfo"], dice.Next((int)reward["min"], (int)reward["max"] + 1));

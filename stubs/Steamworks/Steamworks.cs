@@ -137,6 +137,13 @@ namespace Steamworks
             SignInForTest(0, null);
         }
 
+        // Each play session starts with no callback registered or waiting and no test user signed in.
+        [UnityEngine.RuntimeInitializeOnLoadMethod(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+        private static void ResetForPlaySession()
+        {
+            Shutdown();
+        }
+
         // For tests only: a running Steam client with this user signed in, until Shutdown.
         public static void SignInForTest(ulong steamId, string persona)
         {

@@ -129,6 +129,7 @@ public class StoreTests
 
             tile.BuyItem();
             TestWorld.RunUntil(() => orders.Count == 2);
+            TestWorld.Server.ApproveSteamOrder(orders[1]);
             SteamAPI.PostCallbackForTest(new MicroTxnAuthorizationResponse_t { m_ulOrderID = ulong.Parse(orders[1]), m_bAuthorized = 1 });
             TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("PurchaseCompletePopup"));
             Assert.Equal(gems + 100, User.Me.GetBalance("gems"));

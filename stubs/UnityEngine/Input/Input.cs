@@ -13,6 +13,17 @@ namespace UnityEngine
 
         public static Vector2 mouseScrollDelta { get; set; }
 
+        // Each play session starts with nothing pressed and no joystick plugged in.
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+        static void Release()
+        {
+            held.Clear();
+            axes.Clear();
+            buttons.Clear();
+            joysticks = new string[0];
+            mouseScrollDelta = Vector2.zero;
+        }
+
         // A button of joystick k (JoystickkButtonN) is also button N of any joystick (JoystickButtonN), as in Unity.
         public static void SetKey(KeyCode key, bool down)
         {
