@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using Quantum;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -263,11 +263,6 @@ public class AccountTests
         control.GetComponent<UIButton>().OnDrag(new PointerEventData { delta = by * Screen.height / 720f });
     }
 
-    static RectTransform NewRect()
-    {
-        return new GameObject("Control").AddComponent<RectTransform>();
-    }
-
     [Fact]
     public void TouchControlsSavePlacesAndButtonSizeThatTheMatchHudReadsBack()
     {
@@ -279,27 +274,26 @@ public class AccountTests
         Assert.Equal(new Vector2(150, 150), controls.controlVisual.anchoredPosition);
 
         Drag(controls.controlVisual, new Vector2(60, 30));
+        Click(controls, "ResetButton");
+        PlayerLoop.Step();
+        Assert.Equal(new Vector2(150, 150), controls.controlVisual.anchoredPosition);
+        Assert.Equal(1f, PlayerPrefs.GetFloat("BUTTON_SIZE", 0));
+
+        Drag(controls.controlVisual, new Vector2(60, 30));
         Drag(controls.jumpVisual, new Vector2(-40, 50));
         Drag(controls.emoteVisual, new Vector2(-1000, 0));
         controls.buttonSizeSlider.value = 1.25f;
         Assert.Equal(new Vector3(1.25f, 1.25f, 1.25f), controls.jumpVisual.localScale);
 
-        var hudObject = new GameObject("HUD");
-        hudObject.SetActive(false);
-        var hud = hudObject.AddComponent<UIController>();
-        hud.control_thumbstick = NewRect();
-        hud.control_jumpButton = NewRect();
-        hud.control_emoteButton = NewRect();
-        hud.emoteSelectRoot = NewRect().gameObject;
-        typeof(UIController).GetMethod("InitControls", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hud, null);
+        // The match's HUD lays its controls out as saved.
+        TestWorld.OpenState("PLAY_VIEW");
+        PartyTests.Click("PlayButton");
+        TestWorld.RunUntil(() => QuantumRunner.Default != null && UIController.Instance != null, 30);
+        PlayerLoop.Step();
+        var hud = UIController.Instance;
         Assert.Equal(new Vector2(210, 180), hud.control_thumbstick.anchoredPosition);
         Assert.Equal(new Vector2(-190, 200), hud.control_jumpButton.anchoredPosition);
         Assert.Equal(new Vector2(-590, 355), hud.control_emoteButton.anchoredPosition);
         Assert.Equal(new Vector3(1.25f, 1.25f, 1.25f), hud.control_jumpButton.localScale);
-
-        Click(controls, "ResetButton");
-        PlayerLoop.Step();
-        Assert.Equal(new Vector2(150, 150), controls.controlVisual.anchoredPosition);
-        Assert.Equal(1f, PlayerPrefs.GetFloat("BUTTON_SIZE", 0));
     }
 }

@@ -288,7 +288,6 @@ public class EconomyTests
     {
         TestWorld.BeginOnPlay();
         ChangeServerUser(user => user["BattlePass"]["PassTokens"] = 150);
-        SetServerBalance("gems", 1000);
         MenuStateController.Instance.OpenState("BATTLEPASS_VIEW");
         TestWorld.WaitState("BATTLEPASS_VIEW");
         var pass = Find<BattlePassViewController>();
@@ -306,7 +305,13 @@ public class EconomyTests
         var notice = NotificationManager.Instance.notification;
         Assert.Equal("PASS_CLAIM_NOTIFICATION", notice.GetComponentInChildren<TextMeshProUGUI>().text);
 
+        // 100 gems are short of the pass: the shop opens instead.
         Click("PassButton");
+        ClickIn(Find<BattlePassPopupHelper>(), "BuyButton");
+        Assert.True(PopupManager.Instance.IsPopupOpen("ShopPopup"));
+        Assert.False(User.Me.BattlePass.HasPurchased);
+        PopupManager.Instance.ClosePopup("ShopPopup");
+        SetServerBalance("gems", 1000);
         ClickIn(Find<BattlePassPopupHelper>(), "BuyButton");
         TestWorld.RunUntil(() => User.Me.BattlePass.HasPurchased);
         Frames(1);

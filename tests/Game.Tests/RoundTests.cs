@@ -96,7 +96,7 @@ public class RoundTests
         TestWorld.BeginOnPlay();
         var game = PlayRound();
         var frame = game.Frames.Verified;
-        frame.SetPlayerData(1, new RuntimePlayer { Nickname = "Rival", SkinID = "SKIN1", colorID = "COLOR1", AnimationID = "animation1", FootstepID = "footsteps_smoke" });
+        frame.SetPlayerData(1, new RuntimePlayer { Nickname = "Rivål", SkinID = "SKIN1", colorID = "COLOR1", AnimationID = "animation1", FootstepID = "footsteps_smoke" });
         var local = AddPlayer(frame, 0, new FallGirl { Sliding = true });
         AddPlayer(frame, 1, new FallGirl());
         TestWorld.RunUntil(() => ViewOf(0) != null && ViewOf(1) != null && GameTargetManager.Instance.GetTarget() == ViewOf(0));
@@ -104,7 +104,7 @@ public class RoundTests
 
         var ui = UIController.Instance;
         var tags = ui.playerNameRoot.GetComponentsInChildren<PlayerNameHelper>().Select(t => t.GetComponent<TextMeshProUGUI>().text).OrderBy(t => t);
-        Assert.Equal(new[] { "Player", "Rival" }, tags);
+        Assert.Equal(new[] { "Player", "Rivl" }, tags);
         var skin = ViewOf(0).skinHelper;
         Assert.True(skin.transform.Find("SKIN1").gameObject.activeSelf);
         Assert.Equal(Animator.StringToHash("Slide"), skin.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);

@@ -88,11 +88,16 @@ public class StoreTests
     }
 
     [Fact]
-    public void ShopShowsTheFixedPricesWithoutSteamAndTheBackendsWithSteam()
+    public void ShopShowsTheFixedPricesAndSellsNothingWithoutSteamAndTheBackendsPricesWithSteam()
     {
         TestWorld.Begin();
         TestWorld.RunUntil(TestWorld.LoggedIn);
-        Assert.Equal("€2.00", OpenShopAt("gem_pack1").priceLabel.text);
+        var tile = OpenShopAt("gem_pack1");
+        Assert.Equal("€2.00", tile.priceLabel.text);
+        // Without Steam nothing can be bought for money.
+        tile.BuyItem();
+        Assert.Equal(string.Empty, ShopViewController.cachedIAPProductID);
+        Assert.False(PopupManager.Instance.IsPopupOpen("WaitPopup"));
 
         TestWorld.Begin();
         SteamUp(76561198000000043, "Tester");
