@@ -170,17 +170,12 @@ public class MenuTests
         TestWorld.Begin();
         PlayerPrefs.SetFloat("SOUND_VOLUME", 0.4f);
         PlayerPrefs.SetFloat("MUSIC_VOLUME", 0.3f);
-        var level = new LevelDef { sceneName = "menu" };
-        var levelClip = Resources.Load<AudioClip>("Music/LEVEL");
-        MusicManager.Instance.levelMusics.Add(new MusicManager.MusicDef { level = level, clip = levelClip });
         TestWorld.RunUntil(TestWorld.LoggedIn);
 
         AudioSource music = MusicManager.Instance.audioSource;
         Assert.True(music.isPlaying);
         Assert.Same(MusicManager.Instance.menuMusic, music.clip);
         Assert.Equal(0.3f, music.volume);
-        QuantumEvent.Dispatcher.Publish(new Quantum.EventOnLevelIntroStart());
-        Assert.Same(levelClip, music.clip);
 
         SoundManager sounds = SoundManager.Instance;
         Assert.Equal(0.4f, sounds.sound2D.volume);
@@ -199,7 +194,15 @@ public class MenuTests
         SettingsViewController.OnChangeMusicVolume();
         Assert.Equal(0.7f, other.volume);
         Assert.Equal(0.7f, music.volume);
+
+        // In a level, its music starts with the intro.
+        UnityEngine.SceneManagement.SceneManager.LoadScene("level1_race");
+        PlayerLoop.Step();
+        QuantumEvent.Dispatcher.Publish(new Quantum.EventOnLevelIntroStart());
+        Assert.Same(Resources.Load<AudioClip>("Music/level1_race"), music.clip);
+        Assert.True(music.isPlaying);
     }
+
     [Fact]
     public void ArtByNameIsABlankWhereMissingAndStaysCachedUntilUnloadAll()
     {
