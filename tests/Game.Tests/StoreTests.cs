@@ -173,12 +173,14 @@ public class StoreTests
             runner.Game.RaiseEvent(new EventPlayerEliminated { Player = 1, RoundNumber = 3 });
             runner.Game.RaiseEvent(new EventPlayerFinished { Player = 0, RoundNumber = 3 });
             runner.Game.RaiseEvent(new EventGameEnd { RoundNumber = 3 });
+            runner.Game.RaiseEvent(new EventPlayerEliminated { Player = 0, RoundNumber = 4 });
             TestWorld.RunUntil(() => FirebaseAnalytics.Events.Contains("ROUND_END ROUND_NUMBER=3"));
+            Assert.Contains("PLAYER_ELIMINATED ROUND_NUMBER=4", FirebaseAnalytics.Events);
             Assert.Contains("earn_virtual_currency virtual_currency_name=gems value=5 SOURCE_ID=free_claim SOURCE_TYPE=reward", FirebaseAnalytics.Events);
             Assert.Contains("spend_virtual_currency item_name=name_change virtual_currency_name=gems value=100 TYPE=purchase", FirebaseAnalytics.Events);
             Assert.Contains("PLAYER_QUALIFIED ROUND_NUMBER=3", FirebaseAnalytics.Events);
             Assert.Contains("PLAYER_WON", FirebaseAnalytics.Events);
-            Assert.DoesNotContain(FirebaseAnalytics.Events, e => e.StartsWith("PLAYER_ELIMINATED"));
+            Assert.DoesNotContain("PLAYER_ELIMINATED ROUND_NUMBER=3", FirebaseAnalytics.Events);
 
             var collector = (AnalyticsCollector)AnalyticsCollector.Instance;
             string folder = Path.Combine(Application.persistentDataPath, "analytics", collector.Database, collector.Collection);
