@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Nornevia.Backbone;
+using Nornevia.Backbone.Core;
 using Nornevia.Backbone.Notifications;
 using Nornevia.Backbone.Tournaments;
 using Nornevia.Backbone.User;
@@ -77,6 +78,14 @@ public class TournamentTests
         return hub;
     }
 
+    // Backdates a time that the SDK keeps to itself (when the list was loaded, when the user was synced).
+    static DateTime Backdate(object data, string property, TimeSpan age)
+    {
+        var stamp = DateTime.UtcNow - age;
+        data.GetType().GetProperty(property).SetValue(data, stamp);
+        return stamp;
+    }
+
     static string BackboneLoginId => BackboneManager.Client.User?.GetLoginId(LoginProvider.Platform.CustomExternal);
 
     [Fact]
@@ -102,13 +111,20 @@ public class TournamentTests
     }
 
     [Fact]
-    public void SdkStaysOffInBetaUnlessEnabled()
+    public void SdkStaysOffInBetaUnlessEnabledThenSignsInWithTheBetaSetting()
     {
         TestWorld.Begin();
         Backend.Instance.ServerInfo.serverType = ServerType.BETA;
         TestWorld.RunUntil(TestWorld.LoggedIn);
         RunFor(3);
         Assert.False(BackboneManager.IsInitialized);
+
+        TestWorld.Begin();
+        Backend.Instance.ServerInfo.serverType = ServerType.BETA;
+        typeof(BackboneIntegration).GetField("enableTournamentsInBeta", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Object.FindObjectOfType<BackboneIntegration>(), true);
+        // Only the beta setting keeps its game id, and the SDK initializes with no other.
+        foreach (string other in new[] { "test", "live" }) Resources.Load<BackboneClientSetting>("Backbone/BackboneClientSetting_" + other).gameId = "";
+        TestWorld.RunUntil(() => BackboneManager.IsUserLoggedIn);
     }
 
     [Fact]
@@ -154,14 +170,28 @@ public class TournamentTests
         Assert.False(Child(button, "List").activeSelf);
         Assert.Equal("Daily Arena", Text(button, "Upcoming/Info/Name"));
 
+        // With no tournament of the player's region known, the list is reloaded once it is over 30 minutes old.
+        PlayerPrefs.SetString("PHOTON_REGION", "JP");
+        foreach (var (minutes, reloaded) in new[] { (29, false), (31, true) })
+        {
+            var loaded = Backdate(BackboneManager.Client.Tournaments, "LastTournamentListUpdate", TimeSpan.FromMinutes(minutes));
+            MenuStateController.Instance.Refresh();
+            RunFor(2);
+            Assert.Equal(reloaded, BackboneManager.Client.Tournaments.LastTournamentListUpdate != loaded);
+        }
+        PlayerPrefs.DeleteKey("PHOTON_REGION");
+        TestWorld.RunUntil(() => Child(button, "Upcoming").activeSelf);
+
         Click(button, "Upcoming");
         Assert.Equal("Daily Arena", Text(OpenedHub(), "Info/Name"));
     }
 
     [Fact]
-    public void ListShowsPremiumUpcomingAndFinishedOfThePlayersRegionAndAnItemOpensItsHub()
+    public void ListSyncsTheUserOverSixHoursOldAndShowsPremiumUpcomingAndFinishedOfThePlayersRegionAndAnItemOpensItsHub()
     {
         BeginSignedIn();
+        var user = BackboneManager.Client.User;
+        var synced = Backdate(user, "LastUpdate", TimeSpan.FromHours(5.9));
         TestWorld.OpenState("PLAY_VIEW");
         Object.FindObjectOfType<PlayViewController>().OnTournamentButton();
         TestWorld.WaitState("TOURNAMENT_LIST_VIEW");
@@ -170,10 +200,13 @@ public class TournamentTests
         TestWorld.RunUntil(() => Child(screen, "Scroll").activeSelf);
         Assert.Equal(new[] { "Premium Championship", "Spring Open", "Weekend Cup" }, names());
         Assert.True(Child(screen, "Scroll/List/PremiumSeparator").activeSelf);
+        Assert.Equal(synced, user.LastUpdate);
 
+        synced = Backdate(user, "LastUpdate", TimeSpan.FromHours(6.1));
         PlayerPrefs.SetString("PHOTON_REGION", "US");
         MenuStateController.Instance.Refresh();
         TestWorld.RunUntil(() => names().Contains("Night Arena"));
+        Assert.NotEqual(synced, user.LastUpdate);
         Assert.Equal(new[] { "Night Arena", "Spring Open", "Weekend Cup" }, names());
 
         Click(Shown<GUITournamentListItem>(screen)[0], "Open");
@@ -181,7 +214,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void HubShowsInfoCountdownPrizesStreamAndThePlayersStandingAsTheTournamentRuns()
+    public void HubShowsInfoCountdownPrizesStreamAndThePlayersStandingAsTheTournamentRunsAndDisconnectsWhenLeft()
     {
         BeginSignedIn();
         Assert.Null(BackboneServer.Instance.Signup(101, BackboneManager.Client.User.UserId));
@@ -209,6 +242,11 @@ public class TournamentTests
         Assert.Equal(new[] { "Round 1 in progress", "Round 2 TBD" },
             Shown<GUITournamentRoundListItem>(phases[0]).Select(round => Text(round, "Round") + " " + Text(round, "Status")).ToArray());
         Assert.False(Child(phases[1], "Stats").activeSelf);
+
+        Func<object> connection = () => typeof(BackboneClient).GetProperty("Hub", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BackboneManager.Client);
+        Assert.NotNull(connection());
+        TestWorld.OpenState("PLAY_VIEW");
+        Assert.Null(connection());
     }
 
     [Fact]
