@@ -151,19 +151,30 @@ public partial class BackendServer
         return shared["GeneralSettings"]["DropSettings"]["Purchases"].FirstOrDefault(p => (string)p["ID"] == id);
     }
 
+    JToken PurchasableItem(string id)
+    {
+        return shared["PurchasableItems"].FirstOrDefault(i => (string)i["id"] == id);
+    }
+
+    // Each of the item's rewards, its amount drawn between min and max.
+    void GiveItemRewards(JObject user, JArray rewards, JToken item)
+    {
+        foreach (var reward in item["rewards"])
+            Give(user, rewards, (string)reward["type"], (string)reward["typeInfo"], dice.Next((int)reward["min"], (int)reward["max"] + 1));
+    }
+
     // An item's later prices are its charges and free units, so the last price the user covers is
     // taken.
     string PurchaseItem(JObject user, JArray rewards, string id)
     {
-        var item = shared["PurchasableItems"].FirstOrDefault(i => (string)i["id"] == id);
+        var item = PurchasableItem(id);
         if (item == null)
             return "NO_ITEM";
         var price = item["prices"].LastOrDefault(p => CanPay(user, (string)p["currency"], (int)p["amount"]));
         if (price == null)
             return "NOT_ENOUGH";
         Pay(user, (string)price["currency"], (int)price["amount"]);
-        foreach (var reward in item["rewards"])
-            Give(user, rewards, (string)reward["type"], (string)reward["typeInfo"], dice.Next((int)reward["min"], (int)reward["max"] + 1));
+        GiveItemRewards(user, rewards, item);
         return null;
     }
 

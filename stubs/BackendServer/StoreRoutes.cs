@@ -50,7 +50,7 @@ public partial class BackendServer
     Reply InitSteamTxn(Request request)
     {
         string name = Arg(request, 1) ?? (string)JObject.Parse(request.Body)["IapName"];
-        var item = shared["PurchasableItems"].FirstOrDefault(i => (string)i["id"] == name);
+        var item = PurchasableItem(name);
         JObject user = FindUser(request);
         if (user == null)
             return Text(401, "UNAUTHORIZED");
@@ -75,10 +75,7 @@ public partial class BackendServer
                 return "NOT_APPROVED";
             steamOrders.Remove(order);
         }
-        string name = (string)open["Name"];
-        var item = shared["PurchasableItems"].First(i => (string)i["id"] == name);
-        foreach (var reward in item["rewards"])
-            Give(user, rewards, (string)reward["type"], (string)reward["typeInfo"], dice.Next((int)reward["min"], (int)reward["max"] + 1));
+        GiveItemRewards(user, rewards, PurchasableItem((string)open["Name"]));
         return null;
     }
 

@@ -82,9 +82,12 @@ public class StoreTests
         return UnityEngine.Object.FindObjectsOfType<ShopItemHelper>().First(t => ProductOf(t) == productId);
     }
 
+    // The product a shop tile sells, which the shop sets from its item def.
+    static readonly FieldInfo productID = typeof(ShopItemHelper).GetField("productID", BindingFlags.NonPublic | BindingFlags.Instance);
+
     static string ProductOf(ShopItemHelper tile)
     {
-        return (string)typeof(ShopItemHelper).GetField("productID", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tile);
+        return (string)productID.GetValue(tile);
     }
 
     [Fact]
@@ -119,7 +122,7 @@ public class StoreTests
             var tile = OpenShopAt("gem_pack1");
             int gems = User.Me.GetBalance("gems");
 
-            typeof(ShopItemHelper).GetField("productID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tile, "no_such_pack");
+            productID.SetValue(tile, "no_such_pack");
             tile.BuyItem();
             TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("InfoPopup"));
             Assert.Equal(string.Empty, ShopViewController.cachedIAPProductID);
