@@ -63,6 +63,16 @@ public class PartyTests
         UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == name).onClick.Invoke();
     }
 
+    // The host makes a party; this player opens PARTY_INIT to join it.
+    static PartyInitViewController OpenPartyInitBeside(Peer host)
+    {
+        host.As(() => host.Manager.CreateParty());
+        TestWorld.RunUntil(() => { host.Step(); return host.Manager.InPartyRoom(); });
+        Click("PartyButton");
+        WaitState("PARTY_INIT");
+        return UnityEngine.Object.FindObjectOfType<PartyInitViewController>();
+    }
+
     static PartyViewController OpenPartyView(Peer peer = null)
     {
         WaitState("PARTY_VIEW", peer);
@@ -104,12 +114,7 @@ public class PartyTests
         TestWorld.BeginOnPlay();
         using (var peer = new Peer("Host"))
         {
-            peer.As(() => peer.Manager.CreateParty());
-            TestWorld.RunUntil(() => { peer.Step(); return peer.Manager.InPartyRoom(); });
-
-            Click("PartyButton");
-            WaitState("PARTY_INIT");
-            var init = UnityEngine.Object.FindObjectOfType<PartyInitViewController>();
+            var init = OpenPartyInitBeside(peer);
             init.codeField.text = "1";
             Click("JoinButton");
             TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("InfoPopup") && !PopupManager.Instance.IsPopupOpen("WaitPopup"));
@@ -138,11 +143,7 @@ public class PartyTests
         TestWorld.BeginOnPlay();
         using (var peer = new Peer("Host"))
         {
-            peer.As(() => peer.Manager.CreateParty());
-            TestWorld.RunUntil(() => { peer.Step(); return peer.Manager.InPartyRoom(); });
-            Click("PartyButton");
-            WaitState("PARTY_INIT");
-            UnityEngine.Object.FindObjectOfType<PartyInitViewController>().codeField.text = peer.Manager.GetPartyCode();
+            OpenPartyInitBeside(peer).codeField.text = peer.Manager.GetPartyCode();
             Click("JoinButton");
             var view = OpenPartyView(peer);
             string me = User.Me.Username;
