@@ -24,9 +24,9 @@ namespace Nornevia.Backbone.Tournaments
     {
         TBD, Registration, RegistrationStarting, CREATED, Scheduled, Waiting, QUEUEING, SEARCHING, PAIRING_COMPLETED,
         CheckedIn, Starting, Playing, HeadToHead, Equalized, AwaitingResult, PlayingStopped,
-        AwaitingConfirmation, RETRY, ERROR, WEBERRORSTRIKE, Finished, MATCH_FINISHED, WALKOVER_OCCURED,
+        AwaitingConfirmation, RETRY, ERROR, WEBERRORSTRIKE, Finished, WALKOVER_OCCURED,
         Concluded, Done, Canceled,
-        STARTED = Waiting, PROGRESSING = Playing, FINISHED = Finished
+        STARTED = Waiting, PROGRESSING = Playing, FINISHED = Finished, MATCH_FINISHED = Finished
     }
 
     public enum TournamentPhaseType
