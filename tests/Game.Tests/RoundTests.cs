@@ -10,7 +10,7 @@ using Xunit;
 public class RoundTests
 {
     // Matchmaking from the play view until the level runs with the local player's data in the game.
-    static QuantumGame PlayRound()
+    internal static QuantumGame PlayRound()
     {
         PartyTests.Click("PlayButton");
         TestWorld.WaitState("MATCHMAKING");
@@ -74,7 +74,7 @@ public class RoundTests
     }
 
     // In the simulation's place: a player entity with the level's player view.
-    static EntityRef AddPlayer(Frame frame, int player, FallGirl fallGirl)
+    internal static EntityRef AddPlayer(Frame frame, int player, FallGirl fallGirl)
     {
         var entity = frame.Create();
         fallGirl.Player = player;
@@ -85,7 +85,7 @@ public class RoundTests
         return entity;
     }
 
-    static PlayerVisualController ViewOf(int player)
+    internal static PlayerVisualController ViewOf(int player)
     {
         return Object.FindObjectsOfType<PlayerVisualController>().FirstOrDefault(v => v.GetPlayer() == player);
     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Material : Object
+    public partial class Material : Object
     {
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
         Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
