@@ -216,7 +216,7 @@ public abstract class SocketConnection
 			{
 				if (msg.IsPing)
 				{
-					int offset = 0;
+					int offset = 4;
 					double latency = BufferReadDouble(msg.Data, ref offset);
 					double serverTime = BufferReadDouble(msg.Data, ref offset);
 					// The ping carries the client send timestamp; half the round trip is taken as
