@@ -72,7 +72,7 @@ public class Purchaser : MonoSingleton<Purchaser>, IStoreListener {
     }
 
     public void InitializePurchasing() {
-        GetSteamPrices();
+        if (SteamPrices.Count == 0) GetSteamPrices();
     }
 
     public bool IsInitialized() {

@@ -60,6 +60,7 @@ public partial class BackendServer
         StoreRoutes();
         PartyRoutes();
         TournamentRoutes();
+        DeveloperRoutes();
     }
 
     // Each area's paths, in a file of its own beside this one.
@@ -68,6 +69,7 @@ public partial class BackendServer
     partial void StoreRoutes();
     partial void PartyRoutes();
     partial void TournamentRoutes();
+    partial void DeveloperRoutes();
 
     // Later paths go here too; a handler gets the request with the pattern's match.
     public void Route(string pattern, Func<Request, Reply> handler)

@@ -88,7 +88,7 @@ public partial class BackendServer
         }
     }
 
-    bool CanPay(JObject user, string currency, int amount)
+    bool CanPay(JObject user, string currency, long amount)
     {
         return currency != "iap" && (int)Balance(user, currency)["Amount"] >= amount;
     }
@@ -185,7 +185,7 @@ public partial class BackendServer
         if (purchase == null || count < 1)
             return "NO_DROP";
         var price = purchase["Prices"][0];
-        if (!CanPay(user, (string)price["Currency"], (int)price["Amount"] * count))
+        if (!CanPay(user, (string)price["Currency"], (long)price["Amount"] * count))
             return "NOT_ENOUGH";
         Pay(user, (string)price["Currency"], (int)price["Amount"] * count);
         var drops = purchase["Drops"].Select(d => (string)d).ToList();

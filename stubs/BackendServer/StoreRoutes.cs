@@ -60,7 +60,7 @@ public partial class BackendServer
         {
             string order = (nextSteamOrder++).ToString();
             steamOrders[order] = new JObject { ["Name"] = name, ["UserId"] = user["Id"], ["Approved"] = false };
-            return Text(200, new JObject { ["OrderId"] = order }.ToString(Formatting.None));
+            return Text(200, order);
         }
     }
 

@@ -28,7 +28,7 @@ public class AccountTests
     }
 
     // Another player, made by a login of its own device; its stored data then set on the server.
-    static JObject OtherPlayer(string name, int trophies, int crowns, string country)
+    internal static JObject OtherPlayer(string name, int trophies, int crowns, string country)
     {
         using var http = new HttpClient();
         string url = "http://127.0.0.1:" + Environment.GetEnvironmentVariable("BACKEND_PORT") + "/user/login";

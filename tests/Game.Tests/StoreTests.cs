@@ -112,7 +112,7 @@ public class StoreTests
     public void SteamOrderRefusedOrDeclinedFreesTheShopAndAnApprovedOneGivesItsRewards()
     {
         var orders = new List<string>();
-        Action<HttpRequest> seen = r => { if (r.Path.StartsWith("/economy/steam/inittxn") && r.IsSuccess) orders.Add((string)JObject.Parse(r.Response)["OrderId"]); };
+        Action<HttpRequest> seen = r => { if (r.Path.StartsWith("/economy/steam/inittxn") && r.IsSuccess) orders.Add(r.Response); };
         Backend.OnResponse += seen;
         try
         {
