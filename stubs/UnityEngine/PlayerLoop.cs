@@ -341,6 +341,7 @@ namespace UnityEngine
             RunCoroutines(false);
             RunInvokes();
             foreach (var c in snapshot) if (c.started && Running(c)) Messages.Call(c, "LateUpdate");
+            UI.CanvasUpdateRegistry.PerformUpdate();
             RunCoroutines(true);
             RunDestroys();
         }

@@ -37,7 +37,7 @@ public class TournamentTests
     }
 
     // The hub of a tournament from the loaded list, as the list and the menu button open it.
-    static GUITournamentHubScreen OpenHub(long tournamentId)
+    internal static GUITournamentHubScreen OpenHub(long tournamentId)
     {
         var load = BackboneManager.Client.LoadTournamentList();
         load.Run(BackboneManager.Instance);

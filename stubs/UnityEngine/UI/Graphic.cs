@@ -1,11 +1,10 @@
-// Stand-in for Unity's UnityEngine.UI.Graphic and MaskableGraphic: holders of colour and material, no drawing.
+// Stand-in for Unity's UnityEngine.UI.Graphic and MaskableGraphic: holders of colour and material, no drawing; the mesh is built in GraphicRebuild.cs.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Graphic : UIBehaviour
+    public partial class Graphic : UIBehaviour
     {
-        public Color color = Color.white;
         public Material material;
         public bool raycastTarget = true;
 
@@ -19,14 +18,7 @@ namespace UnityEngine.UI
             get { return null; }
         }
 
-        public virtual void SetVerticesDirty() { }
-
         public virtual void SetMaterialDirty() { }
-
-        protected virtual void OnPopulateMesh(VertexHelper vh)
-        {
-            vh.Clear();
-        }
 
         public Rect GetPixelAdjustedRect()
         {

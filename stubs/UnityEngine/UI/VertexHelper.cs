@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.VertexHelper and UIVertex: a list of vertices and triangle indices.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.UI
 {
@@ -45,6 +46,13 @@ namespace UnityEngine.UI
         public void SetUIVertex(UIVertex vertex, int i)
         {
             verts[i] = vertex;
+        }
+
+        public void FillMesh(Mesh mesh)
+        {
+            mesh.vertices = verts.Select(v => v.position).ToArray();
+            mesh.colors = verts.Select(v => v.color).ToArray();
+            mesh.triangles = indices.ToArray();
         }
     }
 }
