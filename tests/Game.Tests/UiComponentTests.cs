@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Nornevia.Backbone;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -231,5 +233,125 @@ public class UiComponentTests
         press(39, 0);
         press(0, 2.1f);
         Assert.Equal(1, taps);
+    }
+
+    [Fact]
+    public void TimerCountsDownInItsLargestUnitsToZeroAndLeavesTheTextOnceStopped()
+    {
+        TestWorld.Begin(false);
+        var go = new GameObject("Countdown");
+        var text = go.AddComponent<TextMeshProUGUI>();
+        var timer = go.AddComponent<GUITimer>();
+        timer.StartCountdown("Starts in {0}", DateTime.UtcNow.AddDays(1).AddHours(2).AddMinutes(3).AddSeconds(4.5), text);
+        Assert.Equal("Starts in 01d 02h 03m 04s", text.text);
+        timer.StartCountdown("{0} left", DateTime.UtcNow.AddHours(2).AddSeconds(1.5), text);
+        Assert.Equal("02h 00m 01s left", text.text);
+
+        timer.StartCountdown("{0} left", DateTime.UtcNow.AddSeconds(1.5), text);
+        Assert.Equal("00m 01s left", text.text);
+        TestWorld.RunUntil(() => timer.Countdown == TimeSpan.Zero, 5);
+        Assert.Equal("00m 00s left", text.text);
+
+        timer.StartCountdown("{0} left", DateTime.UtcNow.AddMinutes(5), text);
+        timer.StopCountdown();
+        text.text = "";
+        RunFor(2);
+        Assert.Equal("", text.text);
+        Assert.Equal("04m 5", timer.GetCountdownText().Substring(0, 5));
+    }
+
+    [Fact]
+    public void LoadingTextShowsAnotherPhraseEachTimeItIsShown()
+    {
+        TestWorld.Begin(false);
+        var loading = new GameObject("Loading");
+        loading.SetActive(false);
+        var label = loading.AddComponent<TextMeshProUGUI>();
+        loading.AddComponent<GUILoadingText>();
+        var shown = new HashSet<string>();
+        for (int i = 0; i < 20; i++)
+        {
+            loading.SetActive(true);
+            shown.Add(label.text);
+            loading.SetActive(false);
+        }
+        Assert.DoesNotContain("", shown);
+        Assert.True(shown.Count > 1);
+    }
+
+    [Fact]
+    public void TimelineShowsEachStepsObjectsAndFadesWhenDoneAndErrorAndWarningPanelsShowTheirMessage()
+    {
+        TestWorld.Begin(false);
+        var phase = new GameObject("Phase");
+        var handler = phase.AddComponent<GUITimelineProgressHandler>();
+        var title = new GameObject("Title").AddComponent<TextMeshProUGUI>();
+        var group = phase.AddComponent<CanvasGroup>();
+        GameObject upcoming = new GameObject("Upcoming"), live = new GameObject("Live"), done = new GameObject("Done"), line = new GameObject("Line");
+        Set(handler, "title", title);
+        Set(handler, "status", title);
+        Set(handler, "normalFontSize", 30);
+        Set(handler, "postProgressFontSize", 20);
+        Set(handler, "timelineCanvasGroups", new[] { group });
+        Set(handler, "postProgressAlpha", 0.5f);
+        Set(handler, "activateOnPreProgress", new[] { upcoming });
+        Set(handler, "activateOnInProgress", new[] { live, line });
+        Set(handler, "activateOnPostProgress", new[] { done, line });
+        Func<string> shown = () => string.Join(" ", new[] { upcoming, live, done, line }.Where(o => o.activeSelf).Select(o => o.name));
+
+        handler.OnPreProgress();
+        Assert.Equal("Upcoming", shown());
+        handler.OnInProgress();
+        Assert.Equal("Live Line", shown());
+        Assert.Equal((30f, 1f), (title.fontSize, group.alpha));
+        handler.OnPostProgress();
+        Assert.Equal("Done Line", shown());
+        Assert.Equal((20f, 0.5f), (title.fontSize, group.alpha));
+
+        var errorPanel = new GameObject("Error");
+        errorPanel.SetActive(false);
+        var error = errorPanel.AddComponent<GUIErrorController>();
+        Set(error, "errorText", title);
+        error.ShowError("Registration failed");
+        Assert.True(errorPanel.activeSelf);
+        error.HideError();
+        Assert.False(errorPanel.activeSelf);
+        Assert.Equal("Registration failed", title.text);
+
+        var warningPanel = new GameObject("Warning");
+        warningPanel.SetActive(false);
+        var warning = warningPanel.AddComponent<GUIWarningController>();
+        Set(warning, "warningText", title);
+        warning.ShowWarning("Check in soon");
+        Assert.Equal((true, "Check in soon"), (warningPanel.activeSelf, title.text));
+        warning.HideWarning();
+        Assert.False(warningPanel.activeSelf);
+    }
+
+    [Fact]
+    public void TournamentInfoLoadsItsPicturesThroughTheResourceCacheAndTheStreamButtonOpensTheStream()
+    {
+        int downloads = 0;
+        TestWorld.Server.Route(@"^/tests/pictures/\w+\.png$", r => { downloads++; return BackendServer.Text(200, "picture"); });
+        TestWorld.Begin();
+        TestWorld.RunUntil(() => BackboneManager.IsUserLoggedIn);
+        string pictures = Hosts.BackendProtocol + Hosts.BackendHost + ":" + Hosts.BackendPort + "/tests/pictures/";
+        var daily = BackboneServer.Instance.GetTournament(101);
+        daily.IconUrl = pictures + "icon.png";
+        daily.ImageUrl = pictures + "banner.png";
+        var hub = OpenHub(101);
+        var images = hub.transform.Find("Info").GetComponentsInChildren<GUIUrlImage>().Select(p => p.GetComponent<Image>()).ToArray();
+        TestWorld.RunUntil(() => images.All(image => image.overrideSprite != null));
+        Assert.Equal(new[] { daily.IconUrl, daily.ImageUrl }, images.Select(image => image.overrideSprite.texture.name).OrderBy(url => url.Length).ToArray());
+        int fetched = downloads;
+
+        hub = OpenHub(101);
+        RunFor(1);
+        Assert.Equal(fetched, downloads);
+        Assert.All(images, image => Assert.NotNull(image.overrideSprite));
+
+        TestWorld.RunUntil(() => hub.transform.Find("Stream/Watch").gameObject.activeSelf);
+        hub.transform.Find("Stream/Watch").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("https://www.twitch.tv/example", Application.LastOpenedURL);
     }
 }
