@@ -449,7 +449,7 @@ public class TournamentMatchHandler :
                             // When creation fails, the tournament is reloaded before
                             // creatingSession is cleared, so the next attempt works from fresh
                             // state.
-                            BackboneManager.Client.LoadTournament(this.tournamentMatch.Id).FinishCallback(
+                            BackboneManager.Client.LoadTournament(this.tournament.Id).FinishCallback(
                                 () =>
                                 {
                                     this.creatingSession = false;

@@ -259,10 +259,13 @@ namespace Nornevia.Backbone
 
         // ---- matches and game sessions ----
 
+        // A party member checks in once their captain has.
         public void CheckIn(TournamentMatch match, long userId)
         {
             var user = match.GetMatchUserById(userId);
             if (user == null || user.IsCheckedIn || !match.IsOpen) return;
+            long captain = match.Teams[user.TeamId - 1].Members[0];
+            if (captain != userId && !match.GetMatchUserById(captain).IsCheckedIn) return;
             user.IsCheckedIn = true;
             match.Tournament.GetTournamentPhaseById(match.PhaseId).ScoreOf(match.Teams[user.TeamId - 1]).CheckedIn.Add(userId);
             match.Revision++;

@@ -48,6 +48,7 @@ namespace Quantum.Collections
         readonly Dictionary<K, V> items;
 
         internal QDictionary(Dictionary<K, V> items) { this.items = items; }
+        public void Add(K key, V value) => items.Add(key, value);
 
         public Dictionary<K, V>.Enumerator GetEnumerator() => items.GetEnumerator();
         IEnumerator<KeyValuePair<K, V>> IEnumerable<KeyValuePair<K, V>>.GetEnumerator() => items.GetEnumerator();

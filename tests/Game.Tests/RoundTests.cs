@@ -169,7 +169,7 @@ public class RoundTests
     }
 
     // Ends the round as the simulation would and waits for the results screen.
-    static unsafe RoundResultVisualController EndRound(QuantumGame game, int round, int[] winners, int[] losers)
+    internal static unsafe RoundResultVisualController EndRound(QuantumGame game, int round, int[] winners, int[] losers)
     {
         var frame = game.Frames.Verified;
         foreach (int w in winners) frame.ResolveList(frame.Global->Winners).Add(w);
@@ -191,7 +191,7 @@ public class RoundTests
         return results.GetComponent<RoundResultVisualController>();
     }
 
-    static QuantumGame PlayingWithRival()
+    internal static QuantumGame PlayingWithRival()
     {
         var game = QuantumRunner.Default.Game;
         game.Frames.Verified.SetPlayerData(1, new RuntimePlayer { Nickname = "Rival", SkinID = "SKIN1", colorID = "COLOR1", AnimationID = "animation1", FootstepID = "footsteps_smoke" });

@@ -1,6 +1,7 @@
 // Stand-in for the Backbone SDK's tournament hub: the callback interfaces the game implements, and the hub and match
 // controllers the client hands it. Both are ticked every frame by BackboneManager; they push status changes and updates
-// to the registered handlers, check the user in once the match handler says they are ready, and ask it to start a game
+// to the registered handlers (a match the user has not checked in to is ready: SetUserReady checks them in), check the
+// user in once the match handler says they are ready, and ask it to start a game
 // when enough teams are checked in (all of them, or whoever is there once pairing time is over).
 using System;
 using System.Collections.Generic;
@@ -105,7 +106,8 @@ namespace Nornevia.Backbone.Tournaments
                 case TournamentStatus.RUNNING:
                     var match = Tournament.UserActiveMatch;
                     if (match == null) return TournamentHubStatus.TOURNAMENT_IN_PROGRESS;
-                    return match.OpenSession != null ? TournamentHubStatus.MATCH_IN_PROGRESS : TournamentHubStatus.MATCH_LOADED;
+                    if (match.OpenSession != null) return TournamentHubStatus.MATCH_IN_PROGRESS;
+                    return match.GetMatchUserById(BackboneServer.Viewer).IsCheckedIn ? TournamentHubStatus.MATCH_LOADED : TournamentHubStatus.MATCH_READY;
                 case TournamentStatus.Canceled:
                     return TournamentHubStatus.TOURNAMENT_DESTRUCTED;
                 default:
