@@ -92,4 +92,43 @@ public class TournamentMatchTests
             TournamentMatchHandler.RecentPlayedTournament = 0;
         }
     }
+
+    [Fact]
+    public void APartyMemberGetsReadyOnlyAfterTheCaptainAndLeavingTheMatchLeavesItsRoom()
+    {
+        try
+        {
+            TournamentTests.BeginSignedIn();
+            var service = BackboneServer.Instance;
+            long me = BackboneManager.Client.User.UserId;
+            foreach (long user in new[] { 9005, me, 9006, 9007 }) Assert.Null(service.Signup(102, user));
+            foreach (var (captain, member) in new[] { (9005L, me), (9006L, 9007L) })
+            {
+                Assert.Equal(TournamentAcceptPartyStatus.Succeeded, service.AcceptPartyCode(102, member, service.CreatePartyCode(102, captain)));
+            }
+            service.Tick(DateTime.UtcNow.AddMinutes(181));
+            var match = service.GetTournament(102).UserActiveMatch;
+
+            var hub = TournamentTests.OpenHub(102);
+            TournamentTests.Click(hub, "ActiveMatch/Play");
+            Assert.Equal("Loading next match... (Waiting for captain)", TournamentTests.Text(hub, "ActiveMatch/Panel/Loading/Status"));
+            TournamentTests.RunFor(6);
+            Assert.False(match.GetMatchUserById(me).IsCheckedIn);
+
+            service.CheckIn(match, 9005);
+            TestWorld.RunUntil(() => match.GetMatchUserById(me).IsCheckedIn && MultiplayerRoomManager.GetPhotonClient()?.InRoom == true);
+            Assert.Equal("PARTY_ROOM" + match.Secret + "_0", MultiplayerRoomManager.GetPhotonClient().CurrentRoom.Name);
+            TestWorld.RunUntil(() => TournamentTests.Text(hub, "ActiveMatch/Panel/Content/Status/Text").StartsWith("Waiting for opponents to join... | "));
+
+            TournamentTests.Click(hub, "ActiveMatch/Panel/Leave");
+            TestWorld.RunUntil(() => !MultiplayerRoomManager.GetPhotonClient().IsConnected);
+            Assert.False(TournamentTests.Child(hub, "ActiveMatch/Panel").activeSelf);
+            TournamentTests.RunFor(2);
+            Assert.False(MultiplayerRoomManager.GetPhotonClient().IsConnected);
+        }
+        finally
+        {
+            TournamentMatchHandler.RecentPlayedTournament = 0;
+        }
+    }
 }
