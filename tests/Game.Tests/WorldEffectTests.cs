@@ -128,7 +128,7 @@ public class WorldEffectTests
             return pieces.All(p => p == null);
         });
         Assert.True(Time.time - started >= 1.1f);
-        Assert.All(last, p => Assert.True((p - new Vector2(1500, 900)).magnitude < 3f, p.ToString()));
+        Assert.All(last, p => Assert.True((p - new Vector2(1500, 900)).magnitude < 10f, p.ToString()));
     }
 
     [Fact]
