@@ -10,7 +10,7 @@ using Xunit;
 
 public class EconomyTests
 {
-    static void Frames(int count)
+    internal static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
             PlayerLoop.Step();
@@ -35,7 +35,7 @@ public class EconomyTests
     }
 
     // Changes the user on the server and brings the client's copy up to date.
-    static void ChangeServerUser(Action<JObject> change)
+    internal static void ChangeServerUser(Action<JObject> change)
     {
         JObject user = ServerUser();
         lock (user)

@@ -23,7 +23,7 @@ public class UiComponentTests
     }
 
     // A serialized field set as the view or the inspector would.
-    static void Set(Component component, string field, object value)
+    internal static void Set(Component component, string field, object value)
     {
         for (Type t = component.GetType(); t != null; t = t.BaseType)
         {
@@ -39,9 +39,9 @@ public class UiComponentTests
         TestWorld.RunUntil(() => Time.time >= end);
     }
 
-    static Color[] Colors(Graphic graphic) => graphic.canvasRenderer.GetMesh().colors;
+    internal static Color[] Colors(Graphic graphic) => graphic.canvasRenderer.GetMesh().colors;
 
-    static void AssertColors(Color[] expected, Color[] actual)
+    internal static void AssertColors(Color[] expected, Color[] actual)
     {
         Assert.Equal(expected.Length, actual.Length);
         for (int i = 0; i < expected.Length; i++)
