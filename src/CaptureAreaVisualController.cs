@@ -98,10 +98,9 @@ public class CaptureAreaVisualController : MonoBehaviour
         }
 
         Vector3 newPos = flagRoot.localPosition;
-        // At progress 1 the flag root rises to 0.25 and is then scaled by 0.8 to 0.2. The 0.8 also
-        // shrinks x and z every frame.
-        newPos.y = component.Progress.AsFloat / 4.0f;
-        flagRoot.localPosition = newPos * 0.8f;
+        // At progress 1 the flag root rises to 0.2.
+        newPos.y = component.Progress.AsFloat / 4.0f * 0.8f;
+        flagRoot.localPosition = newPos;
 
         // The flag grows with progress, clamped to between zero and full size.
         flagRoot.localScale = Vector3.one * Mathf.Clamp01(component.Progress.AsFloat);
