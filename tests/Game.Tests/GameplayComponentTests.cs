@@ -10,7 +10,7 @@ using Xunit;
 public class GameplayComponentTests
 {
     [Fact]
-    public void LevelDropsShadowsWhenSetOffShowsThePickedLevelAndColoursBrokenBlocksWithTheLastColourPastTheList()
+    public void LevelDropsShadowsWhenSetOffShowsThePickedLevelFillsTheRocketBarAndColoursBrokenBlocksWithTheLastColourPastTheList()
     {
         TestWorld.BeginOnPlay();
         PlayerPrefs.SetInt("SHADOW_SETTING", 0);
@@ -21,6 +21,24 @@ public class GameplayComponentTests
         game.RaiseEvent(new EventOnLevelPicked());
         PlayerLoop.Step();
         Assert.Equal("RACE", Object.FindObjectOfType<LevelDisplayController>().levelLabel.text);
+
+        // The rocket bar fills over 3 s of jetpacking and fades its icon from the moment a jump starts; it shows the
+        // view's value of the frame before.
+        var local = RoundTests.AddPlayer(game.Frames.Verified, 0, new FallGirl { JetpackingTimer = FP.FromFloat_UNSAFE(1.5f) });
+        TestWorld.RunUntil(() => RoundTests.ViewOf(0) != null && GameTargetManager.Instance.GetTarget() == RoundTests.ViewOf(0));
+        PlayerLoop.Step();
+        var rocket = Object.FindObjectOfType<RocketUIHelper>();
+        Assert.Equal(0.5f, rocket.progressImage.fillAmount, 3);
+        Assert.Equal(Color.white, rocket.rocketImage.color);
+        game.Frames.Verified.Set(local, new FallGirl { Player = 0, IsPlayer = true, JetpackingTimer = FP.FromFloat_UNSAFE(-1f) });
+        PlayerLoop.Step();
+        PlayerLoop.Step();
+        Assert.Equal(0f, rocket.progressImage.fillAmount);
+        game.Frames.Verified.Set(local, new FallGirl { Player = 0, IsPlayer = true, JetpackingTimer = FP.FromFloat_UNSAFE(0.75f) });
+        PlayerLoop.Step();
+        PlayerLoop.Step();
+        Assert.Equal(0.25f, rocket.progressImage.fillAmount, 3);
+        Assert.Equal(new Color(1, 1, 1, 0.2f), rocket.rocketImage.color);
 
         // The level's block colours and break effect, as a block level's scene holds them.
         var effects = Object.FindObjectOfType<EffectsManager>();
