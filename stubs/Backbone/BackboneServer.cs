@@ -1,7 +1,8 @@
 // Stand-in for the Backbone tournament server: an in-memory service seeded from tournaments.json (its times are minutes
 // from the service's start). It keeps users, registrations, parties, invites, matches and game sessions, and runs each
 // tournament from the clock and the results it is sent. A phase is played in rounds: each round puts the teams still in
-// (in the order of the last round's matches and places) into matches of MaxTeamsPerMatch; a match's places win it
+// (in the order of the last round's matches and places) into matches of MaxTeamsPerMatch, within their group when
+// the phase plays in groups (Results.cs); a match's places win it
 // where the round's point table says so, for teams that checked in. A team with MaxLoses losses (if MaxLoses > 0) is
 // out; after the last round the best MaxTeams of the next phase go on, and after the last phase everyone is placed.
 // A match with too few checked-in teams when pairing time ends is decided as it stands (a walkover), and so is one still
@@ -20,7 +21,7 @@ using Newtonsoft.Json;
 
 namespace Nornevia.Backbone
 {
-    public class BackboneServer
+    public partial class BackboneServer
     {
         static BackboneServer instance;
         public static BackboneServer Instance => instance ?? (instance = Load());
@@ -430,7 +431,7 @@ namespace Nornevia.Backbone
         {
             t.CurrentPhaseId = phase.Id;
             phase.Scores.Clear();
-            phase.Scores.AddRange(entrants.Select(team => new TournamentScore(team)));
+            phase.Scores.AddRange(entrants.Select((team, i) => new TournamentScore(team) { GroupId = GroupOf(phase, i, entrants.Count) }));
             Rank(phase);
             StartRound(t, phase, 1, entrants, at);
         }
@@ -448,17 +449,18 @@ namespace Nornevia.Backbone
             t.Revision++;
             var matches = new List<TournamentMatch>();
             int size = Math.Max(1, phase.MaxTeamsPerMatch);
-            for (int i = 0; i * size < teams.Count; i++)
+            var chunks = Chunks(phase, teams, size);
+            for (int i = 0; i < chunks.Count; i++)
             {
                 var match = new TournamentMatch
                 {
-                    Id = NextId(), MatchId = i + 1, PhaseId = phase.Id, RoundId = roundId,
+                    Id = NextId(), MatchId = chunks[i].Number, GroupId = chunks[i].Group, PhaseId = phase.Id, RoundId = roundId,
                     Status = TournamentMatchStatus.Waiting, MaxGameCount = round.MaxGameCount, Secret = NewCode(8),
                     Deadline = at.AddMinutes(round.MaxLength), Tournament = t
                 };
                 match.EndTime = match.Deadline;
                 match.StartDeadline = at.AddMinutes(round.MaxLength - round.MinGameLength * round.MaxGameCount);
-                match.Teams = teams.Skip(i * size).Take(size).ToList();
+                match.Teams = chunks[i].Teams;
                 match.GameWins = new int[match.Teams.Count];
                 for (int k = 0; k < match.Teams.Count; k++)
                     foreach (var id in match.Teams[k].Members)
@@ -513,7 +515,7 @@ namespace Nornevia.Backbone
             if (index + 1 < t.Phases.Count)
             {
                 var next = t.Phases[index + 1];
-                var entrants = phase.Scores.Where(s => !phase.IsOut(s.Team)).Select(s => s.Team).Take(next.MaxTeams).ToList();
+                var entrants = phase.Scores.Where(s => !phase.IsOut(s.Team) && s.Position <= Quota(phase, next)).OrderBy(s => s.Position).Select(s => s.Team).Take(next.MaxTeams).ToList();
                 if (entrants.Count > 0 && entrants.Count >= next.MinTeamsPerMatch)
                 {
                     StartPhase(t, next, entrants, at);
@@ -557,7 +559,11 @@ namespace Nornevia.Backbone
                 .ToList();
             phase.Scores.Clear();
             phase.Scores.AddRange(ranked);
-            for (int i = 0; i < ranked.Count; i++) ranked[i].Position = i + 1;
+            foreach (var group in ranked.GroupBy(s => s.GroupId))
+            {
+                int place = 0;
+                foreach (var score in group) score.Position = ++place;
+            }
         }
     }
 }

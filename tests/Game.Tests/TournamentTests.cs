@@ -16,13 +16,13 @@ using Object = UnityEngine.Object;
 
 public class TournamentTests
 {
-    static void RunFor(float seconds)
+    internal static void RunFor(float seconds)
     {
         float end = Time.time + seconds;
         TestWorld.RunUntil(() => Time.time >= end);
     }
 
-    static void BeginSignedIn()
+    internal static void BeginSignedIn()
     {
         TestWorld.Begin();
         TestWorld.RunUntil(() => BackboneManager.IsUserLoggedIn);
@@ -37,7 +37,7 @@ public class TournamentTests
     }
 
     // The hub of a tournament from the loaded list, as the list and the menu button open it.
-    static GUITournamentHubScreen OpenHub(long tournamentId)
+    internal static GUITournamentHubScreen OpenHub(long tournamentId)
     {
         var load = BackboneManager.Client.LoadTournamentList();
         load.Run(BackboneManager.Instance);
@@ -48,16 +48,16 @@ public class TournamentTests
         return OpenedHub();
     }
 
-    static GameObject Child(Component root, string path) => root.transform.Find(path).gameObject;
-    static string Text(Component root, string path) => Child(root, path).GetComponent<TMP_Text>().text;
-    static void Click(Component root, string path)
+    internal static GameObject Child(Component root, string path) => root.transform.Find(path).gameObject;
+    internal static string Text(Component root, string path) => Child(root, path).GetComponent<TMP_Text>().text;
+    internal static void Click(Component root, string path)
     {
         var button = Child(root, path);
         Assert.True(button.activeInHierarchy, path + " is not shown");
         button.GetComponent<Button>().onClick.Invoke();
     }
 
-    static List<T> Shown<T>(Component root) where T : Component =>
+    internal static List<T> Shown<T>(Component root) where T : Component =>
         root.GetComponentsInChildren<T>(true).Where(c => c.gameObject.activeInHierarchy).ToList();
 
     static List<string> PartyRows(Component hub) =>

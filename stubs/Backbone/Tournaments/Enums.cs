@@ -22,17 +22,18 @@ namespace Nornevia.Backbone.Tournaments
 
     public enum TournamentMatchStatus
     {
-        TBD, Registration, RegistrationStarting, CREATED, Scheduled, Waiting, QUEUEING, SEARCHING, PAIRING_COMPLETED,
-        CheckedIn, Starting, Playing, HeadToHead, Equalized, AwaitingResult, PlayingStopped,
+        TBD, Registration, RegistrationStarting, CREATED, Waiting, QUEUEING, SEARCHING, PAIRING_COMPLETED,
+        CheckedIn, Starting, Playing, Equalized, AwaitingResult, PlayingStopped,
         AwaitingConfirmation, RETRY, ERROR, WEBERRORSTRIKE, Finished, MATCH_FINISHED, WALKOVER_OCCURED,
-        Concluded, Done, Canceled,
-        STARTED = Waiting, PROGRESSING = Playing, FINISHED = Finished
+        Concluded, Canceled,
+        STARTED = Waiting, PROGRESSING = Playing, FINISHED = Finished, Scheduled = Waiting, HeadToHead = Playing, Done = Finished
     }
 
     public enum TournamentPhaseType
     {
-        Arena, ARENA, SingleEliminationBracket, Elimination, KNOCKOUT, DoubleEliminationBracket, DoubleElimination,
-        TripleEliminationBracket, HeadToHeadBattle, RoundRobinGroups, ROUND_ROBIN, ROUND_ROBIN_KNOCKOUT, Swiss, SwissBreak
+        Arena, SingleEliminationBracket, KNOCKOUT, DoubleEliminationBracket, DoubleElimination,
+        TripleEliminationBracket, HeadToHeadBattle, RoundRobinGroups, ROUND_ROBIN_KNOCKOUT, Swiss, SwissBreak,
+        ARENA = Arena, ROUND_ROBIN = RoundRobinGroups, Elimination = SingleEliminationBracket
     }
 
     public enum TournamentHubStatus

@@ -24,7 +24,7 @@ namespace Nornevia.Backbone.Data.Types
 
 namespace Nornevia.Backbone.Tournaments
 {
-    public class Tournament
+    public partial class Tournament
     {
         public long Id;
         public string TournamentName, Description, AdditionalDescription, IconUrl, ImageUrl, StreamUrl, ThemeColor;
@@ -45,7 +45,6 @@ namespace Nornevia.Backbone.Tournaments
         [JsonIgnore] public bool HasAllDataLoaded { get; internal set; }
         [JsonIgnore] public List<TournamentMatch> AllMatches { get; } = new List<TournamentMatch>();
         public int PhaseCount => Phases.Count;
-        public bool IsAdministrator => false;
         public int CurrentInvites => Teams.Where(t => t.Status != TournamentUserStatus.Withdrawn).Sum(t => t.Members.Count);
 
         // Until the current phase's last round must end.
@@ -206,12 +205,12 @@ namespace Nornevia.Backbone.Tournaments
         public int MaxPlayers => MaxTeams * Tournament.PartySize;
         public TournamentRound GetRoundById(int id) => Rounds.Find(r => r.Id == id);
 
-        // The service plays a phase as one bracket: no groups, no seeded loser bracket.
-        public bool HasGroups => false;
-        public int GroupCount => 0;
-        public int GroupSize => 0;
-        public int UserGroupId => 0;
-        public bool UserIsGroupAssigned => false;
+        // The service plays a phase as one bracket (no seeded loser bracket), in groups of GroupSize teams if set.
+        public int GroupSize;
+        public bool HasGroups => GroupSize > 0;
+        public int GroupCount => !HasGroups ? 0 : Scores.Count > 0 ? Scores.Max(s => s.GroupId) : (MaxTeams + GroupSize - 1) / GroupSize;
+        public int UserGroupId => UserScore?.GroupId ?? 0;
+        public bool UserIsGroupAssigned => UserGroupId > 0;
         public bool IsLoserBracketSeeded => false;
 
         TournamentScore UserScore => Scores.FirstOrDefault(s => s.Team.Members.Contains(BackboneServer.Viewer));
@@ -252,7 +251,7 @@ namespace Nornevia.Backbone.Tournaments
         public int PhaseId { get; set; }
         public int RoundId { get; set; }
         public TournamentMatchStatus Status { get; set; }
-        public int GroupId => 0;
+        public int GroupId { get; internal set; }
         public int CurrentGameCount { get; internal set; }
         public int MaxGameCount { get; internal set; } = 1;
         public string Secret { get; internal set; }
@@ -295,7 +294,7 @@ namespace Nornevia.Backbone.Tournaments
         internal readonly HashSet<long> CheckedIn = new HashSet<long>();
 
         public int Position { get; internal set; }
-        public int GroupId => 0;
+        public int GroupId { get; internal set; }
         public int TotalRounds { get; internal set; }
         public int MatchWins { get; internal set; }
         public int MatchLoses { get; internal set; }
