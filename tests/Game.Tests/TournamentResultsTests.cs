@@ -190,4 +190,33 @@ public class TournamentResultsTests
         Assert.False(Child(games[0], "Download").activeSelf);
         Assert.False(Child(games[0], "Downloading").activeSelf);
     }
+
+    [Fact]
+    public void AdministratorJoinsAnOpenMatchFromItsDetailAsASpectator()
+    {
+        try
+        {
+            BeginSignedIn();
+            Start(102);
+            var match = Service.GetTournament(102).AllMatches.Single();
+            Service.AddAdministrator(102, Me);
+            var hub = OpenHub(102);
+            Click(Phase(hub, 0), "Bracket");
+            Press(Shown<GUITournamentBracketMatchListItem>(Opened<GUITournamentBracket>())[0]);
+            var detail = Object.FindObjectOfType<GUITournamentMatchDetail>();
+            TestWorld.RunUntil(() => !Child(detail, "Panel/Loading").activeSelf);
+            Assert.Equal("No games found", Text(detail, "Panel/GamesStatus"));
+
+            Click(detail, "Panel/Admin/Join");
+            Assert.True(Child(hub, "ActiveMatch/Panel").activeSelf);
+            TestWorld.RunUntil(() => MultiplayerRoomManager.GetPhotonClient()?.InRoom == true);
+            var client = MultiplayerRoomManager.GetPhotonClient();
+            Assert.Equal("PARTY_ROOM" + match.Secret + "_0", client.CurrentRoom.Name);
+            Assert.Equal(true, client.LocalPlayer.CustomProperties["t_is"]);
+        }
+        finally
+        {
+            TournamentMatchHandler.RecentPlayedTournament = 0;
+        }
+    }
 }
