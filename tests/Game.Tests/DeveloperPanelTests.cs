@@ -220,7 +220,7 @@ public class DeveloperPanelTests
             Assert.InRange(offset, -0.5001f, 0.5001f);
             Assert.Equal(1f, at.x);
             Assert.Equal(3f, at.z);
-            Assert.Equal(2 * (1 - offset), floating.effectRoot.localScale.y, 4);
+            Assert.True(Math.Abs(2 * (1 - offset) - floating.effectRoot.localScale.y) < 1e-4f);
             low = Math.Min(low, offset);
             high = Math.Max(high, offset);
         }
