@@ -6,11 +6,6 @@ using Xunit;
 
 public class ObstacleViewTests
 {
-    static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
-    {
-        Assert.True((expected - actual).magnitude < tolerance, expected + " expected, was " + actual);
-    }
-
     // A map obstacle's view: its controller beside an EntityView on a new entity of the running frame.
     static T Obstacle<T>(Frame frame, Vector3 position) where T : Component
     {
@@ -91,11 +86,11 @@ public class ObstacleViewTests
         Assert.Equal(0, ship.cannonSmokeA.particleCount);
         Assert.Equal(20, ship.cannonSmokeB.particleCount);
         Assert.Equal("CANNON", sound.oneShot.name);
-        Near(new Vector3(0, 2, -3), sound.transform.position);
+        WorldEffectTests.Near(new Vector3(0, 2, -3), sound.transform.position);
         game.RaiseEvent(new EventCannonFired { Cannon = EntityOf(cannon), Position = new FPVector3(10, 1, 0) });
         PlayerLoop.Step();
         Assert.Equal(20, cannon.cannonSmoke.particleCount);
-        Near(new Vector3(10, 1, 0), sound.transform.position);
+        WorldEffectTests.Near(new Vector3(10, 1, 0), sound.transform.position);
 
         // The frame's IsFake decides, whatever the event says.
         game.RaiseEvent(new EventTileOpened { Tile = EntityOf(tile), IsFake = false });
@@ -108,7 +103,7 @@ public class ObstacleViewTests
         game.RaiseEvent(new EventStaticSurfaceAutoJump { ColliderIndex = 7 });
         Assert.Equal(0.6f, Lowest(() => trampoline.transform.localScale.y, 1, out took), 2);
         Assert.True(took >= 1.07f);
-        Near(new Vector3(2, 1, 2), trampoline.transform.localScale);
+        WorldEffectTests.Near(new Vector3(2, 1, 2), trampoline.transform.localScale);
         Assert.Equal(Vector3.one, bumper.transform.localScale);
         game.RaiseEvent(new EventStaticSurfaceHit { ColliderIndex = 4 });
         Assert.Equal(1.4f, Lowest(() => bumper.transform.localScale.y, 1.8f, out took), 2);
@@ -118,7 +113,7 @@ public class ObstacleViewTests
         game.RaiseEvent(new EventObstacleFlip { Obstacle = EntityOf(flipper) });
         Assert.Equal(1.9f, Lowest(() => flipper.visualRoot.position.y, 2, out took), 3);
         Assert.True(took >= 3f);
-        Near(new Vector3(4, 2, 0), flipper.visualRoot.position);
+        WorldEffectTests.Near(new Vector3(4, 2, 0), flipper.visualRoot.position);
     }
 
     [Fact]
@@ -201,7 +196,7 @@ public class ObstacleViewTests
             Assert.Equal(turned, fan.fanVisual.eulerAngles.y, 3);
             Assert.Same(area.teamAMaterial, area.meshes[0].sharedMaterial);
             Assert.Equal(0.5f, area.flagRoot.localScale.x, 4);
-            Near(new Vector3(0.5f, 0.1f, 0), area.flagRoot.localPosition);
+            WorldEffectTests.Near(new Vector3(0.5f, 0.1f, 0), area.flagRoot.localPosition);
         }
         finally
         {
@@ -232,12 +227,12 @@ public class ObstacleViewTests
         var bullet = new GameObject("Bullet").AddComponent<BulletVisualController>();
         bullet.visualRoot = Child(bullet, "Visual");
         PlayerLoop.Step();
-        Near(Vector3.forward, bullet.visualRoot.forward);
+        WorldEffectTests.Near(Vector3.forward, bullet.visualRoot.forward);
 
         // Half a bob up in half a second, while turning 45 degrees.
         for (int i = 1; i < 30; i++)
             PlayerLoop.Step();
-        Near(new Vector3(0, 1.5f, 0), bucket.paintRoot.localPosition);
+        WorldEffectTests.Near(new Vector3(0, 1.5f, 0), bucket.paintRoot.localPosition);
         Assert.Equal(45f, bucket.paintRoot.localEulerAngles.y, 1);
 
         // A tenth of the way to B tilts by the curve; a unit of travel rolls 360 / (2π · π · 0.5²) degrees.
@@ -246,6 +241,6 @@ public class ObstacleViewTests
         PlayerLoop.Step();
         Assert.Equal(4.5f, roller.transform.localEulerAngles.z, 2);
         Assert.Equal(360f / (2 * Mathf.PI * Mathf.PI * 0.25f), roller.rollRoot.localEulerAngles.z, 2);
-        Near(Vector3.right, bullet.visualRoot.forward);
+        WorldEffectTests.Near(Vector3.right, bullet.visualRoot.forward);
     }
 }

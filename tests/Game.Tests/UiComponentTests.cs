@@ -33,11 +33,6 @@ public class UiComponentTests
         throw new ArgumentException(field);
     }
 
-    static void RunFor(float seconds)
-    {
-        float end = Time.time + seconds;
-        TestWorld.RunUntil(() => Time.time >= end);
-    }
 
     internal static Color[] Colors(Graphic graphic) => graphic.canvasRenderer.GetMesh().colors;
 
@@ -148,7 +143,7 @@ public class UiComponentTests
         image.material = new Material();
         strip.AddComponent<ScrollImage>().UVSPeed = new Vector2(0.5f, -1);
         float start = Time.time;
-        RunFor(1);
+        TournamentTests.RunFor(1);
         Vector2 offset = image.material.mainTextureOffset;
         float scrolled = Time.time - start;
         Assert.True(Mathf.Abs(offset.x - 0.5f * scrolled) < 1e-3f && Mathf.Abs(offset.y + scrolled) < 1e-3f, offset.ToString());
@@ -192,14 +187,14 @@ public class UiComponentTests
         {
             PlayerLoop.Step();
             button.OnPointerDown(new PointerEventData());
-            RunFor(0.1f);
+            TournamentTests.RunFor(0.1f);
             var pressed = new Color(0.65f, 0.65f, 0.7f);
             Assert.Equal(Vector3.one * 0.95f, button.transform.localScale);
             AssertColors(Enumerable.Repeat(pressed, 4).ToArray(), Colors(background));
 
             button.OnPointerUp(new PointerEventData());
             button.OnPointerClick(new PointerEventData());
-            RunFor(0.1f);
+            TournamentTests.RunFor(0.1f);
             Assert.Equal(Vector3.one, button.transform.localScale);
             AssertColors(Enumerable.Repeat(Color.white, 4).ToArray(), Colors(background));
             Assert.Equal((1, 1), (clicks, released));
@@ -207,7 +202,7 @@ public class UiComponentTests
 
             button.interactable = false;
             button.OnPointerDown(new PointerEventData());
-            RunFor(0.1f);
+            TournamentTests.RunFor(0.1f);
             Assert.Equal(Vector3.one, button.transform.localScale);
         }
         finally
@@ -223,7 +218,7 @@ public class UiComponentTests
         Action<float, float> press = (moved, held) =>
         {
             touch.OnPointerDown(new PointerEventData { position = new Vector2(10, 10) });
-            RunFor(held);
+            TournamentTests.RunFor(held);
             touch.OnDrag(new PointerEventData { delta = new Vector2(0, moved) });
             touch.OnPointerUp(new PointerEventData { position = new Vector2(10, 10 + moved) });
         };
@@ -255,7 +250,7 @@ public class UiComponentTests
         timer.StartCountdown("{0} left", DateTime.UtcNow.AddMinutes(5), text);
         timer.StopCountdown();
         text.text = "";
-        RunFor(2);
+        TournamentTests.RunFor(2);
         Assert.Equal("", text.text);
         Assert.Equal("04m 5", timer.GetCountdownText().Substring(0, 5));
     }
@@ -346,7 +341,7 @@ public class UiComponentTests
         int fetched = downloads;
 
         hub = OpenHub(101);
-        RunFor(1);
+        TournamentTests.RunFor(1);
         Assert.Equal(fetched, downloads);
         Assert.All(images, image => Assert.NotNull(image.overrideSprite));
 

@@ -8,15 +8,9 @@ using Xunit;
 
 public class WorldEffectTests
 {
-    static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+    internal static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
     {
         Assert.True((expected - actual).magnitude < tolerance, expected + " expected, was " + actual);
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-            PlayerLoop.Step();
     }
 
     [Fact]
@@ -58,7 +52,7 @@ public class WorldEffectTests
         var skybox = Object.FindObjectOfType<SkyboxController>().transform;
         Near(camera.position, skybox.position);
         float angle = skybox.eulerAngles.y;
-        Frames(60);
+        EconomyTests.Frames(60);
         Assert.Equal(angle + 2f, skybox.eulerAngles.y, 2);
     }
 
@@ -74,7 +68,7 @@ public class WorldEffectTests
         var stage = customize.rotateHelper.GetComponent<UIButton>();
         stage.OnPointerDown(new PointerEventData());
         stage.OnDrag(new PointerEventData { delta = new Vector2(40, 0) * Screen.height / 720f });
-        Frames(2);
+        EconomyTests.Frames(2);
         Assert.Equal(160f, model.eulerAngles.y, 1);
         stage.OnPointerUp(new PointerEventData());
         float released = Time.time;
@@ -227,7 +221,7 @@ public class WorldEffectTests
         PlayerLoop.Step();
         Near(new Vector3(11.9f, 0, -1), trail.mesh.vertices[0]);
         // Standing still counts as moving right, the reset side: the tail snaps back.
-        Frames(2);
+        EconomyTests.Frames(2);
         Near(new Vector3(0, 0, -1), trail.mesh.vertices[0]);
 
         var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
