@@ -42,12 +42,16 @@ namespace UnityEngine.UI
         {
             vh.Clear();
             Rect r = GetPixelAdjustedRect();
-            vh.AddVert(new UIVertex { position = new Vector3(r.xMin, r.yMin), color = color });
-            vh.AddVert(new UIVertex { position = new Vector3(r.xMin, r.yMax), color = color });
-            vh.AddVert(new UIVertex { position = new Vector3(r.xMax, r.yMax), color = color });
-            vh.AddVert(new UIVertex { position = new Vector3(r.xMax, r.yMin), color = color });
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
+            AddQuad(vh, new Vector3(r.xMin, r.yMin), new Vector3(r.xMin, r.yMax), new Vector3(r.xMax, r.yMax), new Vector3(r.xMax, r.yMin));
+        }
+
+        // Four corners in the graphic's colour, as two triangles.
+        private protected void AddQuad(VertexHelper vh, Vector3 a, Vector3 b, Vector3 c, Vector3 d)
+        {
+            int first = vh.currentVertCount;
+            foreach (var corner in new[] { a, b, c, d }) vh.AddVert(new UIVertex { position = corner, color = color });
+            vh.AddTriangle(first, first + 1, first + 2);
+            vh.AddTriangle(first + 2, first + 3, first);
         }
 
         internal void Rebuild()

@@ -25,14 +25,8 @@ namespace UnityEngine.UI
             for (int i = 0; i < m_Text.Length; i++)
             {
                 if (char.IsWhiteSpace(m_Text[i])) continue;
-                int first = vh.currentVertCount;
                 float x0 = r.xMin + i * width, x1 = x0 + width;
-                vh.AddVert(new UIVertex { position = new Vector3(x0, r.yMax), color = color });
-                vh.AddVert(new UIVertex { position = new Vector3(x1, r.yMax), color = color });
-                vh.AddVert(new UIVertex { position = new Vector3(x1, r.yMin), color = color });
-                vh.AddVert(new UIVertex { position = new Vector3(x0, r.yMin), color = color });
-                vh.AddTriangle(first, first + 1, first + 2);
-                vh.AddTriangle(first + 2, first + 3, first);
+                AddQuad(vh, new Vector3(x0, r.yMax), new Vector3(x1, r.yMax), new Vector3(x1, r.yMin), new Vector3(x0, r.yMin));
             }
         }
     }
