@@ -22,7 +22,7 @@ public class AccountTests
         return device;
     }
 
-    static void Click(Component view, string child)
+    internal static void Click(Component view, string child)
     {
         view.transform.Find(child).GetComponent<Button>().onClick.Invoke();
     }

@@ -278,11 +278,6 @@ public class EconomyTests
         TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("EmotePopup"));
     }
 
-    static void ClickIn(Component root, string path)
-    {
-        root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
-    }
-
     [Fact]
     public void BattlePassShowsReachedTierClaimsFreeAndAfterBuyingPremiumAndBuysATier()
     {
@@ -307,12 +302,12 @@ public class EconomyTests
 
         // 100 gems are short of the pass: the shop opens instead.
         Click("PassButton");
-        ClickIn(Find<BattlePassPopupHelper>(), "BuyButton");
+        AccountTests.Click(Find<BattlePassPopupHelper>(), "BuyButton");
         Assert.True(PopupManager.Instance.IsPopupOpen("ShopPopup"));
         Assert.False(User.Me.BattlePass.HasPurchased);
         PopupManager.Instance.ClosePopup("ShopPopup");
         SetServerBalance("gems", 1000);
-        ClickIn(Find<BattlePassPopupHelper>(), "BuyButton");
+        AccountTests.Click(Find<BattlePassPopupHelper>(), "BuyButton");
         TestWorld.RunUntil(() => User.Me.BattlePass.HasPurchased);
         Frames(1);
         Assert.Equal(500, User.Me.GetBalance("gems"));
@@ -326,7 +321,7 @@ public class EconomyTests
         MenuStateController.Instance.OpenState("BATTLEPASS_VIEW", true);
         TestWorld.WaitState("BATTLEPASS_VIEW");
         Click("PurchaseTierButton");
-        ClickIn(Find<TierPopupHelper>(), "BuyButton");
+        AccountTests.Click(Find<TierPopupHelper>(), "BuyButton");
         TestWorld.RunUntil(() => User.Me.BattlePass.PassTokens == 300);
         Assert.Equal(400, User.Me.GetBalance("gems"));
         Assert.True(BattlePassManager.Instance.CanClaimTier(3));
