@@ -57,7 +57,9 @@ public class AccountTests
         User.Me.Experience = 130;
         User.Me.SkillRating = 42;
         User.Me.Crowns = 3;
+        PlayerPrefs.SetString("USER_SKIN", "SKIN4");
         TestWorld.OpenState("PLAY_VIEW");
+        Assert.Equal(new[] { "SKIN4" }, TestWorld.ShownSkins(UnityEngine.Object.FindObjectOfType<PlayViewController>().skinHelper));
         UnityEngine.Object.FindObjectsOfType<MenuLink>().First(l => l.menuState == "PROFILE_VIEW").GetComponent<Button>().onClick.Invoke();
         TestWorld.RunUntil(() => MenuStateController.Instance.GetCurrentState() == "PROFILE_VIEW" && !MenuStateController.Instance.IsOpeningState);
 
@@ -67,6 +69,7 @@ public class AccountTests
         Assert.Equal(-320f, profile.xpProgress.offsetMax.x, 3);
         Assert.Equal("42", profile.playerRank.text);
         Assert.Equal("3", profile.playerCrowns.text);
+        Assert.Equal(new[] { "SKIN4" }, TestWorld.ShownSkins(profile.skinHelper));
 
         JObject other = OtherPlayer("Rival", 77, 5, "FI");
         User fetched = null;

@@ -83,9 +83,9 @@ public class EconomyTests
         Assert.Single(UnityEngine.Object.FindObjectsOfType<FreeRewardsHelper>(), f => f.spinID == "FREE_SPIN");
         var tiles = UnityEngine.Object.FindObjectsOfType<ShopItemHelper>();
         Assert.Equal(7, tiles.Length);
-        Assert.Contains(tiles, t => Label(t, "header") == "DUST_PACK1" && Label(t, "priceLabel") == "50");
-        Assert.Contains(tiles, t => Label(t, "header") == "OFFER_PACK1");
-        Assert.Equal("offer_pack1", ShopViewController.GetOffer().offerID);
+        Assert.Contains(tiles, t => Label(t, "header") == "DUST_PACK1" && Label(t, "priceLabel") == "€6.00");
+        Assert.Contains(tiles, t => Label(t, "header") == "SPECIAL_OFFER1" && Label(t, "priceLabel") == "€4.00");
+        Assert.Equal("special_offer1", ShopViewController.GetOffer().offerID);
         Assert.StartsWith("ENDS_IN 23h 59m", Find<ShopTimerHelper>().timerLabel.text);
 
         Find<ShopTabController>().OnButtonClick(2);
@@ -145,6 +145,7 @@ public class EconomyTests
         Click("Buttons/EquipButton");
         Assert.Equal("SKIN2", PlayerPrefs.GetString("USER_SKIN"));
         Assert.True(spin.equippedItem.activeSelf);
+        Assert.Equal(new[] { "SKIN2" }, TestWorld.ShownSkins(spin.skinHelper));
         Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(spin.skinHelper, "SKIN2"));
 
         MenuStateController.Instance.OpenState("PURCHASE_VIEW", true);

@@ -94,10 +94,13 @@ public class RoundTests
     public unsafe void RoundSendsCameraTurnedInputShowsPlayersEmotesPowerupPingSpectatesAndLeaves()
     {
         TestWorld.BeginOnPlay();
+        PlayerPrefs.SetString("USER_SKIN", "SKIN3");
+        PlayerPrefs.SetString("USER_COLOR", "COLOR2");
+        PlayerPrefs.SetString("USER_FOOTSTEPS", "footsteps_fire");
         var game = PlayRound();
         var frame = game.Frames.Verified;
         frame.SetPlayerData(1, new RuntimePlayer { Nickname = "Rivål", SkinID = "SKIN1", colorID = "COLOR1", AnimationID = "animation1", FootstepID = "footsteps_smoke" });
-        var local = AddPlayer(frame, 0, new FallGirl { Sliding = true });
+        var local = AddPlayer(frame, 0, new FallGirl { Sliding = true, EffectID = -1 });
         AddPlayer(frame, 1, new FallGirl());
         TestWorld.RunUntil(() => ViewOf(0) != null && ViewOf(1) != null && GameTargetManager.Instance.GetTarget() == ViewOf(0));
         PlayerLoop.Step();
@@ -105,8 +108,11 @@ public class RoundTests
         var ui = UIController.Instance;
         var tags = ui.playerNameRoot.GetComponentsInChildren<PlayerNameHelper>().Select(t => t.GetComponent<TextMeshProUGUI>().text).OrderBy(t => t);
         Assert.Equal(new[] { "Player", "Rivl" }, tags);
+        // The saved looks, from the level's own SkinManager.
         var skin = ViewOf(0).skinHelper;
-        Assert.True(skin.transform.Find("SKIN1").gameObject.activeSelf);
+        Assert.Equal(new[] { "SKIN3" }, TestWorld.ShownSkins(skin));
+        Assert.Equal(Resources.Load<SkinColorDef>("Skins/COLOR2").color, skin.transform.Find("SKIN3").GetComponent<SkinnedMeshRenderer>().material.GetColor("_SkinColor"));
+        Assert.True(ViewOf(0).footSteps.transform.Find("Fire").gameObject.activeSelf);
         Assert.Equal(Animator.StringToHash("Slide"), skin.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
         Assert.Equal(0, (int)GameTargetManager.Instance.GetLocalPlayerID());
         Assert.Equal("Ping 21", ui.pingLabel.text);

@@ -119,8 +119,8 @@ public class StoreTests
             TestWorld.Begin();
             SteamUp(76561198000000044, "Tester");
             TestWorld.RunUntil(TestWorld.LoggedIn);
-            var tile = OpenShopAt("gem_pack1");
-            int gems = User.Me.GetBalance("gems");
+            var tile = OpenShopAt("dust_pack1");
+            int dust = User.Me.GetBalance("dust");
 
             productID.SetValue(tile, "no_such_pack");
             tile.BuyItem();
@@ -128,10 +128,10 @@ public class StoreTests
             Assert.Equal(string.Empty, ShopViewController.cachedIAPProductID);
             PopupManager.Instance.ClosePopup("InfoPopup");
 
-            tile = OpenShopAt("gem_pack1");
+            tile = OpenShopAt("dust_pack1");
             tile.BuyItem();
             TestWorld.RunUntil(() => orders.Count == 1);
-            Assert.Equal("gem_pack1", ShopViewController.cachedIAPProductID);
+            Assert.Equal("dust_pack1", ShopViewController.cachedIAPProductID);
             SteamAPI.PostCallbackForTest(new MicroTxnAuthorizationResponse_t { m_ulOrderID = ulong.Parse(orders[0]), m_bAuthorized = 0 });
             TestWorld.RunUntil(() => ShopViewController.cachedIAPProductID == string.Empty);
 
@@ -140,8 +140,8 @@ public class StoreTests
             TestWorld.Server.ApproveSteamOrder(orders[1]);
             SteamAPI.PostCallbackForTest(new MicroTxnAuthorizationResponse_t { m_ulOrderID = ulong.Parse(orders[1]), m_bAuthorized = 1 });
             TestWorld.RunUntil(() => PopupManager.Instance.IsPopupOpen("PurchaseCompletePopup"));
-            Assert.Equal(gems + 100, User.Me.GetBalance("gems"));
-            Assert.Equal("gems", User.Me.Rewards[0].TypeInfo);
+            Assert.Equal(dust + 100, User.Me.GetBalance("dust"));
+            Assert.Equal("dust", User.Me.Rewards[0].TypeInfo);
             Assert.Equal(string.Empty, ShopViewController.cachedIAPProductID);
 
         }
@@ -315,13 +315,12 @@ public class StoreTests
             Assert.Equal(new[] { ControllerType.XboxController, ControllerType.KeyboardAndMouse }, changes);
             Assert.Equal("m_keyboardAndMouse", Glyph<UpdateSymbolByDevice>().sprite.name);
 
-            var list = new GameObject("List").AddComponent<ScrollRect>();
-            list.horizontal = false;
-            list.gameObject.AddComponent<ScrollRectConfig>();
+            TestWorld.OpenState("SHOP_VIEW_NEW");
+            var list = UnityEngine.Object.FindObjectOfType<ShopViewController>().scrollRect;
             Input.mouseScrollDelta = new Vector2(0, -1);
             PlayerLoop.Step();
             Input.mouseScrollDelta = Vector2.zero;
-            Assert.True(list.velocity.y > 0);
+            Assert.True(list.velocity.x > 0);
             TestWorld.RunUntil(() => list.velocity == Vector2.zero && list.decelerationRate == 0.135f);
         }
         finally

@@ -86,6 +86,12 @@ public static class TestWorld
         WaitState("PLAY_VIEW");
     }
 
+    // The skins that a character shows.
+    public static string[] ShownSkins(SkinHelper helper)
+    {
+        return helper.skins.Where(s => s.charRoot.activeSelf).Select(s => s.skinID).ToArray();
+    }
+
     public static PopupController Popup(string id)
     {
         return UnityEngine.Object.FindObjectsOfType<PopupController>().First(p => p.ID == id);

@@ -139,13 +139,11 @@ public class TournamentTests
         Assert.True(code.gameObject.activeInHierarchy);
 
         code.text = "WRONG";
-        screen.OnEarlyAccessCodeInputTextChange();
         RunFor(3);
         Assert.False(PlayerPrefs.HasKey("TOURNAMENTS_EA"));
         Assert.False(BackboneManager.IsInitialized);
 
         code.text = "early_access_code_placeholder";
-        screen.OnEarlyAccessCodeInputTextChange();
         Assert.True(PlayerPrefs.HasKey("TOURNAMENTS_EA"));
         TestWorld.RunUntil(() => Child(screen, "Scroll").activeSelf);
         Assert.False(code.gameObject.activeInHierarchy);
