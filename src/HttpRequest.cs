@@ -15,9 +15,7 @@ public abstract class HttpRequest
     public enum RequestMethod
     {
         Get,
-        Post,
-        Put,
-        Delete
+        Post
     }
 
     public string Url { get; set; }

@@ -58,8 +58,6 @@ public partial class BackendServer
         AccountRoutes();
         EconomyRoutes();
         StoreRoutes();
-        PartyRoutes();
-        TournamentRoutes();
         DeveloperRoutes();
     }
 
@@ -67,8 +65,6 @@ public partial class BackendServer
     partial void AccountRoutes();
     partial void EconomyRoutes();
     partial void StoreRoutes();
-    partial void PartyRoutes();
-    partial void TournamentRoutes();
     partial void DeveloperRoutes();
 
     // Later paths go here too; a handler gets the request with the pattern's match.

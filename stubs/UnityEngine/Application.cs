@@ -18,7 +18,6 @@ namespace UnityEngine
         public static string version => "1.0.0";
         public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
-        public static event Action quitting;
 
         public static RuntimePlatform platform =>
             RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
@@ -41,14 +40,8 @@ namespace UnityEngine
 
         public static string LastOpenedURL { get; private set; }
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + (LastOpenedURL = url));
-        public static void Quit()
-        {
-            if (!PlayerLoop.QuitRequested) quitting?.Invoke();
-            PlayerLoop.QuitRequested = true;
-        }
+        public static void Quit() => PlayerLoop.QuitRequested = true;
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;
-
-        internal static void ResetEvents() => quitting = null;
     }
 
     public static class Time

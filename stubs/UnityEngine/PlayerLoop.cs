@@ -21,7 +21,6 @@ namespace UnityEngine
             foreach (var go in World.roots.ToArray()) World.DestroyNow(go);
             World.Clear();
             SceneManager.ResetScenes();
-            Application.ResetEvents();
             PlayerPrefs.ResetCache();
             Resources.ClearCache();
             Time.ResetClock();

@@ -8,7 +8,6 @@ namespace UnityEngine
         // Held keys; the value is the frame that first saw the press (-1 until one looks), so GetKeyDown is true for one frame.
         static readonly Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly HashSet<string> buttons = new HashSet<string>();
         static string[] joysticks = new string[0];
 
         public static Vector2 mouseScrollDelta { get; set; }
@@ -19,7 +18,6 @@ namespace UnityEngine
         {
             held.Clear();
             axes.Clear();
-            buttons.Clear();
             joysticks = new string[0];
             mouseScrollDelta = Vector2.zero;
         }
@@ -38,11 +36,6 @@ namespace UnityEngine
 
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
-        public static void SetButton(string buttonName, bool down)
-        {
-            if (down) buttons.Add(buttonName); else buttons.Remove(buttonName);
-        }
-
         public static bool GetKey(KeyCode key) => held.ContainsKey(key);
 
         public static bool GetKeyDown(KeyCode key)
@@ -54,7 +47,7 @@ namespace UnityEngine
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
 
-        public static bool GetButton(string buttonName) => buttons.Contains(buttonName);
+        public static bool GetButton(string buttonName) => false;
 
         public static string[] GetJoystickNames() => (string[])joysticks.Clone();
     }

@@ -1,7 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): no store on this machine, so it answers unpaid; only a test's own call may switch a store on.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the types the game's store listener takes; no store on this machine, so none is ever initialized and nothing is paid.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
@@ -15,14 +13,11 @@ namespace UnityEngine.Purchasing
         public string id { get; }
         public string storeSpecificId { get; }
         public ProductType type { get; }
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
     }
 
     public class ProductMetadata
     {
         public decimal localizedPrice { get; }
-        public ProductMetadata(decimal localizedPrice) { this.localizedPrice = localizedPrice; }
     }
 
     public class Product
@@ -30,26 +25,17 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase { get; }
-        public string receipt { get; internal set; }
-        public Product(ProductDefinition definition, ProductMetadata metadata, bool availableToPurchase)
-        {
-            this.definition = definition;
-            this.metadata = metadata;
-            this.availableToPurchase = availableToPurchase;
-        }
+        public string receipt { get; }
     }
 
     public class ProductCollection
     {
-        readonly List<Product> items;
-        public ProductCollection(IEnumerable<Product> products) { items = products.ToList(); }
-        public Product WithID(string id) => items.FirstOrDefault(p => p.definition.id == id);
+        public Product WithID(string id) => null;
     }
 
     public class PurchaseEventArgs
     {
         public Product purchasedProduct { get; }
-        public PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
     }
 
     public interface IStoreListener
@@ -77,69 +63,5 @@ namespace UnityEngine.Purchasing
     public interface IAppleExtensions : IStoreExtension
     {
         void RestoreTransactions(Action<bool> callback);
-    }
-
-    public class ConfigurationBuilder
-    {
-        internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
-        public static ConfigurationBuilder Instance(object module) => new ConfigurationBuilder();
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            definitions.Add(new ProductDefinition(id, type));
-            return this;
-        }
-    }
-
-    public class StandardPurchasingModule
-    {
-        public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
-    }
-
-    public static class UnityPurchasing
-    {
-        // The store a test switches on; null (the default) means no store, as on a desktop.
-        public static TestStore testStore;
-
-        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
-        {
-            if (testStore == null) listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
-            else testStore.Initialize(listener, builder);
-        }
-    }
-
-    // A store that only a test creates: each product costs `price`; a purchase goes through only while `payApproved` is true.
-    public class TestStore : IStoreController, IExtensionProvider, IAppleExtensions
-    {
-        IStoreListener listener;
-        ProductCollection productCollection;
-        public decimal price = 0.99m;
-        public bool payApproved;
-        public readonly List<Product> confirmed = new List<Product>();
-
-        public ProductCollection products => productCollection;
-
-        internal void Initialize(IStoreListener listener, ConfigurationBuilder builder)
-        {
-            this.listener = listener;
-            productCollection = new ProductCollection(builder.definitions.Select(d => new Product(d, new ProductMetadata(price), true)));
-            listener.OnInitialized(this, this);
-        }
-
-        public void InitiatePurchase(Product product)
-        {
-            if (!payApproved)
-            {
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                return;
-            }
-            product.receipt = "{\"Store\":\"TestStore\",\"TransactionID\":\"" + Guid.NewGuid().ToString("N") + "\",\"Payload\":\"" + product.definition.id + "\"}";
-            listener.ProcessPurchase(new PurchaseEventArgs(product));
-        }
-
-        public void ConfirmPendingPurchase(Product product) => confirmed.Add(product);
-
-        public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
-
-        public void RestoreTransactions(Action<bool> callback) => callback(true);
     }
 }

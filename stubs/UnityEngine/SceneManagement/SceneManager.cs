@@ -27,7 +27,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<(string name, LoadSceneMode mode)> pending = new List<(string, LoadSceneMode)>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
 
         internal static void ResetScenes()
@@ -37,7 +36,6 @@ namespace UnityEngine.SceneManagement
             activeHandle = lastHandle = 1;
             pending.Clear();
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
 
         internal static string NameOf(int handle) => handle == dontDestroyHandle ? "DontDestroyOnLoad" : loaded.TryGetValue(handle, out var n) ? n : null;
@@ -76,11 +74,7 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (var root in World.roots.ToArray())
                     if (root.sceneHandle != dontDestroyHandle) Object.DestroyImmediate(root);
-                foreach (var h in loaded.Keys.ToArray())
-                {
-                    loaded.Remove(h);
-                    sceneUnloaded?.Invoke(new Scene(h));
-                }
+                loaded.Clear();
             }
             int handle = ++lastHandle;
             loaded[handle] = name;
