@@ -166,7 +166,10 @@ public class AccountTests
         Assert.Equal("Alpha 1000005 FI", Rows(view)[1]);
         Assert.All(Rows(view), r => Assert.EndsWith(" FI", r));
 
+        // Asked again within 30 s, the page comes from the cache, without Alpha's new crowns.
         alpha["Crowns"] = 9000000;
+        GameManager.ClearChildren(view.itemRoot);
+        PlayerLoop.Step();
         Click(view, "CrownButton");
         TestWorld.RunUntil(() => Rows(view).Length > 0);
         Assert.Equal("M 2000000 FI", Rows(view).First());

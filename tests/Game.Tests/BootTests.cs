@@ -121,16 +121,4 @@ public class BootTests
             BackendServer.Maintenance = false;
         }
     }
-
-    [Fact]
-    public void CachedRequestWithinThirtySecondsIsAnsweredFromTheCache()
-    {
-        TestWorld.Begin();
-        TestWorld.RunUntil(TestWorld.LoggedIn);
-        HttpRequest first = null, second = null;
-        Backend.Instance.CachedRequest("/onlinecheck", req => first = req);
-        TestWorld.RunUntil(() => first != null);
-        Backend.Instance.CachedRequest("/onlinecheck", req => second = req);
-        Assert.Same(first, second);
-    }
 }
