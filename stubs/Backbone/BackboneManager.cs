@@ -11,14 +11,14 @@ public class BackboneManager : MonoBehaviour
     public static bool IsInitialized => Client != null;
     public static bool IsUserLoggedIn => Client != null && Client.User != null;
 
-    // Fails without a game id, as the service knows no game by an empty one.
+    // Fails for a game id that the service does not know.
     public static AsyncOperation<bool> Initialize(BackboneClientSetting setting)
     {
         return new AsyncOperation<bool>(() =>
         {
-            if (setting == null || string.IsNullOrEmpty(setting.gameId))
+            if (setting == null || !BackboneServer.Instance.KnowsGame(setting.gameId))
             {
-                Debug.LogError("Backbone: the client setting has no game id.");
+                Debug.LogError("Backbone: the service knows no game '" + setting?.gameId + "'.");
                 return false;
             }
             if (Instance == null)

@@ -2,7 +2,7 @@
 // from the service's start). It keeps users, registrations, parties, invites, matches and game sessions, and runs each
 // tournament from the clock and the results it is sent. A phase is played in rounds: each round puts the teams still in
 // (in the order of the last round's matches and places) into matches of MaxTeamsPerMatch, within their group when
-// the phase plays in groups (Results.cs); a match's places win it
+// the phase plays in groups, within their bracket in a double elimination (Results.cs); a match's places win it
 // where the round's point table says so, for teams that checked in. A team with MaxLoses losses (if MaxLoses > 0) is
 // out; after the last round the best MaxTeams of the next phase go on, and after the last phase everyone is placed.
 // A match with too few checked-in teams when pairing time ends is decided as it stands (a walkover), and so is one still
@@ -39,11 +39,13 @@ namespace Nornevia.Backbone
         readonly List<TournamentPartyInviteNotification> invites = new List<TournamentPartyInviteNotification>();
         long nextId = 1000000;
 
+        readonly List<string> games;
         internal Dictionary<string, string> GameProperties { get; }
         internal SeasonInfo Season { get; }
 
         class Seed
         {
+            public List<string> Games = new List<string>();
             public Dictionary<string, string> GameProperties = new Dictionary<string, string>();
             public SeasonInfo Season = new SeasonInfo();
             public List<SeedUser> Users = new List<SeedUser>();
@@ -66,6 +68,7 @@ namespace Nornevia.Backbone
 
         BackboneServer(Seed seed, DateTime now)
         {
+            games = seed.Games;
             GameProperties = seed.GameProperties;
             Season = seed.Season;
             foreach (var u in seed.Users) users.Add(NewUser(u.UserId, u.Nick));
@@ -92,6 +95,9 @@ namespace Nornevia.Backbone
         string NewCode(int length) => new string(Enumerable.Range(0, length).Select(_ => CodeChars[random.Next(CodeChars.Length)]).ToArray());
 
         internal string NickOf(long userId) => users.Find(u => u.UserId == userId)?.UserNick ?? "";
+
+        // The games whose clients the service serves.
+        internal bool KnowsGame(string gameId) => games.Contains(gameId);
 
         public IEnumerable<Tournament> Tournaments => tournaments;
         public Tournament GetTournament(long id) => tournaments.Find(t => t.Id == id);
@@ -344,7 +350,6 @@ namespace Nornevia.Backbone
             match.GameSessions.Add(played);
             match.CurrentGameCount++;
             match.OpenSession = null;
-            match.Status = TournamentMatchStatus.Waiting;
             match.Revision++;
             t.Revision++;
             Rank(phase);
@@ -452,7 +457,7 @@ namespace Nornevia.Backbone
             t.Revision++;
             var matches = new List<TournamentMatch>();
             int size = Math.Max(1, phase.MaxTeamsPerMatch);
-            var chunks = Chunks(phase, teams, size);
+            var chunks = phase.Type == TournamentPhaseType.DoubleEliminationBracket ? BracketChunks(phase, roundId, teams, size) : Chunks(phase, teams, size);
             for (int i = 0; i < chunks.Count; i++)
             {
                 var match = new TournamentMatch
@@ -464,6 +469,7 @@ namespace Nornevia.Backbone
                 match.EndTime = match.Deadline;
                 match.StartDeadline = at.AddMinutes(round.MaxLength - round.MinGameLength * round.MaxGameCount);
                 match.Teams = chunks[i].Teams;
+                match.LoserBracket = phase.Type == TournamentPhaseType.DoubleEliminationBracket && match.Teams.All(team => phase.ScoreOf(team).MatchLoses > 0);
                 match.GameWins = new int[match.Teams.Count];
                 for (int k = 0; k < match.Teams.Count; k++)
                     foreach (var id in match.Teams[k].Members)
@@ -508,8 +514,10 @@ namespace Nornevia.Backbone
             Rank(phase);
 
             var roundMatches = t.AllMatches.Where(m => m.PhaseId == phase.Id && m.RoundId == match.RoundId).ToList();
+            // A double elimination round also pairs the teams that waited.
+            var next = phase.Type == TournamentPhaseType.DoubleEliminationBracket ? phase.Scores.Select(s => s.Team) : roundMatches.SelectMany(m => m.Standing);
             if (t.CurrentPhaseId == phase.Id && t.CurrentRoundId == match.RoundId && roundMatches.All(m => !m.IsOpen))
-                StartRound(t, phase, match.RoundId + 1, roundMatches.SelectMany(m => m.Standing).Where(team => !phase.IsOut(team)).ToList(), at);
+                StartRound(t, phase, match.RoundId + 1, next.Where(team => !phase.IsOut(team)).ToList(), at);
         }
 
         void EndPhase(Tournament t, TournamentPhase phase, DateTime at)

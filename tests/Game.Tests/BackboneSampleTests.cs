@@ -17,13 +17,19 @@ public class BackboneSampleTests
     static bool Shown(string path) => Find(path).activeInHierarchy;
     static string Label(string path) => Find(path).GetComponent<Text>().text;
 
-    // The sample scene, its client initialized with the demo setting, on the login screen.
-    static void OpenLogin()
+    // The sample scene, its client id filled in from the demo setting.
+    static void OpenSample()
     {
         TestWorld.Begin(boot: false);
         SceneManager.LoadScene("backbone_sample");
         screens = UnityEngine.Object.FindObjectOfType<GUIInitializeScreen>().transform.parent;
         TestWorld.RunUntil(() => Find("Initialize/ClientId").GetComponent<InputField>().text == "party-game-demo");
+    }
+
+    // The sample scene, its client initialized with the demo setting, on the login screen.
+    static void OpenLogin()
+    {
+        OpenSample();
         Click("Initialize/Initialize");
         TestWorld.RunUntil(() => Shown("Login"));
         Assert.False(Shown("Initialize"));
@@ -61,6 +67,17 @@ public class BackboneSampleTests
         TestWorld.RunUntil(() => Shown("Login"));
         Assert.False(Shown("Main"));
         Assert.False(BackboneManager.IsUserLoggedIn);
+    }
+
+    [Fact]
+    public void AMistypedClientIdIsRefusedWithTheInitializationError()
+    {
+        OpenSample();
+        Find("Initialize/ClientId").GetComponent<InputField>().text = "party-game-dmeo";
+        Click("Initialize/Initialize");
+        TestWorld.RunUntil(() => Shown("Initialize/Error"));
+        Assert.Equal("Initialization failed.", TournamentTests.Text(screens, "Initialize/Error/Text"));
+        Assert.False(BackboneManager.IsInitialized);
     }
 
     [Fact]

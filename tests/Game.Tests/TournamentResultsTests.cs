@@ -111,6 +111,47 @@ public class TournamentResultsTests
     }
 
     [Fact]
+    public void ABestOfThreeAtOneNilIsInProgressInTheBracketAndTheDetail()
+    {
+        BeginSignedIn();
+        Start(102);
+        Play(Service.GetTournament(102).AllMatches.Single(), null, 9001, 9003, 9002, 9004);
+        Service.AddAdministrator(102, Me);
+
+        var hub = OpenHub(102);
+        Click(Phase(hub, 0), "Bracket");
+        var item = Shown<GUITournamentBracketMatchListItem>(Opened<GUITournamentBracket>())[0];
+        Assert.Equal("Quarterfinals | In progress", Text(item, "Title"));
+        Press(item);
+        var detail = Object.FindObjectOfType<GUITournamentMatchDetail>();
+        TestWorld.RunUntil(() => Child(detail, "Panel").activeSelf && !Child(detail, "Panel/Loading").activeSelf);
+        Assert.Equal("In progress", Text(detail, "Panel/Title"));
+    }
+
+    [Fact]
+    public void DoubleEliminationDropsWinnerBracketLosersIntoTheLoserBracketAndBothMeetInTheGrandFinal()
+    {
+        BeginSignedIn();
+        // Each match in turn is won by its first team, until the grand final is paired.
+        var night = Service.GetTournament(105);
+        while (!night.AllMatches.Any(m => m.PhaseId == 2 && m.RoundId == 4))
+        {
+            var match = night.AllMatches.First(m => m.Status != TournamentMatchStatus.Finished);
+            Play(match, null, match.Users.Select(u => u.UserId).ToArray());
+        }
+
+        var hub = OpenHub(105);
+        Click(Phase(hub, 1), "Bracket");
+        Assert.Equal(new[]
+        {
+            new[] { " Finished: [Mara] 1 won, [Juno] 0", " Finished: [Pike] 1 won, [Tilde] 0" },
+            new[] { "WB Final | Finished: [Mara] 1 won, [Pike] 0", " Finished: [Juno] 1 won, [Tilde] 0" },
+            new[] { "LB Final | Finished: [Juno] 1 won, [Pike] 0" },
+            new[] { "Grand Final | Not started: [Mara] 0, [Juno] 0" }
+        }, Shown<GUITournamentBracketRoundListItem>(Opened<GUITournamentBracket>()).Select(Matches<GUITournamentBracketMatchListItem>).ToArray());
+    }
+
+    [Fact]
     public void GroupPhaseScoresShowEachGroupAroundItsCutAndOpenThatGroupsRoundRobinMatches()
     {
         BeginSignedIn();

@@ -1,7 +1,7 @@
 // Stand-in for the Backbone SDK's tournament enums: every name the game's files use. The in-memory service
 // (BackboneServer) sets only these: tournaments Pending, Active (sign-up open), RUNNING, Finished, Canceled; users
 // Enrolled, ACTIVE (playing), PartyNotFull, Withdrawn, Finished, party members PartySignUpConfirmed; matches Waiting,
-// Playing, Finished. The screens name some of these states in another vocabulary: those names, last in each enum,
+// Playing (from its first game until it is decided), Finished. The screens name some of these states in another vocabulary: those names, last in each enum,
 // share the value of the state they name (no switch in the game holds two of one value).
 namespace Nornevia.Backbone.Tournaments
 {
@@ -31,9 +31,9 @@ namespace Nornevia.Backbone.Tournaments
 
     public enum TournamentPhaseType
     {
-        Arena, SingleEliminationBracket, KNOCKOUT, DoubleEliminationBracket, DoubleElimination,
+        Arena, SingleEliminationBracket, KNOCKOUT, DoubleEliminationBracket,
         TripleEliminationBracket, HeadToHeadBattle, RoundRobinGroups, ROUND_ROBIN_KNOCKOUT, Swiss, SwissBreak,
-        ARENA = Arena, ROUND_ROBIN = RoundRobinGroups, Elimination = SingleEliminationBracket
+        ARENA = Arena, ROUND_ROBIN = RoundRobinGroups, Elimination = SingleEliminationBracket, DoubleElimination = DoubleEliminationBracket
     }
 
     public enum TournamentHubStatus

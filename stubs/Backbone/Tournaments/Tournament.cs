@@ -99,9 +99,14 @@ namespace Nornevia.Backbone.Tournaments
             return match.Deadline.AddMinutes(-RoundOf(match).MinGameLength * Math.Max(0, match.MaxGameCount - match.CurrentGameCount - 1));
         }
 
-        // The service runs one bracket per phase: no loser bracket.
-        public bool IsMatchInWinnerBracket(TournamentMatch match) => true;
-        public bool IsMatchMergingInLoserBracket(TournamentMatch match) => false;
+        // A loser-bracket match merges (its winner meets another loser-bracket winner next) when no winner-bracket match
+        // shares its round, so no one drops in, and another loser-bracket match does.
+        public bool IsMatchInWinnerBracket(TournamentMatch match) => !match.LoserBracket;
+        public bool IsMatchMergingInLoserBracket(TournamentMatch match)
+        {
+            var round = AllMatches.Where(m => m.PhaseId == match.PhaseId && m.RoundId == match.RoundId).ToList();
+            return match.LoserBracket && round.All(m => m.LoserBracket) && round.Count > 1;
+        }
 
         public Color GetThemeColor()
         {
@@ -205,13 +210,14 @@ namespace Nornevia.Backbone.Tournaments
         public int MaxPlayers => MaxTeams * Tournament.PartySize;
         public TournamentRound GetRoundById(int id) => Rounds.Find(r => r.Id == id);
 
-        // The service plays a phase as one bracket (no seeded loser bracket), in groups of GroupSize teams if set.
+        // The service plays a phase in groups of GroupSize teams if set. A double elimination's loser bracket is seeded
+        // when it has a first-round match (the service starts every team in the winner bracket).
         public int GroupSize;
         public bool HasGroups => GroupSize > 0;
         public int GroupCount => !HasGroups ? 0 : Scores.Count > 0 ? Scores.Max(s => s.GroupId) : (MaxTeams + GroupSize - 1) / GroupSize;
         public int UserGroupId => UserScore?.GroupId ?? 0;
         public bool UserIsGroupAssigned => UserGroupId > 0;
-        public bool IsLoserBracketSeeded => false;
+        public bool IsLoserBracketSeeded => Tournament.AllMatches.Any(m => m.PhaseId == Id && m.RoundId == 1 && m.LoserBracket);
 
         TournamentScore UserScore => Scores.FirstOrDefault(s => s.Team.Members.Contains(BackboneServer.Viewer));
         public bool UserIsParticipating => UserScore != null;
@@ -263,13 +269,15 @@ namespace Nornevia.Backbone.Tournaments
         public User GetMatchUserById(long userId) => Users.Find(u => u.UserId == userId);
         public IEnumerable<User> GetCheckInTeamUsers() => Users.Where(u => u.IsCheckedIn);
 
-        // Service state: teams by TeamId - 1, when pairing must end and when the match must end.
+        // Service state: teams by TeamId - 1, when pairing must end and when the match must end; in a double elimination,
+        // a match of teams that have all lost in the phase is in the loser bracket.
         internal Tournament Tournament;
         internal List<Team> Teams = new List<Team>();
         internal int[] GameWins;
         internal List<Team> Standing = new List<Team>();
         internal DateTime StartDeadline, EndTime;
         internal GameSession OpenSession;
+        internal bool LoserBracket;
         internal int Revision;
         internal bool IsOpen => Status == TournamentMatchStatus.Waiting || Status == TournamentMatchStatus.Playing;
 
