@@ -11,7 +11,7 @@ public class BGHueController : MonoBehaviour
     void Start()
     {
         img = GetComponent<Image>();
-        m = img.material;
+        m = new Material(img.material);
         img.material = m;
     }
 

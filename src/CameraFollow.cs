@@ -179,10 +179,6 @@ public class CameraFollow : MonoBehaviour
                 HandleDrag(_targetCameraMovement);
                 rotateInput = true;
             }
-            else
-            {
-                rotateInput = false;
-            }
 
             EntityRef targetEntityRef = targetTransform.GetComponent<EntityView>().EntityRef;
             FallGirl targetFallGirl = f.Get<FallGirl>(targetEntityRef);

@@ -50,9 +50,10 @@ public class FootstepController : MonoBehaviour
 			{
 				surfaceEffects[activeSurfaceEffect].effect.SetActiveFast(false);
 			}
+			activeSurfaceEffect = -1;
 		}
 
-		// Negative IDs only hide the previous effect; the active ID stays unchanged.
+		// Negative IDs only hide the previous effect and leave none active.
 		if (effectID >= 0 && effectID != activeSurfaceEffect)
 		{
 			activeSurfaceEffect = effectID;

@@ -37,6 +37,7 @@ public class MeshRink : MonoBehaviour
         Vector3 centerOffset = new Vector3(-0.5f, (scaleY - roofHeight * 2) * 0.5f / scaleY, -0.5f);
         vertices = new List<Vector3>();
         tris = new List<int>();
+        if (mesh != null) DestroyImmediate(mesh);
         mesh = new Mesh();
         meshFilter = GetComponent<MeshFilter>();
         AddBody();
@@ -59,10 +60,9 @@ public class MeshRink : MonoBehaviour
         AddColors();
         AddUV();
         mesh.RecalculateBounds();
-        mesh.RecalculateTangents();
-        // Normals are recalculated last; RecalculateTangents runs before them, so tangents come
-        // from the mesh's normals as they stood before this call.
+        // Normals come first, since RecalculateTangents builds the tangents from them.
         mesh.RecalculateNormals();
+        mesh.RecalculateTangents();
         meshFilter.sharedMesh = mesh;
     }
 

@@ -12,7 +12,7 @@ public class ScrollImage : MonoBehaviour
 	private void Start()
 	{
 		img = GetComponent<Image>();
-		m = img.material;
+		m = new Material(img.material);
 		img.material = m;
 	}
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using NORDERIO;
 using Photon.Deterministic;
 using Quantum;
 using TMPro;
@@ -153,6 +154,28 @@ public class RoundTests
         Assert.True(door.openIndicator.activeSelf);
         Assert.False(door.closedIndicator.activeSelf);
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "hitEffectPrefab(Clone)");
+
+        // With a pad as the input and its stick at rest, a touch drag turns the camera and holds off auto-follow that frame.
+        UnityEngine.Input.SetJoystickNames("Controller (Xbox One For Windows)");
+        try
+        {
+            TestWorld.RunUntil(() =>
+            {
+                UnityEngine.Input.SetKey(KeyCode.Joystick1Button0, !UnityEngine.Input.GetKey(KeyCode.Joystick1Button0));
+                return InputHandler.Instance.CurrentControllertype != ControllerType.KeyboardAndMouse;
+            });
+            UnityEngine.Input.SetKey(KeyCode.Joystick1Button0, false);
+            frame.Set(local, new FallGirl { Player = 0, IsPlayer = true, IsMoving = true });
+            var follow = Camera.main.GetComponent<CameraFollow>();
+            float yaw = follow.yAngle;
+            follow.rotateAreas[0].OnDrag(new UnityEngine.EventSystems.PointerEventData { delta = new Vector2(20, 0) * Screen.height / 720f });
+            PlayerLoop.Step();
+            Assert.Equal(yaw + 20f, follow.yAngle, 3);
+        }
+        finally
+        {
+            UnityEngine.Input.SetJoystickNames();
+        }
 
         // Out of the round: the camera follows the player still running.
         frame.ResolveList(frame.Global->Eliminated).Add(0);

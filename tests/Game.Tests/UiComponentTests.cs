@@ -140,13 +140,16 @@ public class UiComponentTests
 
         var strip = Node("Strip", new Vector2(100, 10));
         var image = strip.AddComponent<Image>();
-        image.material = new Material();
+        var shared = new Material();
+        image.material = shared;
         strip.AddComponent<ScrollImage>().UVSPeed = new Vector2(0.5f, -1);
         float start = Time.time;
         TournamentTests.RunFor(1);
         Vector2 offset = image.material.mainTextureOffset;
         float scrolled = Time.time - start;
         Assert.True(Mathf.Abs(offset.x - 0.5f * scrolled) < 1e-3f && Mathf.Abs(offset.y + scrolled) < 1e-3f, offset.ToString());
+        // Only the image's own copy scrolls, not the material it shares.
+        Assert.Equal(Vector2.zero, shared.mainTextureOffset);
     }
 
     // The hub of a tournament, once its views have been rebuilt.

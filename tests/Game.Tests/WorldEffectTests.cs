@@ -30,6 +30,13 @@ public class WorldEffectTests
         PlayerLoop.Step();
         Assert.False(splash.emission.enabled);
         Assert.True(splash.gameObject.activeSelf);
+        // Hidden by a negative ID, the same ground effect shows again when it comes back.
+        var ground = RoundTests.ViewOf(0).footSteps;
+        ground.SetSurfaceEffect(1);
+        ground.SetSurfaceEffect(-1);
+        Assert.False(splash.gameObject.activeSelf);
+        ground.SetSurfaceEffect(1);
+        Assert.True(splash.gameObject.activeSelf);
 
         var camera = Camera.main.transform;
         var move = SceneReferences.Instance.moveSpline.points;
@@ -266,7 +273,8 @@ public class WorldEffectTests
         viewCamera.orthographic = true;
 
         var background = new GameObject("Background").AddComponent<Image>();
-        background.material = new Material();
+        var shared = new Material();
+        background.material = shared;
         background.gameObject.AddComponent<BGHueController>();
 
         PlayerLoop.Step();
@@ -295,5 +303,7 @@ public class WorldEffectTests
         Assert.Equal(0.08f, hues.Min(h => h.x), 3);
         Assert.Equal(0.18f, hues.Max(h => h.x), 3);
         Assert.All(hues, h => Assert.Equal((-0.29f, 0.4f, 0f), (h.y, h.z, h.w)));
+        // The swing is the image's own: the material it shares is left as it was.
+        Assert.Equal(default(Vector4), shared.GetVector("_HSVAAdjust"));
     }
 }
