@@ -9,6 +9,7 @@ public class PlayerNameHelper : MonoBehaviour
     public TextMeshProUGUI name;
     public GameObject emoteRoot;
     public Image emoteIcon;
+    private BrivoBex.ActionChain hideEmote;
 
     public void SetLocal()
     {
@@ -22,16 +23,17 @@ public class PlayerNameHelper : MonoBehaviour
         EmoteDef def = SkinManager.Instance.GetEmote(emoteID);
         emoteRoot.gameObject.SetActive(true);
         emoteIcon.sprite = UIArtManager.Instance.GetSprite("EmoteIcons/" + def.emoteID);
-        // The bubble hides after 1.5 s; a new emote before that shows the new icon while the
-        // earlier timer may still hide it.
-        GetComponentInParent<BrivoBex.ActionHandler>().Delay(1.5f).Disable(emoteRoot.gameObject);
+        // The bubble hides after 1.5 s; a new emote before that stops the earlier timer.
+        hideEmote?.Stop();
+        hideEmote = GetComponentInParent<BrivoBex.ActionHandler>().Delay(1.5f).Disable(emoteRoot.gameObject);
     }
 
     public void ShowTaunt()
     {
         emoteRoot.gameObject.SetActive(true);
         emoteIcon.sprite = UIArtManager.Instance.GetSprite("EmoteIcons/" + "emote_taunt");
-        GetComponentInParent<BrivoBex.ActionHandler>().Delay(3f).Disable(emoteRoot.gameObject);
+        hideEmote?.Stop();
+        hideEmote = GetComponentInParent<BrivoBex.ActionHandler>().Delay(3f).Disable(emoteRoot.gameObject);
     }
 
     /// <summary>

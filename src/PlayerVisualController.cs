@@ -263,6 +263,10 @@ public class PlayerVisualController : MonoBehaviour
 		{
 			canvasGroup.alpha = 0f;
 		}
+		if (_myNickname != null)
+		{
+			UnityEngine.Object.Destroy(_myNickname.gameObject);
+		}
 	}
 
 	private void OnPlayerSpawn(PlayerRef playerID)

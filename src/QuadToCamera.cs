@@ -58,12 +58,11 @@ public class QuadToCamera : MonoBehaviour {
         var u = RectTransformToScreenSpace(uvRect, Camera.main);
         var p = RectTransformToScreenSpace(bgRect, Camera.main);
 
-        // Clamping guards against division by zero while the background rect has no size; the
-        // offsets on the next line are not clamped.
+        // Clamping guards against division by zero while the background rect has no size.
         var width = u.width / Mathf.Clamp(p.width, 1, 20000);
         var height = u.height / Mathf.Clamp(p.height, 1, 20000);
         
-        var uv1 = new Vector2((u.min.x - p.min.x) / p.width, (u.min.y - p.min.y) / p.height);
+        var uv1 = new Vector2((u.min.x - p.min.x) / Mathf.Clamp(p.width, 1, 20000), (u.min.y - p.min.y) / Mathf.Clamp(p.height, 1, 20000));
         var uv2 = new Vector2(uv1.x, uv1.y + height);
         var uv3 = new Vector2(uv1.x + width, uv1.y + height);
         var uv4 = new Vector2(uv1.x + width, uv1.y);

@@ -108,9 +108,9 @@ public class RenderImage : MaskableGraphic
         Canvas canvas = GetCanvas();
         Camera cam = null;
 
-        // Overlay canvases project with a null camera; only camera-space canvases use their
-        // worldCamera.
-        if (canvas != null && canvas.renderMode == RenderMode.ScreenSpaceCamera)
+        // Overlay canvases project with a null camera; camera-space and world-space canvases use
+        // their worldCamera.
+        if (canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay)
         {
             cam = canvas.worldCamera;
         }

@@ -16,10 +16,9 @@ public class RollVisualController : MonoBehaviour
 		float progress = Vector3.Dot(this.root.position - this.A.position, axis.normalized) / magnitude;
 		this.root.localRotation = Quaternion.Euler(0f, 0f, this.brushAngle.Evaluate(progress) * 45f);
 		Vector3 delta = this.root.position - this.oldPosition;
-		float area = 3.1415927f * (this.radius * this.radius);
 		// The summed axis deltas act as the rolled distance. With radius 0.5, a 1 unit move turns
-		// by 1 / 6.283 / 0.785 * 360, about 73 degrees, before the multiplier.
-		float deltaAngle = (delta.x + delta.y + delta.z) / 6.2831855f / area * 360f;
+		// by 1 / 6.283 / 0.5 * 360, about 115 degrees, before the multiplier.
+		float deltaAngle = (delta.x + delta.y + delta.z) / 6.2831855f / this.radius * 360f;
 		this.angle += deltaAngle * this.angleMultiplier;
 		this.rollRoot.localRotation = Quaternion.Euler(0f, 0f, this.angle);
 		// Stored after use so the next frame measures only its own movement.

@@ -32,6 +32,7 @@ public class ShadowRender : MonoBehaviour
         // Created once and reused, no matter the rect size.
         if (m_renderTexture == null || !m_renderTexture.IsCreated())
         {
+            if (m_renderTexture != null) DestroyImmediate(m_renderTexture);
             m_renderTexture = new RenderTexture(256, 256, 24);
             m_renderTexture.hideFlags = HideFlags.DontSave;
             m_renderTexture.Create();
@@ -41,6 +42,15 @@ public class ShadowRender : MonoBehaviour
         m_camera.Render();
         // sharedMaterial changes the texture for every renderer that uses this material.
         meshRenderer.sharedMaterial.mainTexture = m_renderTexture;
+    }
+
+    private void OnDestroy()
+    {
+        if (m_renderTexture != null)
+        {
+            m_renderTexture.Release();
+            DestroyImmediate(m_renderTexture);
+        }
     }
 
     Canvas GetCanvas()

@@ -578,9 +578,9 @@ public class UIController : MonoSingleton<UIController>
         if (frame != null)
         {
             var level = frame.FindAsset<MapConfig>(frame.Map.UserAsset.Id);
-            // Resets the right panel colour each frame; for team levels this overrides the
-            // overtime tint the timer just set.
-            rightPanelDescription.color = defaultColor;
+            // Resets the right panel colour each frame where the counts replace the timer; team
+            // levels keep the overtime tint the timer just set.
+            if (level.type == LevelType.RACE || level.type == LevelType.ELIMINATION) rightPanelDescription.color = defaultColor;
            
             if (level.type == LevelType.RACE)
             {

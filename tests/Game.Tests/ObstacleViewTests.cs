@@ -235,12 +235,12 @@ public class ObstacleViewTests
         WorldEffectTests.Near(new Vector3(0, 1.5f, 0), bucket.paintRoot.localPosition);
         Assert.Equal(45f, bucket.paintRoot.localEulerAngles.y, 1);
 
-        // A tenth of the way to B tilts by the curve; a unit of travel rolls 360 / (2π · π · 0.5²) degrees.
+        // A tenth of the way to B tilts by the curve; a unit of travel rolls 360 / (2π · 0.5) degrees.
         roller.transform.position = new Vector3(1, 0, 0);
         bullet.transform.position = new Vector3(3, 0, 0);
         PlayerLoop.Step();
         Assert.Equal(4.5f, roller.transform.localEulerAngles.z, 2);
-        Assert.Equal(360f / (2 * Mathf.PI * Mathf.PI * 0.25f), roller.rollRoot.localEulerAngles.z, 2);
+        Assert.Equal(360f / (2 * Mathf.PI * 0.5f), roller.rollRoot.localEulerAngles.z, 2);
         WorldEffectTests.Near(Vector3.right, bullet.visualRoot.forward);
     }
 }
