@@ -103,10 +103,11 @@ public abstract class AnalyticsCollector<T> : MonoSingleton<AnalyticsCollector<T
     protected string sessionID;
 
     private string localStoragePath;
-    private Queue<string> uploadQueue = new Queue<string>();
+    private PlaynomicsPlugin.ConcurrentQueue<string> uploadQueue = new PlaynomicsPlugin.ConcurrentQueue<string>();
     private string typeName = typeof(T).FullName;
     private object lockObject = new object();
     private HttpRequest currentRequest;
+    private long lastFileMillis;
 
     protected abstract string SerializePacket();
 
@@ -149,9 +150,10 @@ public abstract class AnalyticsCollector<T> : MonoSingleton<AnalyticsCollector<T
 
     string GetFilename()
     {
-        // Millisecond timestamps name the files, so two saves in the same millisecond would share
-        // a name.
-        return $"{localStoragePath}/{Database}/{Collection}/{NetUtils.TimestampMillis()}.json";
+        // Millisecond timestamps name the files; a save in the same millisecond as the last one
+        // takes the next, so no two saves share a name.
+        lastFileMillis = Math.Max(NetUtils.TimestampMillis(), lastFileMillis + 1);
+        return $"{localStoragePath}/{Database}/{Collection}/{lastFileMillis}.json";
     }
 
     string GetUrl(string path)

@@ -533,8 +533,8 @@ public class TcpConnection : SocketConnection
 		base.LateUpdate();
 
 		// Only one write runs at a time; everything queued while it runs goes out together in the
-		// next batch.
-		if (!IsSending && MessageQueue.Count > 0)
+		// next batch. Nothing is written while the stream is not connected.
+		if (IsConnected && !IsSending && MessageQueue.Count > 0)
 		{
 			if (MessageQueue.Count == 1){
 				ReallySend(MessageQueue.Dequeue());

@@ -52,6 +52,9 @@ public class SocketTests
         {
             TestWorld.Begin();
             SocketConnection conn = SocketHelper.Instance.CreateConnection("localhost", port, ProtocolType.Tcp);
+            // A message sent before the stream connects waits for it.
+            conn.Send(new Message(Encoding.UTF8.GetBytes("zero")));
+            conn.LateUpdate();
             TestWorld.RunUntil(() => connected.Count == 1);
             Assert.Same(conn, connected[0]);
             Assert.True(conn.IsConnected);
@@ -69,8 +72,8 @@ public class SocketTests
             PlayerLoop.Step();
             conn.Send(new Message(Encoding.UTF8.GetBytes("four")));
             PlayerLoop.Step();
-            var frames = ReadFrames(stream, 4);
-            Assert.Equal(new[] { Frame("one"), Frame("two"), Frame(longText), Frame("four") }, frames);
+            var frames = ReadFrames(stream, 5);
+            Assert.Equal(new[] { Frame("zero"), Frame("one"), Frame("two"), Frame(longText), Frame("four") }, frames);
 
             // A frame that comes in two pieces is raised once whole.
             byte[] first = Frame("hello"), second = Frame("world");

@@ -204,6 +204,14 @@ public class StoreTests
             Assert.Contains("EARN_CURRENCY", sent);
             Assert.Contains("ROUND_START", sent);
             Assert.Contains("backend_response", sent);
+
+            // Saves within one millisecond keep a file each.
+            for (int i = 0; i < 5; i++)
+            {
+                analytics.Event("SAVE_" + i);
+                collector.SaveFile();
+            }
+            TestWorld.RunUntil(() => TestWorld.Server.RawEvents.Count == taken + packets.Count + 5);
         }
         finally
         {
