@@ -72,8 +72,7 @@ public class AdManager : MonoSingleton<AdManager>
 
     public override void OnAwake()
     {
-        // Handlers are added in OnAwake and removed in OnDestroy; sceneLoaded is added but not
-        // removed here.
+        // Handlers are added in OnAwake and removed in OnDestroy.
         Shared.OnSharedUpdated += OnSharedLoded;
         UMP.OnConsentInfoUpdated += OnConsentInfoUpdated;
 
@@ -86,6 +85,7 @@ public class AdManager : MonoSingleton<AdManager>
         Shared.OnSharedUpdated -= OnSharedLoded;
         UMP.OnConsentInfoUpdated -= OnConsentInfoUpdated;
         AppTrackingTransparency.OnAuthorizationRequestDone -= OnAuthorizationRequestDone;
+        SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
     void Start()

@@ -99,9 +99,10 @@ public class AppleLoginManager : MonoSingleton<AppleLoginManager>
                     callback(false);
                     break;
 
-                // Any other state leaves isLoggedIn and the key unchanged, and does not invoke
-                // callback.
+                // Any other state leaves isLoggedIn and the key unchanged, and reports not logged
+                // in.
                 default:
+                    callback(false);
                     break;
                 }
             },

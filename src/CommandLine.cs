@@ -65,18 +65,17 @@ public class CommandLine
                 {
                     if (!args[i + 1].StartsWith("-"))
                     {
-                        // Add throws on a repeated key, so a flag given twice stops parsing. Keys
-                        // are case-sensitive.
-                        commands.Add(args[i], args[i + 1]);
+                        // A flag given twice keeps its last value. Keys are case-sensitive.
+                        commands[args[i]] = args[i + 1];
                     }
                     else
                     {
-                        commands.Add(args[i], string.Empty);
+                        commands[args[i]] = string.Empty;
                     }
                 }
                 else
                 {
-                    commands.Add(args[i], string.Empty);
+                    commands[args[i]] = string.Empty;
                 }
             }
         }

@@ -359,7 +359,9 @@ public abstract class SocketConnection
 	}
 	public void Send(Message msg)
 	{
-		// No bounds check: if a frame's messages exceed 32 KB in total, BlockCopy throws.
+		// A message that would overflow the 32 KB buffer sends what is buffered first.
+		if (sendBufferLength + msg.Data.Length > sendBuffer.Length)
+			Flush();
 		System.Buffer.BlockCopy(msg.Data, 0, sendBuffer, sendBufferLength, msg.Data.Length);
 		sendBufferLength += msg.Data.Length;
 
