@@ -359,7 +359,9 @@ public abstract class SocketConnection
 	}
 	public void Send(Message msg)
 	{
-		// No bounds check: if a frame's messages exceed 32 KB in total, BlockCopy throws.
+		// A message that would overflow the 32 KB buffer sends what is buffered first.
+		if (sendBufferLength + msg.Data.Length > sendBuffer.Length)
+			Flush();
 		System.Buffer.BlockCopy(msg.Data, 0, sendBuffer, sendBufferLength, msg.Data.Length);
 		sendBufferLength += msg.Data.Length;
 
@@ -533,8 +535,8 @@ public class TcpConnection : SocketConnection
 		base.LateUpdate();
 
 		// Only one write runs at a time; everything queued while it runs goes out together in the
-		// next batch.
-		if (!IsSending && MessageQueue.Count > 0)
+		// next batch. Nothing is written while the stream is not connected.
+		if (IsConnected && !IsSending && MessageQueue.Count > 0)
 		{
 			if (MessageQueue.Count == 1){
 				ReallySend(MessageQueue.Dequeue());
