@@ -86,6 +86,7 @@ public class ExampleMatchCallbackHandler : TournamentMatchCallbackHandler
         this.match = null;
         this.controller = null;
         gameSession = null;
+        CancelInvoke("UserJoined");
     }
 
     public override void StartGameSession(IEnumerable<TournamentMatch.User> checkedInUsers)

@@ -47,6 +47,8 @@ public class GUISubmitResultScreen : MonoBehaviour
         tournament = null;
         match = null;
         gameSession = null;
+        // Hiding stops a submission in progress, so it no longer holds the button.
+        isSubmitting = false;
     }
 
     private void Update()

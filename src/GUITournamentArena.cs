@@ -51,9 +51,10 @@ public class GUITournamentArena : MonoBehaviour
 				arenaMatches.Clear();
 				int page = 1;
 				Nornevia.Backbone.Core.AsyncOperation<MatchesPaginatedResult> loadMatchesOperation = null;
-				// A full page means more may follow. When the total is an exact multiple of 100,
-				// one extra request returns an empty page and ends the loop.
-				while (loadMatchesOperation == null || loadMatchesOperation.ReturnValue.Matches.Count == loadMatchesOperation.ReturnValue.MaxResultsPerPage)
+				// A full page means more may follow, and a failed page is asked for again. When the
+				// total is an exact multiple of 100, one extra request returns an empty page and ends
+				// the loop.
+				while (loadMatchesOperation == null || loadMatchesOperation.ReturnValue.HasError || loadMatchesOperation.ReturnValue.Matches.Count == loadMatchesOperation.ReturnValue.MaxResultsPerPage)
 				{
 					// The same roundId is passed as both bounds, so only the selected round is
 					// requested.

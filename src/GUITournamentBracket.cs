@@ -32,7 +32,7 @@ public class GUITournamentBracket : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unlike OpenArena, this does not stop a load already running before starting a new one.
+	/// Like OpenArena, this stops a load already running before starting a new one.
 	/// </summary>
 	public void OpenBracket(Tournament tournament, int phaseId)
 	{
@@ -43,6 +43,7 @@ public class GUITournamentBracket : MonoBehaviour
 			bracketContainer.SetActive(true);
 		}
 		SetGroup();
+		StopAllCoroutines();
 		StartCoroutine(LoadBracketMatchesRoutine());
 	}
 

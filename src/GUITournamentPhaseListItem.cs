@@ -332,13 +332,12 @@ public class GUITournamentPhaseListItem : GUIGroupListItemController<GUITourname
                     }
                 }
 
-                // Final place 1 is left out of the "Your place" panel here; a winner falls through
-                // to the knockout branch, which hides the panel unless knocked out.
+                // Any decided final place, the winner's too, shows in the "Your place" panel.
                 if (phase.UserIsParticipating &&
                     !knockedOut &&
                     tournament.Status == TournamentStatus.Finished &&
                     phase.Id == tournament.PhaseCount &&
-                    tournament.Invite.FinalPlace > 1)
+                    tournament.Invite.FinalPlace > 0)
                 {
                     if (finishContainer != null)
                     {

@@ -31,6 +31,7 @@ public class GUIUrlImage : MonoBehaviour
 				// Cleared first so the Image never references the destroyed sprite.
 				image.overrideSprite = null;
 				Destroy(oldImageSprite);
+				loadedImageUrl = null;
 			}
 
 			AsyncOperation<Texture2D> loadTextureOperation = ResourceCache.LoadResourceTextureFromCacheOrUrl(url, 0, true);
@@ -57,6 +58,8 @@ public class GUIUrlImage : MonoBehaviour
 		// Coroutines cannot start on an inactive object, so calls made then are dropped.
 		if(this.isActiveAndEnabled)
 		{
+			// A newer address replaces a load still in progress.
+			StopAllCoroutines();
 			StartCoroutine(LoadImageRoutine(url));
 		}
 	}

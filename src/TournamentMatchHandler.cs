@@ -293,7 +293,7 @@ public class TournamentMatchHandler :
 
             // Deadlines are synced only when the match is full, meaning users equal teams per
             // match times party size.
-            if (photonClient.InRoom && photonClient.CurrentRoom.Name == this.roomName &&
+            if (photonClient != null && photonClient.InRoom && photonClient.CurrentRoom.Name == this.roomName &&
                 this.tournamentMatch.Users.Count == this.tournamentPhase.MaxTeamsPerMatch * this.tournament.PartySize)
             {
 

@@ -44,6 +44,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => World.AddInvoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => World.AddInvoke(this, methodName, time, repeatRate);
+        public void CancelInvoke(string methodName) => World.CancelInvoke(this, methodName);
     }
 
     public class ScriptableObject : Object

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Nornevia.Backbone;
+using Nornevia.Backbone.GameSessions;
 using Nornevia.Backbone.Tournaments;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -103,6 +104,14 @@ public class BackboneSampleTests
         var controller = (ITournamentHubController)typeof(GUITournamentHubScreen)
             .GetField("tournamentHubController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hub);
         var handler = UnityEngine.Object.FindObjectOfType<ExampleMatchCallbackHandler>();
+        // Left at once, the match hears nothing more from the handler.
+        using (var log = new DeveloperPanelTests.Log())
+        {
+            controller.JoinTournamentMatch(controller.Tournament.UserActiveMatch, handler);
+            controller.LeaveTournamentMatch();
+            TournamentTests.RunFor(5);
+            Assert.DoesNotContain("[Exception]", log.Text);
+        }
         controller.JoinTournamentMatch(controller.Tournament.UserActiveMatch, handler);
 
         // Ready ten seconds after joining, the player checks in and the handler opens the first game.
@@ -110,6 +119,15 @@ public class BackboneSampleTests
         Assert.False(Shown("Hub"));
         Assert.True(match.GetMatchUserById(me).IsCheckedIn);
         Assert.Equal("<b>Match</b> <color=#57C2F2>| BO3 series | Game 1</color>", Label("SubmitResult/Title"));
+
+        // Hidden while its result is on the way, then shown again for the same game: it can still submit.
+        var screen = Find("SubmitResult").GetComponent<GUISubmitResultScreen>();
+        var session = (GameSession)typeof(GUISubmitResultScreen).GetField("gameSession", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+        Click("SubmitResult/Submit");
+        screen.gameObject.SetActive(false);
+        screen.Initialize(controller.Tournament, match, session);
+        screen.gameObject.SetActive(true);
+        Assert.True(Find("SubmitResult/Submit").GetComponent<Button>().interactable);
 
         Click("SubmitResult/Submit");
         TestWorld.RunUntil(() => Label("SubmitResult/Title").EndsWith("Game 2</color>"));

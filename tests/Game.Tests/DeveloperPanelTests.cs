@@ -12,7 +12,7 @@ using Xunit;
 public class DeveloperPanelTests
 {
     // What Debug prints while it is open.
-    sealed class Log : IDisposable
+    internal sealed class Log : IDisposable
     {
         readonly TextWriter before = Console.Out;
         readonly StringWriter text = new StringWriter();

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Nornevia.Backbone;
 using Nornevia.Backbone.Tournaments;
 using Quantum;
@@ -86,6 +87,38 @@ public class TournamentMatchTests
             Assert.Equal(new[] { (9001L, 1), (me, 2) }, match.GameSessions[0].Users.Select(u => (u.UserId, u.Place)).OrderBy(u => u.Item2));
             Assert.Equal(TournamentMatchStatus.Finished, match.Status);
             Assert.Equal(7, match.GetMatchUserById(me).TeamPoints);
+        }
+        finally
+        {
+            TournamentMatchHandler.RecentPlayedTournament = 0;
+        }
+    }
+
+    [Fact]
+    public void AFinishedMatchJoinedWithoutARoomIsFollowedWithoutFault()
+    {
+        try
+        {
+            TournamentTests.BeginSignedIn();
+            var service = BackboneServer.Instance;
+            long me = BackboneManager.Client.User.UserId;
+            Assert.Null(service.Signup(101, me));
+            service.Tick(DateTime.UtcNow.AddMinutes(11));
+            var match = service.GetTournament(101).UserActiveMatch;
+            service.CheckIn(match, me);
+            service.Tick(match.Deadline.AddMinutes(1));
+            Assert.Equal(TournamentMatchStatus.Finished, match.Status);
+
+            var hub = TournamentTests.OpenHub(101);
+            var controller = (ITournamentHubController)typeof(GUITournamentHubScreen)
+                .GetField("tournamentHubController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hub);
+            using (var log = new DeveloperPanelTests.Log())
+            {
+                controller.JoinTournamentMatch(match, UnityEngine.Object.FindObjectOfType<TournamentMatchHandler>());
+                TournamentTests.RunFor(3);
+                Assert.Null(MultiplayerRoomManager.GetPhotonClient());
+                Assert.DoesNotContain("[Exception]", log.Text);
+            }
         }
         finally
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Nornevia.Backbone;
 using Nornevia.Backbone.Tournaments;
 using TMPro;
@@ -78,7 +79,13 @@ public class TournamentResultsTests
         Assert.Equal("Top 8 players move to next phase", Text(score, "Panel/Content/Line/Text"));
         Assert.Equal(new[] { "#1 " + me + " 10pts", "#2 Mara -", "#3 Juno -", "#4 Pike -", "#5 Tilde -", "#6 Oskar -" }, Scores(Child(score, "Panel/Content/Scores").transform));
 
+        // A page that fails, the service not knowing the tournament for a while, is asked for again.
+        var known = (System.Collections.Generic.List<Tournament>)typeof(BackboneServer).GetField("tournaments", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Service);
+        var daily = Service.GetTournament(101);
+        known.Remove(daily);
         Click(score, "Panel/Content/Matches");
+        RunFor(2);
+        known.Add(daily);
         var arena = Opened<GUITournamentArena>();
         Assert.Equal(new[] { "Round 1", "Round 2" }, Buttons<GUITournamentArenaRoundButtonListItem>(arena));
         Assert.Equal(new[] { "Finished: [Mara] 0, [Juno] 0, [Pike] 0, [Tilde] 0, [Oskar] 0, [" + me + "] 10 won, [TBD] 0, [TBD] 0" }, Matches<GUITournamentArenaMatchListItem>(arena));
@@ -149,6 +156,14 @@ public class TournamentResultsTests
             new[] { "LB Final | Finished: [Juno] 1 won, [Pike] 0" },
             new[] { "Grand Final | Not started: [Mara] 0, [Juno] 0" }
         }, Shown<GUITournamentBracketRoundListItem>(Opened<GUITournamentBracket>()).Select(Matches<GUITournamentBracketMatchListItem>).ToArray());
+
+        // A Swiss phase's load, still reloading the tournament, gives way to the bracket opened after it.
+        night.GetTournamentPhaseById(1).Type = TournamentPhaseType.Swiss;
+        var bracket = Object.FindObjectOfType<GUITournamentBracket>();
+        bracket.OpenBracket(night, 1);
+        bracket.OpenBracket(night, 2);
+        RunFor(1);
+        Assert.Equal(4, Shown<GUITournamentBracketRoundListItem>(bracket).Count);
     }
 
     [Fact]
@@ -194,6 +209,20 @@ public class TournamentResultsTests
         Assert.Equal("Winners", Text(winner, "Title"));
         Assert.Equal("", Text(winner, "Status"));
         Assert.Equal(new[] { "#1 Mara, Juno 2pts" }, Scores(Child(winner, "List").transform));
+    }
+
+    [Fact]
+    public void TheWinnerOfAFinishedTournamentSeesTheirFinalPlace()
+    {
+        BeginSignedIn();
+        Assert.Null(Service.Signup(106, Me));
+        Start(106);
+        var match = Service.GetTournament(106).AllMatches.Single();
+        Play(match, null, Me, 9007);
+        Play(match, null, Me, 9007);
+        var phase = Phase(OpenHub(106), 0);
+        Assert.True(Child(phase, "finishContainer").activeSelf);
+        Assert.Equal("| You finished <b>#1</b>", Text(phase, "finishStatus"));
     }
 
     [Fact]

@@ -345,6 +345,15 @@ public class UiComponentTests
         Assert.Equal(fetched, downloads);
         Assert.All(images, image => Assert.NotNull(image.overrideSprite));
 
+        // Of two pictures asked for in turn, the later one stays, though the earlier one comes last.
+        int slow = 0;
+        TestWorld.Server.Route(@"^/tests/slow/\w+\.png$", r => { System.Threading.Thread.Sleep(500); slow++; return BackendServer.Text(200, "picture"); });
+        images[0].GetComponent<GUIUrlImage>().LoadImage(pictures.Replace("pictures", "slow") + "old.png");
+        images[0].GetComponent<GUIUrlImage>().LoadImage(pictures + "new.png");
+        TestWorld.RunUntil(() => slow == 1);
+        TournamentTests.RunFor(1);
+        Assert.Equal(pictures + "new.png", images[0].overrideSprite.texture.name);
+
         TestWorld.RunUntil(() => hub.transform.Find("Stream/Watch").gameObject.activeSelf);
         hub.transform.Find("Stream/Watch").GetComponent<Button>().onClick.Invoke();
         Assert.Equal("https://www.twitch.tv/example", Application.LastOpenedURL);
