@@ -30,6 +30,11 @@ public class ExampleMatchCallbackHandler : TournamentMatchCallbackHandler
         InvokeRepeating("StatusChange", 1, 10);
     }
 
+    private void OnDisable()
+    {
+        CancelInvoke("StatusChange");
+    }
+
     private void StatusChange()
     {
         if (controller != null)

@@ -38,6 +38,7 @@ public abstract class GUIGroupListController<TItemType, TListItemController> : M
         }
 
         listItemControllers.Clear();
+        endIndexOffset = -1;
     }
 
     /// <summary>

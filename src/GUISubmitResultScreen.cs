@@ -193,7 +193,7 @@ public class GUISubmitResultScreen : MonoBehaviour
                     BackboneManager.Client.CreateGameSession(match.GetCheckInTeamUsers(), match.Id, 0);
                 yield return createGameSessionOperation;
                 gameSession = createGameSessionOperation.ReturnValue;
-                enableAutoSubmit = true;
+                enableAutoSubmit = autoSubmitTimer != null;
             }
 
             isSubmitting = false;

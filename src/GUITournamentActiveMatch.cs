@@ -684,6 +684,11 @@ public class GUITournamentActiveMatch : GUITournamentComponent
 	{
 		if (hubController != null)
 		{
+			// This is stored before the switch so RefreshBindedData can replay the last status and
+			// BindDataTournamentMatch, called from the cases, can tell whether the match is
+			// searching now. Statuses with no case are still recorded.
+			lastMatchStatus = newStatus;
+
 			switch (newStatus)
 			{
 				case TournamentHubMatchStatus.MATCH_NOT_READY:
@@ -992,11 +997,6 @@ public class GUITournamentActiveMatch : GUITournamentComponent
 					}
 					break;
 			}
-
-			// This is stored after the switch so RefreshBindedData can replay the last status and
-			// BindDataTournamentMatch can tell whether the match is searching. Statuses with no
-			// case are still recorded.
-			lastMatchStatus = newStatus;
 		}
 	}
 

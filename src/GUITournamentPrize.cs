@@ -87,7 +87,7 @@ public class GUITournamentPrize : GUITournamentComponent
                             gemContainer.SetActive(gemAmount > 0);
                         }
 
-                        if (currenciesContainer != null && gemText != null && gemContainer != null)
+                        if (currenciesContainer != null && coinContainer != null && gemContainer != null)
                         {
                             // The currencies row is shown when either the coin amount or the gem
                             // amount is above zero.
