@@ -30,6 +30,11 @@ public class ExampleMatchCallbackHandler : TournamentMatchCallbackHandler
         InvokeRepeating("StatusChange", 1, 10);
     }
 
+    private void OnDisable()
+    {
+        CancelInvoke("StatusChange");
+    }
+
     private void StatusChange()
     {
         if (controller != null)
@@ -86,6 +91,7 @@ public class ExampleMatchCallbackHandler : TournamentMatchCallbackHandler
         this.match = null;
         this.controller = null;
         gameSession = null;
+        CancelInvoke("UserJoined");
     }
 
     public override void StartGameSession(IEnumerable<TournamentMatch.User> checkedInUsers)

@@ -47,6 +47,8 @@ public class GUISubmitResultScreen : MonoBehaviour
         tournament = null;
         match = null;
         gameSession = null;
+        // Hiding stops a submission in progress, so it no longer holds the button.
+        isSubmitting = false;
     }
 
     private void Update()
@@ -191,7 +193,7 @@ public class GUISubmitResultScreen : MonoBehaviour
                     BackboneManager.Client.CreateGameSession(match.GetCheckInTeamUsers(), match.Id, 0);
                 yield return createGameSessionOperation;
                 gameSession = createGameSessionOperation.ReturnValue;
-                enableAutoSubmit = true;
+                enableAutoSubmit = autoSubmitTimer != null;
             }
 
             isSubmitting = false;
