@@ -52,7 +52,7 @@ public class BattlePassManager : MonoSingleton<BattlePassManager>
         if(isPremium) {
             return claimTier.PremiumReward[0].typeInfo;
         } else {
-            return claimTier.FreeReward[0].typeInfo;
+            return claimTier.FreeReward?[0].typeInfo;
         }
     }
     
@@ -79,11 +79,11 @@ public class BattlePassManager : MonoSingleton<BattlePassManager>
         bool canClaim = false;
         for(int i = 0; i < tiers.Count; i ++) {
             if(tokens >= tiers[i].Tokens) {
-                if(hasPurchased && premiumClaims != null && !premiumClaims.Contains(i)) {
+                if(hasPurchased && (premiumClaims == null || !premiumClaims.Contains(i))) {
                     canClaim = true;
                 }
                 
-                if(freeClaims != null && !freeClaims.Contains(i) && tiers[i].FreeReward != null) {
+                if((freeClaims == null || !freeClaims.Contains(i)) && tiers[i].FreeReward != null) {
                     canClaim = true;
                 }
             }

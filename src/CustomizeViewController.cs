@@ -517,7 +517,8 @@ public class CustomizeViewController : MonoBehaviour
 
             selecter.GetComponent<AnimatedButton>().onClick.AddListener(() =>
             {
-                buttons[footstepID].SetHighlight(false);
+                if (buttons.ContainsKey(footstepID))
+                    buttons[footstepID].SetHighlight(false);
                 footstepID = footstep.footstepsID;
                 DisplayFootSteps(footstep);
                 SetFootstepSelection(buttons[footstepID]);
@@ -856,7 +857,8 @@ public class CustomizeViewController : MonoBehaviour
 
     /// <summary>
     /// Each branch reads the old saved id first so its button can be unmarked before the new id is
-    /// saved. The saved id must be present in buttons, or the indexer throws.
+    /// saved. The saved id must be present in buttons, or the indexer throws; a saved footsteps id
+    /// may have no button, so it is checked first.
     /// </summary>
     public void OnUseButton()
     {
@@ -896,7 +898,8 @@ public class CustomizeViewController : MonoBehaviour
         if(currentState == "FOOTSTEPS")
         {
             string fsID = PlayerPrefs.GetString("USER_FOOTSTEPS", "footsteps_smoke");
-            buttons[fsID].SetSelected(false);
+            if (buttons.ContainsKey(fsID))
+                buttons[fsID].SetSelected(false);
             buttons[footstepID].SetSelected(true);
             PlayerPrefs.SetString("USER_FOOTSTEPS", footstepID);
             DisplayFootSteps(MonoSingleton<SkinManager>.Instance.GetFootsteps(footstepID));

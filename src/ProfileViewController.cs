@@ -66,8 +66,10 @@ public class ProfileViewController : MonoBehaviour
         PopupController popupController = MonoSingleton<PopupManager>.Instance.OpenPopup("NameChangePopup");
         popupController.SetHeaderAndContent(LocalizationManager.GetTranslation("ENTER_NAME"), "");
         NameChangePopupHelper component = popupController.GetComponent<NameChangePopupHelper>();
-        // Listeners are added on the popup's helper each time the button is pressed, and both
-        // paths send to ChangeName.
+        // The popup's helper is reused, so its listeners are replaced each time the button is
+        // pressed, and both paths send to ChangeName.
+        component.OnNameChangeFree.RemoveAllListeners();
+        component.OnNameChangeCost.RemoveAllListeners();
         component.OnNameChangeFree.AddListener(delegate (string name)
         {
             ChangeName(name, isFree: true);

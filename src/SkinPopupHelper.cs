@@ -55,9 +55,9 @@ public class SkinPopupHelper : MonoBehaviour
         count = (int)value;
         amountText.text = "x" + value;
 
-        List<SharedSkinDropPurchase> purchases = MonoSingleton<Shared>.Instance.sharedData.GeneralSettings.SkinDrops_v2.Purchases;
-        // The price only changes if purchaseID is in the SkinDrops_v2 list, but cost itself is
-        // read from DropSettings in SetupTier.
+        List<SharedDropPurchase> purchases = MonoSingleton<Shared>.Instance.sharedData.GeneralSettings.DropSettings.Purchases;
+        // The price only changes if purchaseID is in the DropSettings list, where SetupTier reads
+        // cost from.
         for (int i = 0; i < purchases.Count; i++) 
         {
             if (purchaseID == purchases[i].ID) 
@@ -155,7 +155,7 @@ public class SkinPopupHelper : MonoBehaviour
         epicRoot.SetActive(false);
 
         // Tiers 1, 3 and 4 turn on their decoration root and set a highlight colour; any other
-        // tier shows no root and leaves the colour string empty.
+        // tier shows no root and no colour tag.
         string color = "";
         if(tier == 1){
             commonRoot.SetActive(true);
@@ -172,7 +172,10 @@ public class SkinPopupHelper : MonoBehaviour
         header.color = GetRarityTier(tier).headerColor;
         header.text = LocalizationManager.GetTranslation(MonoSingleton<SkinManager>.Instance.GetRarityTier(tier).rarity + "_SKIN").ToUpper();
 
-        string tierName = "<color="+color+">"+LocalizationManager.GetTranslation(MonoSingleton<SkinManager>.Instance.GetRarityTier(tier).rarity)+"</color>";
+        string tierName = LocalizationManager.GetTranslation(MonoSingleton<SkinManager>.Instance.GetRarityTier(tier).rarity);
+        if(color != ""){
+            tierName = "<color="+color+">"+tierName+"</color>";
+        }
 
         // The SKIN_DESCRIPTION translation must contain a {0} placeholder, which receives the
         // coloured tier name.

@@ -35,8 +35,8 @@ public class SkinPurchaseHelper : MonoBehaviour
 
         if (description != null)
         {
-            // Tiers other than 1, 3 and 4 keep an empty color, giving "<color=>" around the
-            // rarity.
+            // Tiers other than 1, 3 and 4 keep an empty color, and the rarity is then not wrapped
+            // in a color tag.
             string color = "";
             if (tier == 1)
             {
@@ -51,8 +51,12 @@ public class SkinPurchaseHelper : MonoBehaviour
                 color = "#ff00ff";
             }
 
-            string rarity = "<color=" + color + ">" + I2.Loc.LocalizationManager.GetTranslation(
-                MonoSingleton<SkinManager>.Instance.GetRarityTier(tier).rarity) + "</color>";
+            string rarity = I2.Loc.LocalizationManager.GetTranslation(
+                MonoSingleton<SkinManager>.Instance.GetRarityTier(tier).rarity);
+            if (color != "")
+            {
+                rarity = "<color=" + color + ">" + rarity + "</color>";
+            }
             string format = I2.Loc.LocalizationManager.GetTranslation("SKIN_DESCRIPTION");
             string final = string.Format(format, rarity);
 

@@ -104,8 +104,9 @@ public class SpinViewController : MonoBehaviour
             }
 
             // With a single spin the list is only read, never consumed. The first entry is
-            // returned on every call and rewardsList stays non-null.
-            if (count == 1)
+            // returned on every call and rewardsList stays non-null. An empty list closes the
+            // screen as a multi-spin does.
+            if (count == 1 && rewardsList.Count > 0)
             {
                 var reward = rewardsList[0];
                 // Unlike the multi-spin path, the dust is merged only when the first reward is a
@@ -237,8 +238,8 @@ public class SpinViewController : MonoBehaviour
         }
         else
         {
+            // GetNextReward has already left the screen.
             Debug.LogError("reward null");
-            OnOkButton();
         }
     }
     float spinTimer;

@@ -130,7 +130,7 @@ public class VideoPopupController : MonoBehaviour
             // zero.
             int secsLeft = (int) (User.Me.GetBalanceDef(currency).GetNextTime() - DateTime.UtcNow).TotalSeconds;
             // The flag stops the half-second poll from sending a new refresh on every tick while
-            // the timer stays more than 2 seconds past due.
+            // one is on its way; it clears when the answer comes.
             if (!refreshingEconomy && secsLeft < -2)
             {
                 // Timer has elapsed, balances may need updating...
@@ -138,6 +138,7 @@ public class VideoPopupController : MonoBehaviour
                 refreshingEconomy = true;
                 MonoSingleton<Backend>.Instance.RefreshEconomy(req =>
                 {
+                    refreshingEconomy = false;
                     Init();
                 });
             }

@@ -117,11 +117,19 @@ public class AccountTests
         Assert.Equal(gems, User.Me.GetBalance("gems"));
 
         popup = OpenNamePopup(profile);
+        Click(profile, "NameButton");
         Assert.True(popup.costRoot.activeSelf);
         Assert.False(popup.freeRoot.activeSelf);
         popup.inputField.text = "Bobby2";
+        // The button pressed twice still sends one change.
+        int sent = 0;
+        Action<HttpRequest> counted = r => { if (r.Path == "/user/updateusername") sent++; };
+        Backend.OnResponse += counted;
         Click(popup, "Cost");
         TestWorld.RunUntil(() => profile.playerName.text == "Bobby2");
+        PlayerLoop.RunUntil(() => sent > 1, 1);
+        Backend.OnResponse -= counted;
+        Assert.Equal(1, sent);
         Assert.Equal(gems - BackendServer.NameChangePrice, User.Me.GetBalance("gems"));
         Assert.Equal("Bobby2", (string)TestWorld.Server.UserById(User.Me.Id)["Username"]);
 

@@ -99,15 +99,20 @@ public class EconomyTests
         TestWorld.BeginOnPlay();
         OpenShop();
         var popups = PopupManager.Instance;
+        // Priced by the drop settings even when the skin-drop list leaves it out.
+        Shared.Instance.sharedData.GeneralSettings.SkinDrops_v2.Purchases.RemoveAll(p => p.ID == "EPIC");
         Find<SkinPurchaseHelper>(d => d.purchaseID == "EPIC").GetComponent<Button>().onClick.Invoke();
         Assert.True(popups.IsPopupOpen("SkinBuyPopup"));
-        Find<SkinPopupHelper>().transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
+        var buy = Find<SkinPopupHelper>();
+        buy.amountSlider.value = 2;
+        Assert.Equal("600", buy.priceLabel.text);
+        buy.amountSlider.value = 1;
+        buy.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
         TestWorld.RunUntil(() => popups.IsPopupOpen("ShopPopup"));
         Assert.Equal(100, User.Me.GetBalance("gems"));
         popups.ClosePopup("ShopPopup");
 
         Find<SkinPurchaseHelper>(d => d.purchaseID == "COMMON").GetComponent<Button>().onClick.Invoke();
-        var buy = Find<SkinPopupHelper>();
         buy.amountSlider.value = 2;
         Assert.Equal("100", buy.priceLabel.text);
         buy.transform.Find("BuyButton").GetComponent<Button>().onClick.Invoke();
@@ -152,6 +157,13 @@ public class EconomyTests
         TestWorld.WaitState("PURCHASE_VIEW");
         Assert.Same(SkinManager.Instance.GetTexture("skin2_texture"), ShownTexture(Find<SkinClaimDisplayViewController>().skinHelper, "SKIN2"));
         Assert.NotNull(SkinManager.Instance.GetTexture("skin2_texture"));
+
+        // A single spin with no reward leaves the screen once it may, as an empty multi-spin does.
+        User.Me.Rewards = new List<BackendReward>();
+        SpinViewController.Setup("COMMON", 1);
+        TestWorld.OpenState("SPIN_VIEW");
+        MenuStateController.Instance.Refresh();
+        Assert.NotEqual("SPIN_VIEW", MenuStateController.Instance.GetCurrentState());
     }
 
     [Fact]
@@ -173,19 +185,23 @@ public class EconomyTests
         Backend.OnResponse += counted;
         try
         {
-            JObject user = ServerUser();
-            lock (user)
-                user["Balances"].First(b => (string)b["Name"] == "video")["Charged"] = DateTime.UtcNow.AddSeconds(-86410);
-            int index = User.Me.Balances.FindIndex(b => b.Name == "video");
-            User.Me.Balances[index] = new BackendBalance { Name = "video", Amount = 2, MaxAmount = 3, SecondsPerUnit = 86400, SecondsSince = 86410 };
-            TestWorld.RunUntil(() => User.Me.GetBalance("video") == 3);
-            Frames(300);
+            // Overdue twice: each time one refresh.
+            for (int overdue = 1; overdue <= 2; overdue++)
+            {
+                JObject user = ServerUser();
+                lock (user)
+                    user["Balances"].First(b => (string)b["Name"] == "video")["Charged"] = DateTime.UtcNow.AddSeconds(-86410);
+                int index = User.Me.Balances.FindIndex(b => b.Name == "video");
+                User.Me.Balances[index] = new BackendBalance { Name = "video", Amount = 2, MaxAmount = 3, SecondsPerUnit = 86400, SecondsSince = 86410 };
+                TestWorld.RunUntil(() => User.Me.GetBalance("video") == 3);
+                Frames(300);
+                Assert.Equal(overdue, refreshes);
+            }
         }
         finally
         {
             Backend.OnResponse -= counted;
         }
-        Assert.Equal(1, refreshes);
         Assert.Equal("1/1", video.freeCount.text);
         PopupManager.Instance.ClosePopup("VideoPopup");
 
@@ -277,6 +293,13 @@ public class EconomyTests
         emotes.transform.Find("Slot2").GetComponent<Button>().onClick.Invoke();
         Assert.Equal("emote_dance", PlayerPrefs.GetString("USER_EMOTE2"));
         TestWorld.RunUntil(() => !PopupManager.Instance.IsPopupOpen("EmotePopup"));
+
+        // The saved footsteps went out of production: they have no button, and another is chosen.
+        SkinManager.Instance.GetFootsteps("footsteps_fire").useInProduction = false;
+        OpenTab(customize, "FOOTSTEPS");
+        ClickItem(customize.footstepRoot, 0);
+        Click("Selection/Footstep/Use");
+        Assert.Equal("footsteps_smoke", PlayerPrefs.GetString("USER_FOOTSTEPS"));
     }
 
     [Fact]
@@ -326,6 +349,8 @@ public class EconomyTests
         TestWorld.RunUntil(() => User.Me.BattlePass.PassTokens == 300);
         Assert.Equal(400, User.Me.GetBalance("gems"));
         Assert.True(BattlePassManager.Instance.CanClaimTier(3));
+        Shared.Instance.sharedData.BattlePass.Tiers[3].FreeReward = null;
+        Assert.Null(BattlePassManager.Instance.GetRarity(3, false));
     }
 
     [Fact]

@@ -50,6 +50,11 @@ public class MenuComponentTests
         Assert.Equal(0, bar.sizeDelta.x);
         EconomyTests.Frames(1);
         Assert.Equal(200, bar.sizeDelta.x);
+
+        // A pass never claimed from may come with no claim lists at all.
+        EconomyTests.ChangeServerUser(user => user["BattlePass"]["FreePassRewards"] = null);
+        MenuStateController.Instance.Refresh();
+        Assert.True(claim.activeSelf);
     }
 
     [Fact]
