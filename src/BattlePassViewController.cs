@@ -100,7 +100,7 @@ public class BattlePassViewController : MonoBehaviour
         // Assumes every tier card has the width of the first and at least one tier exists.
         float widthPerCard = TierItems[0].GetComponent<RectTransform>().sizeDelta.x + spacing;
         
-        scrollContent.anchoredPosition = new Vector2(-paddingLeft - (((0.5f) * spacing) + (widthPerCard * currentLevel)) + (0.5f * spacing) + (0.5f * viewportWidth), scrollContent.anchoredPosition.y);
+        scrollContent.anchoredPosition = new Vector2(-paddingLeft - (((0.5f) * widthPerCard) + (widthPerCard * currentLevel)) + (0.5f * spacing) + (0.5f * viewportWidth), scrollContent.anchoredPosition.y);
     }
 
     /// <summary>

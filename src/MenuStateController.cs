@@ -156,7 +156,7 @@ public class MenuStateController : MonoSingleton<MenuStateController>
         if (openState == "PLAY_VIEW" && TournamentMatchHandler.RecentPlayedTournament > 0)
         {
             Debug.Log("tournament is in progress, redirecting to hub");
-            OpenState("TOURNAMENT_HUB_VIEW");
+            OpenState("TOURNAMENT_HUB_VIEW", force, playAnimation);
             return;
         }
 
@@ -211,9 +211,12 @@ public class MenuStateController : MonoSingleton<MenuStateController>
 
         // if state is forced, just stop all the action handler actions
         // mostly this should be used when setting up specific state
+        // a state still sliding out loses its close callback, so it is put away here
         if (force)
         {
             actionhandler.ClearActions();
+            if (previousState != null && previousState.state != openState)
+                previousState.gameObject.SetActive(false);
         }
 
         // open state

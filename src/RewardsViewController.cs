@@ -100,8 +100,9 @@ public class RewardsViewController : MonoBehaviour {
 
     void Update()
     {
-        // The OK input claims once; repeated presses in later frames are ignored.
-        if (InputHandler.Instance.GetOkButtonInput() && !m_claimed)
+        // The OK input claims once the rewards are shown; repeated presses in later frames are
+        // ignored.
+        if (InputHandler.Instance.GetOkButtonInput() && !m_claimed && rewardRoot.activeSelf)
         {
             m_claimed = true;
             OnClaimButton();

@@ -35,10 +35,10 @@ public class SpecialSkinOfferHelper : MonoBehaviour
 
     public void LateUpdate()
     {
-        // Counts toward 23:60:60, i.e. midnight; at 14:30:15 it shows 9h 30m 45s, one more than a
-        // strict clock, and at 23:59:59 shows 0h 1m 1s.
+        // Counts toward 23:59:60, i.e. midnight; at 14:30:15 it shows 9h 29m 45s, and at 23:59:59
+        // shows 0h 0m 1s.
         var nextHour = 23;
-        var nextMinute = 60;
+        var nextMinute = 59;
         var nextSecond = 60;
 
         var currentHour = System.DateTime.Now.Hour;
