@@ -351,11 +351,14 @@ public class UiComponentTests
         // Of two pictures asked for in turn, the later one stays, though the earlier one comes last.
         int slow = 0;
         TestWorld.Server.Route(@"^/tests/slow/\w+\.png$", r => { System.Threading.Thread.Sleep(500); slow++; return BackendServer.Text(200, "picture"); });
-        images[0].GetComponent<GUIUrlImage>().LoadImage(pictures.Replace("pictures", "slow") + "old.png");
-        images[0].GetComponent<GUIUrlImage>().LoadImage(pictures + "new.png");
-        TestWorld.RunUntil(() => slow == 1);
+        string slowPicture = pictures.Replace("pictures", "slow") + "old.png", cachedPicture = images[1].overrideSprite.texture.name;
+        images[0].GetComponent<GUIUrlImage>().LoadImage(slowPicture);
+        images[0].GetComponent<GUIUrlImage>().LoadImage(cachedPicture);
+        // The server answers in turn, so the first slow picture has come once a second one is answered.
+        Nornevia.Backbone.Core.ResourceCache.LoadResourceTextureFromCacheOrUrl(slowPicture, 0, false);
+        TestWorld.RunUntil(() => slow == 2);
         TournamentTests.RunFor(1);
-        Assert.Equal(pictures + "new.png", images[0].overrideSprite.texture.name);
+        Assert.Equal(cachedPicture, images[0].overrideSprite.texture.name);
 
         TestWorld.RunUntil(() => hub.transform.Find("Stream/Watch").gameObject.activeSelf);
         hub.transform.Find("Stream/Watch").GetComponent<Button>().onClick.Invoke();
