@@ -22,7 +22,7 @@ public class BackendBalance
 	{
 		if (!this.nextTime.HasValue)
 		{
-			this.nextTime = new DateTime?(DateTime.UtcNow.AddSeconds((double)((long)this.SecondsPerUnit - (long)this.SecondsSince)));
+			this.nextTime = DateTime.UtcNow.AddSeconds((long)this.SecondsPerUnit - (long)this.SecondsSince);
 		}
 		return this.nextTime.Value;
 	}

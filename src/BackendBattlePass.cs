@@ -24,7 +24,7 @@ public class BackendBattlePass
 	{
 		if (!this.endTime.HasValue)
 		{
-			this.endTime = new DateTime?(DateTime.UtcNow.AddSeconds((double)this.SecondsToEnd));
+			this.endTime = DateTime.UtcNow.AddSeconds(this.SecondsToEnd);
 		}
 		return this.endTime.Value;
 	}

@@ -66,7 +66,7 @@ public class User {
 	/// </summary>
 	public DateTime GetCreationTime(bool update = false) {
 		if(!this.creationDate.HasValue || update)
-			this.creationDate = new DateTime?(DateTime.UtcNow.AddSeconds(-this.SecondsSinceCreated));
+			this.creationDate = DateTime.UtcNow.AddSeconds(-this.SecondsSinceCreated);
 		return this.creationDate.Value;
 	}
 	public override string ToString() {
