@@ -66,14 +66,14 @@ public class PingData
 
 		// Drift between the extrapolated time and the new sample; above 0.1 s the anchor is
 		// replaced even if latency got worse.
-		double timeResult = Math.Abs(RealServerTime - serverTime);
-		if(timeResult > 0.1f)
+		double drift = Math.Abs(RealServerTime - serverTime);
+		if(drift > 0.1f)
 		{
 			Debug.Log("update ping because of high server time difference");
 		}
 		// The first sample always wins (Latency starts at -1); after that, only a lower
 		// non-negative latency or a large drift moves the anchor.
-		if (Latency < 0 || (((latency < Latency && latency >= 0) || timeResult > 0.1f)))
+		if (Latency < 0 || (((latency < Latency && latency >= 0) || drift > 0.1f)))
 		{
 			Latency = latency;
 			ServerTime = serverTime;
@@ -88,11 +88,11 @@ public class PingData
 		// 100.02.
 		double newTime = System.Math.Round(RealServerTime / fixedTimeStep) * fixedTimeStep;
 
-		double results = Math.Abs(RealServerTimeFixedTime - newTime);
+		double fixedDrift = Math.Abs(RealServerTimeFixedTime - newTime);
 
 		// Re-anchors only when more than 5 steps apart, and at most once per 3 s window, which
 		// LateUpdate reopens.
-		if (resetFixedCount && results > Time.fixedDeltaTime * 5f)
+		if (resetFixedCount && fixedDrift > Time.fixedDeltaTime * 5f)
 		{
 			resetFixedCount = false;
 			fixedTime = newTime;
@@ -550,10 +550,10 @@ public class TcpConnection : SocketConnection
 					MemoryStream dataMemStream = new MemoryStream( MessageQueue.Dequeue());
 					// Each queued buffer is split back into packets so each one can be compressed
 					// before joining the batch.
-					foreach (var data in Message.GetMultiplayerPackets(ref dataMemStream))
+					foreach (var packet in Message.GetMultiplayerPackets(ref dataMemStream))
 					{
-						data.CompressData();
-						ms.Write(data.Data, 0, data.Data.Length);
+						packet.CompressData();
+						ms.Write(packet.Data, 0, packet.Data.Length);
 						count++;
 					}
 				}
