@@ -123,11 +123,11 @@ public class BackendTests : MonoBehaviour
 
     public void ClaimBPReward()
     {
-        ClaimPassRewardRequest clr = new ClaimPassRewardRequest();
-        clr.TierIndex = 0;
-        clr.IsPremium = false;
+        ClaimPassRewardRequest request = new ClaimPassRewardRequest();
+        request.TierIndex = 0;
+        request.IsPremium = false;
 
-        MonoSingleton<Backend>.Instance.ClaimPassRewardV2(clr, (req) =>
+        MonoSingleton<Backend>.Instance.ClaimPassRewardV2(request, (req) =>
         {
             if (req.IsSuccess)
             {
@@ -186,10 +186,10 @@ public class BackendTests : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.B))
         {
             // Press B to log timing for the "skin_purchase" balance against current UTC time.
-            BackendBalance b = User.Me.GetBalanceDef("skin_purchase");
+            BackendBalance balance = User.Me.GetBalanceDef("skin_purchase");
 
-            Debug.Log("Seconds since: " + b.SecondsSince);
-            Debug.Log(b.GetNextTime());
+            Debug.Log("Seconds since: " + balance.SecondsSince);
+            Debug.Log(balance.GetNextTime());
             Debug.Log(DateTime.UtcNow);
         }
     }
@@ -345,23 +345,23 @@ public class BackendTests : MonoBehaviour
     public void CheckPlayersTest()
     {
         // The four lists are parallel: entry i of each describes the same player.
-        CheckPlayersPost p = new CheckPlayersPost();
+        CheckPlayersPost post = new CheckPlayersPost();
 
-        p.UserIDs = new List<int>();
+        post.UserIDs = new List<int>();
 
-        p.Tokens = new List<string>();
-        p.Skins = new List<string>();
-        p.UsedPremiums = new List<bool>();
+        post.Tokens = new List<string>();
+        post.Skins = new List<string>();
+        post.UsedPremiums = new List<bool>();
 
-        p.UserIDs.Add(User.Me.Id);
+        post.UserIDs.Add(User.Me.Id);
 
-        p.Tokens.Add(User.Me.Token);
+        post.Tokens.Add(User.Me.Token);
 
-        p.Skins.Add("SKIN1");
+        post.Skins.Add("SKIN1");
 
-        p.UsedPremiums.Add(true);
+        post.UsedPremiums.Add(true);
 
-        MonoSingleton<Backend>.Instance.CheckPlayers(p, (req) =>
+        MonoSingleton<Backend>.Instance.CheckPlayers(post, (req) =>
         {
 
             UpdateData();
