@@ -148,32 +148,32 @@ public class PlayerVisualController : MonoBehaviour
 		_UIRectTransform = _myCanvas.parent.GetComponent<RectTransform>();
 		// The name tag is created even when names are hidden, because emotes, the local marker and
 		// alpha updates still go through it.
-		GameObject gameObject = UnityEngine.Object.Instantiate(NickNamePrefab);
+		GameObject nameTag = UnityEngine.Object.Instantiate(NickNamePrefab);
 		Frame verifiedFrame = QuantumRunner.Default.Game.Frames.Verified;
 		FallGirl fallGirl = verifiedFrame.Get<FallGirl>(_root.EntityRef);
 		RuntimePlayer runTimePlayer = verifiedFrame.GetRunTimePlayer(fallGirl.Player);
 		myPlayer = fallGirl.Player;
 		if (displayPlayerNames)
 		{
-			TextMeshProUGUI component = gameObject.GetComponent<TextMeshProUGUI>();
+			TextMeshProUGUI label = nameTag.GetComponent<TextMeshProUGUI>();
 			string text = PlayerNameHelper.TrimUsername(runTimePlayer.Nickname);
-			((TMP_Text)component).fontSize = 20f;
-			((TMP_Text)component).text = text;
+			((TMP_Text)label).fontSize = 20f;
+			((TMP_Text)label).text = text;
 		}
 		else
 		{
-			((TMP_Text)gameObject.GetComponent<TextMeshProUGUI>()).text = "";
+			((TMP_Text)nameTag.GetComponent<TextMeshProUGUI>()).text = "";
 		}
-		_myNickname = gameObject.transform as RectTransform;
+		_myNickname = nameTag.transform as RectTransform;
 		_myNickname.SetParent(_myCanvas, worldPositionStays: false);
 		canvasGroup = _myNickname.GetComponent<CanvasGroup>();
-		string text2 = runTimePlayer.SkinID;
+		string skinID = runTimePlayer.SkinID;
 		// Entities that are not players always show SKIN1, whatever skin the runtime player holds.
 		if (!((FallGirl)fallGirl).IsPlayer)
 		{
-			text2 = "SKIN1";
+			skinID = "SKIN1";
 		}
-		skinHelper.DisplaySkin(text2);
+		skinHelper.DisplaySkin(skinID);
 		skinHelper.SetSkinnedQuality(SkinQuality.Bone1);
 		skinHelper.DisplayColor(MonoSingleton<SkinManager>.Instance.GetSkinColor(runTimePlayer.colorID).color);
 		footSteps.Set(runTimePlayer.FootstepID);
@@ -339,18 +339,18 @@ public class PlayerVisualController : MonoBehaviour
 	/// </summary>
 	public void SetLocalPlayer()
 	{
-		SkinnedMeshRenderer[] componentsInChildren = GetComponentsInChildren<SkinnedMeshRenderer>();
-		bool flag = skinHelper.HasMultipleMaterials();
+		SkinnedMeshRenderer[] renderers = GetComponentsInChildren<SkinnedMeshRenderer>();
+		bool hasMultipleMaterials = skinHelper.HasMultipleMaterials();
 		// Every renderer gets the first renderer's base material, so this assumes all skinned
 		// parts share one material.
-		if (componentsInChildren != null && componentsInChildren.Length != 0 && !flag)
+		if (renderers != null && renderers.Length != 0 && !hasMultipleMaterials)
 		{
 			Material[] materials = new Material[2]
 			{
-				componentsInChildren[0].materials[0],
+				renderers[0].materials[0],
 				SeeThroughMaterial
 			};
-			SkinnedMeshRenderer[] array = componentsInChildren;
+			SkinnedMeshRenderer[] array = renderers;
 			foreach (SkinnedMeshRenderer skinnedMeshRenderer in array)
 			{
 				skinnedMeshRenderer.materials = materials;
@@ -370,26 +370,26 @@ public class PlayerVisualController : MonoBehaviour
 			canvasGroup.alpha = 0f;
 			return;
 		}
-		Vector3 vector = base.transform.localPosition;
+		Vector3 position = base.transform.localPosition;
 		Camera main = Camera.main;
-		Vector3 vector2 = vector - main.transform.position;
+		Vector3 toAvatar = position - main.transform.position;
 		// A negative dot product means the avatar is behind the camera, so the tag is hidden
 		// instead of being projected to a mirrored spot.
-		if (Vector3.Dot(main.transform.forward, vector2) > 0f)
+		if (Vector3.Dot(main.transform.forward, toAvatar) > 0f)
 		{
-			float num = 0.8f;
+			float maxAlpha = 0.8f;
 			if (isLocal)
 			{
-				num = 1f;
+				maxAlpha = 1f;
 			}
 			// Alpha starts falling at 9 units and reaches 0 at 11; at 10 units a remote tag shows
 			// at 0.4.
-			canvasGroup.alpha = Mathf.Lerp(num, 0f, (vector2.magnitude - 9f) * 0.5f);
-			Vector2 vector3 = main.WorldToViewportPoint(vector);
+			canvasGroup.alpha = Mathf.Lerp(maxAlpha, 0f, (toAvatar.magnitude - 9f) * 0.5f);
+			Vector2 viewportPoint = main.WorldToViewportPoint(position);
 			Vector2 size = _myCanvas.rect.size;
 			// Converts a 0..1 viewport point to coordinates centred on the canvas, e.g. x 0.75 on
 			// an 800-wide canvas gives +200.
-			Vector2 anchoredPosition = new Vector2(vector3.x * size.x - size.x * 0.5f, vector3.y * size.y - size.y * 0.5f);
+			Vector2 anchoredPosition = new Vector2(viewportPoint.x * size.x - size.x * 0.5f, viewportPoint.y * size.y - size.y * 0.5f);
 			_myNickname.anchoredPosition = anchoredPosition + NicknameOffset;
 		}
 		else
@@ -400,10 +400,10 @@ public class PlayerVisualController : MonoBehaviour
 
 	private bool IsVisible(Vector3 position)
 	{
-		Vector3 vector = Camera.main.WorldToScreenPoint(position);
+		Vector3 screenPoint = Camera.main.WorldToScreenPoint(position);
 		// Screen-space bounds have a 20 px margin, except the bottom edge, which needs y of at
 		// least 29; z below 0 means behind the camera.
-		if (vector.x >= -20f && vector.y >= 29f && vector.x <= (float)Screen.width + 20f && vector.y <= (float)Screen.height + 20f && vector.z >= 0f)
+		if (screenPoint.x >= -20f && screenPoint.y >= 29f && screenPoint.x <= (float)Screen.width + 20f && screenPoint.y <= (float)Screen.height + 20f && screenPoint.z >= 0f)
 		{
 			return true;
 		}
@@ -451,8 +451,8 @@ public class PlayerVisualController : MonoBehaviour
 			}
 			jumpParticles.Emit(Random.Range(8, 13));
 		}
-		float num = physicsBody3D.Velocity.Y.AsFloat;
-		if (!grounded && num < 0f)
+		float verticalSpeed = physicsBody3D.Velocity.Y.AsFloat;
+		if (!grounded && verticalSpeed < 0f)
 		{
 			fallTimer += Time.deltaTime;
 		}
@@ -484,7 +484,7 @@ public class PlayerVisualController : MonoBehaviour
 		}
 		// A fall counts only after 0.2 s of descent, and it overrides the jumping flag so both
 		// states never animate together.
-		bool flag2 = num < 0f && !grounded && fallTimer > 0.2f;
+		bool falling = verticalSpeed < 0f && !grounded && fallTimer > 0.2f;
 		sliding = fallGirl.Sliding;
 		jumping = fallGirl.Jumping;
 		bool stunned = fallGirl.Stunned;
@@ -497,15 +497,15 @@ public class PlayerVisualController : MonoBehaviour
 			Animator.Play(ragdollAnimHash);
 		}
 		Animator.SetBool(stunnedAnimID, stunned);
-		Animator.SetBool(jumpingAnimID, jumping && !flag2);
-		Animator.SetBool(fallingAnimID, flag2);
+		Animator.SetBool(jumpingAnimID, jumping && !falling);
+		Animator.SetBool(fallingAnimID, falling);
 		Animator.SetBool(slidingAnimID, sliding);
-		Vector3 vector = fallGirl.groundNormal.ToUnityVector3();
-		Vector3 vector2 = Vector3.up;
+		Vector3 groundNormal = fallGirl.groundNormal.ToUnityVector3();
+		Vector3 slideForward = Vector3.up;
 		if (fallGirl.Sliding)
 		{
-			vector2 = Vector3.Cross(vector, -Vector3.right);
-			Animator.transform.rotation = Quaternion.Slerp(Animator.transform.rotation, Quaternion.LookRotation(vector2, vector) * base.transform.rotation, Time.deltaTime * 5f);
+			slideForward = Vector3.Cross(groundNormal, -Vector3.right);
+			Animator.transform.rotation = Quaternion.Slerp(Animator.transform.rotation, Quaternion.LookRotation(slideForward, groundNormal) * base.transform.rotation, Time.deltaTime * 5f);
 		}
 		else
 		{
@@ -517,10 +517,10 @@ public class PlayerVisualController : MonoBehaviour
 		if (speed > 0.1f && grounded)
 		{
 			Animator.SetFloat(velocityAnimID, speed);
-			float rhs = surfaceDef.RunAnimationMultiplier.AsFloat;
+			float runMultiplier = surfaceDef.RunAnimationMultiplier.AsFloat;
 			// With multiplier 1 and speed 1.5 the animator speed is Lerp(0.5, 1.3, 0.5) = 0.9;
 			// Lerp clamps at speed 3 and above.
-			Animator.speed = Mathf.Lerp(minAnimSpeed * rhs, maxAnimSpeed * rhs, speed / 3f * rhs);
+			Animator.speed = Mathf.Lerp(minAnimSpeed * runMultiplier, maxAnimSpeed * runMultiplier, speed / 3f * runMultiplier);
 		}
 		else
 		{
@@ -530,24 +530,24 @@ public class PlayerVisualController : MonoBehaviour
 		UpdatePlayerName();
 		// The spine is tilted from smoothed velocity after the Animator pose, so it adds lean to
 		// the animated pose each frame.
-		float num2 = Vector3.Dot(visualVelocity, base.transform.forward) * -7f;
-		float num3 = Vector3.Dot(visualVelocity, base.transform.right) * 5f;
-		Quaternion quaternion = Quaternion.Euler(new Vector3(num2, 0f, num3));
+		float leanPitch = Vector3.Dot(visualVelocity, base.transform.forward) * -7f;
+		float leanRoll = Vector3.Dot(visualVelocity, base.transform.right) * 5f;
+		Quaternion lean = Quaternion.Euler(new Vector3(leanPitch, 0f, leanRoll));
 		if (!sliding && !fallGirl.SlideDashing)
 		{
-			spine.rotation = spine.rotation * quaternion;
+			spine.rotation = spine.rotation * lean;
 		}
 		oldGrounded = grounded;
 		if (((FallGirl)fallGirl).Stunned)
 		{
 			// A stunned avatar leans harder, clamped to ±65 degrees so ragdoll bones cannot turn
 			// over.
-			float f2 = Vector3.Dot(visualVelocity, base.transform.forward) * -35f;
-			float num4 = Vector3.Dot(visualVelocity, base.transform.right) * 35f;
-			Quaternion quaternion2 = Quaternion.Euler(new Vector3(Mathf.Clamp(f2, -65f, 65f), 0f, Mathf.Clamp(num4, -65f, 65f)));
+			float stunPitch = Vector3.Dot(visualVelocity, base.transform.forward) * -35f;
+			float stunRoll = Vector3.Dot(visualVelocity, base.transform.right) * 35f;
+			Quaternion stunLean = Quaternion.Euler(new Vector3(Mathf.Clamp(stunPitch, -65f, 65f), 0f, Mathf.Clamp(stunRoll, -65f, 65f)));
 			for (int i = 0; i < stunTransforms.Count; i++)
 			{
-				stunTransforms[i].rotation = stunTransforms[i].rotation * quaternion2;
+				stunTransforms[i].rotation = stunTransforms[i].rotation * stunLean;
 			}
 		}
 	}
