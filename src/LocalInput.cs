@@ -49,24 +49,24 @@ public class LocalInput : MonoBehaviour
         // After the round ends the default input is sent: no move, no jump.
         if (!GameManager.roundEnd)
         {
-            Vector3 vector = Camera.main.transform.right;
-            Vector3 vector2 = Camera.main.transform.forward;
+            Vector3 right = Camera.main.transform.right;
+            Vector3 forward = Camera.main.transform.forward;
             // Zeroing Y keeps camera pitch from tilting or shrinking movement; normalizing
             // restores unit length.
-            vector.y = 0f;
-            vector2.y = 0f;
-            vector.Normalize();
-            vector2.Normalize();
+            right.y = 0f;
+            forward.y = 0f;
+            right.Normalize();
+            forward.Normalize();
             // Maps stick input onto the flattened camera axes in world XZ; with the camera facing
             // +X, stick forward (0,1) gives (1,0).
-            Vector2 vector3 = new Vector2(vector.x * moveInput.x + vector2.x * moveInput.y, vector.z * moveInput.x + vector2.z * moveInput.y);
+            Vector2 worldMove = new Vector2(right.x * moveInput.x + forward.x * moveInput.y, right.z * moveInput.x + forward.z * moveInput.y);
             // A diagonal push like (1,1) would have length about 1.41, so cap it at 1.
-            if (vector3.magnitude > 1f)
+            if (worldMove.magnitude > 1f)
             {
-                vector3 = vector3.normalized;
+                worldMove = worldMove.normalized;
             }
             result.Jump = jumpValue;
-            result.MoveInput = vector3.ToFPVector2();
+            result.MoveInput = worldMove.ToFPVector2();
         }
         return result;
     }
@@ -103,9 +103,9 @@ public class LocalInput : MonoBehaviour
             jumpInput = jumpButton.pressed;
             return;
         }
-        float axis = UnityEngine.Input.GetAxis("Horizontal");
-        float axis2 = UnityEngine.Input.GetAxis("Vertical");
-        moveInput = new Vector2(axis, axis2);
+        float horizontal = UnityEngine.Input.GetAxis("Horizontal");
+        float vertical = UnityEngine.Input.GetAxis("Vertical");
+        moveInput = new Vector2(horizontal, vertical);
         if (moveInput.magnitude > 1f)
         {
             moveInput = moveInput.normalized;
