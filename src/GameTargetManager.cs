@@ -202,7 +202,7 @@ public class GameTargetManager : MonoSingleton<GameTargetManager>
     public void FindSpectateTarget(Frame frame)
     {
         PlayerVisualController[] visuals = GameObject.FindObjectsOfType<PlayerVisualController>();
-        List<PlayerVisualController> invisibleFinished = new List<PlayerVisualController>();
+        List<PlayerVisualController> unfinished = new List<PlayerVisualController>();
 
         foreach (PlayerVisualController visualController in visuals)
         {
@@ -212,25 +212,25 @@ public class GameTargetManager : MonoSingleton<GameTargetManager>
             // course.
             if (fallGirl.Finished <= 0)
             {
-                invisibleFinished.Add(visualController);
+                unfinished.Add(visualController);
             }
         }
 
         // If every player has finished, searchTarget stays true and the search repeats every
         // frame.
-        if (spectate && invisibleFinished.Count > 0)
+        if (spectate && unfinished.Count > 0)
         {
             // Example: with 3 candidates, an index of -1 becomes 2 and an index of 3 becomes 0.
             if (spectateID < 0)
             {
-                spectateID = invisibleFinished.Count - 1;
+                spectateID = unfinished.Count - 1;
             }
-            else if (spectateID >= invisibleFinished.Count)
+            else if (spectateID >= unfinished.Count)
             {
                 spectateID = 0;
             }
 
-            PlayerVisualController player = invisibleFinished[spectateID];
+            PlayerVisualController player = unfinished[spectateID];
             EntityRef entityRef = player.GetComponent<EntityView>().EntityRef;
             FallGirl fallGirl = frame.Get<FallGirl>(entityRef);
 
