@@ -106,7 +106,7 @@ public class GameManager : MonoSingleton<GameManager>
         {
             RuntimePlayer player = f.GetRunTimePlayer(winners[i]);
             ResultData data = new ResultData();
-            data.playerID = (int)winners[i];
+            data.playerID = winners[i];
             data.playerName = player.Nickname;
             data.playerSkin = player.SkinID;
             data.animationID = player.AnimationID;
@@ -125,7 +125,7 @@ public class GameManager : MonoSingleton<GameManager>
         {
             RuntimePlayer player = f.GetRunTimePlayer(losers[i]);
             ResultData data = new ResultData();
-            data.playerID = (int)losers[i];
+            data.playerID = losers[i];
             data.playerSkin = player.SkinID;
             data.playerColor = player.colorID;
             data.animationID = player.AnimationID;

@@ -177,7 +177,7 @@ public class GameTargetManager : MonoSingleton<GameTargetManager>
             var elms = frame.ResolveList(frame.Global->Eliminated);
             // Spectating starts as soon as the eliminated list holds the local player, even if the
             // elimination event was missed.
-            if (elms.Contains((PlayerRef)localPlayerID))
+            if (elms.Contains(localPlayerID))
             {
                 StartSpectate();
             }

@@ -157,19 +157,19 @@ public class PlayerVisualController : MonoBehaviour
 		{
 			TextMeshProUGUI label = nameTag.GetComponent<TextMeshProUGUI>();
 			string text = PlayerNameHelper.TrimUsername(runTimePlayer.Nickname);
-			((TMP_Text)label).fontSize = 20f;
-			((TMP_Text)label).text = text;
+			label.fontSize = 20f;
+			label.text = text;
 		}
 		else
 		{
-			((TMP_Text)nameTag.GetComponent<TextMeshProUGUI>()).text = "";
+			nameTag.GetComponent<TextMeshProUGUI>().text = "";
 		}
 		_myNickname = nameTag.transform as RectTransform;
 		_myNickname.SetParent(_myCanvas, worldPositionStays: false);
 		canvasGroup = _myNickname.GetComponent<CanvasGroup>();
 		string skinID = runTimePlayer.SkinID;
 		// Entities that are not players always show SKIN1, whatever skin the runtime player holds.
-		if (!((FallGirl)fallGirl).IsPlayer)
+		if (!fallGirl.IsPlayer)
 		{
 			skinID = "SKIN1";
 		}
@@ -183,7 +183,7 @@ public class PlayerVisualController : MonoBehaviour
 			// Team 1 gets a copy of TeamBMaterial and every other team ID gets TeamAMaterial;
 			// copying keeps the shared asset unmodified.
 			Material material = new Material(TeamAMaterial);
-			if (((FallGirl)fallGirl).TeamID == 1)
+			if (fallGirl.TeamID == 1)
 			{
 				material = new Material(TeamBMaterial);
 			}
@@ -403,7 +403,7 @@ public class PlayerVisualController : MonoBehaviour
 		Vector3 screenPoint = Camera.main.WorldToScreenPoint(position);
 		// Screen-space bounds have a 20 px margin, except the bottom edge, which needs y of at
 		// least 29; z below 0 means behind the camera.
-		if (screenPoint.x >= -20f && screenPoint.y >= 29f && screenPoint.x <= (float)Screen.width + 20f && screenPoint.y <= (float)Screen.height + 20f && screenPoint.z >= 0f)
+		if (screenPoint.x >= -20f && screenPoint.y >= 29f && screenPoint.x <= Screen.width + 20f && screenPoint.y <= Screen.height + 20f && screenPoint.z >= 0f)
 		{
 			return true;
 		}
@@ -439,7 +439,7 @@ public class PlayerVisualController : MonoBehaviour
 		}
 		velocity = physicsBody3D.Velocity.ToUnityVector3();
 		visualVelocity = Vector3.Lerp(visualVelocity, velocity, Time.deltaTime * 20f);
-		grounded = fallGirl.OldGrounded > 0 || (bool)fallGirl.Grounded;
+		grounded = fallGirl.OldGrounded > 0 || fallGirl.Grounded;
 		groundedCount = fallGirl.OldGrounded;
 		// Landing effects need a fall of more than 0.4 s, so small hops and ground jitter stay
 		// silent.
@@ -538,7 +538,7 @@ public class PlayerVisualController : MonoBehaviour
 			spine.rotation = spine.rotation * lean;
 		}
 		oldGrounded = grounded;
-		if (((FallGirl)fallGirl).Stunned)
+		if (fallGirl.Stunned)
 		{
 			// A stunned avatar leans harder, clamped to ±65 degrees so ragdoll bones cannot turn
 			// over.

@@ -27,19 +27,19 @@ public class PowerupController : MonoBehaviour
 			return;
 		}
 		Frame verifiedFrame = QuantumRunner.Default.Game.Frames.Verified;
-		if ((object)verifiedFrame == null)
+		if (verifiedFrame == null)
 		{
 			return;
 		}
 		Powerup powerup = verifiedFrame.Get<Powerup>(root.EntityRef);
 		// The collected flag is acted on only when it changes, so SetActive is not called every
 		// frame.
-		if (((Powerup)powerup).Collected && !visualCollected)
+		if (powerup.Collected && !visualCollected)
 		{
 			visualRoot.SetActive(value: false);
 			visualCollected = true;
 		}
-		if (!((Powerup)powerup).Collected && visualCollected)
+		if (!powerup.Collected && visualCollected)
 		{
 			visualRoot.SetActive(value: true);
 			visualCollected = false;

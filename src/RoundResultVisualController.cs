@@ -88,9 +88,9 @@ public class RoundResultVisualController : MonoBehaviour
 			// -7.5, z -1.5. Rows further back sit lower, reaching 0 at row 4.
 			int column = resultData.playerID % 8;
 			int row = resultData.playerID / 8;
-			float height = Mathf.Lerp(0.5f, 0f, (float)row / 4f);
+			float height = Mathf.Lerp(0.5f, 0f, row / 4f);
 			GameObject tile = UnityEngine.Object.Instantiate<GameObject>(this.playerPrefab, this.playerRoot, false);
-			tile.transform.position = new Vector3(((float)column - 3.5f) * this.spacing, height, ((float)row - 1.5f) * this.spacing);
+			tile.transform.position = new Vector3((column - 3.5f) * this.spacing, height, (row - 1.5f) * this.spacing);
 			tile.GetComponent<RoundResultTileHelper>().SetData(this.cam, resultData);
 			tiles.Add(tile);
 			if (!resultData.qualified)

@@ -131,7 +131,7 @@ public class SkinHelper : MonoBehaviour
             {
                 // No break, so if IDs repeat the last matching entry wins; with no match the
                 // controller is left unchanged.
-                animator.runtimeAnimatorController = (RuntimeAnimatorController)AnimatorOverrideSettings[i].Animator;
+                animator.runtimeAnimatorController = AnimatorOverrideSettings[i].Animator;
             }
         }        
     }
