@@ -95,9 +95,7 @@ public class GameManager : MonoSingleton<GameManager>
 
         MonoSingleton<UIController>.Instance.gameObject.SetActive(false);
 
-        GameObject result = roundResults;
-
-        result.SetActive(true);
+        roundResults.SetActive(true);
       
         // Winners are added before losers, so when there is a single winner, results[0] is that
         // winner.

@@ -195,8 +195,7 @@ public class PlayerVisualController : MonoBehaviour
 				Animator.Play("BazookaHold", 2);
 			}
 		}
-		int @int = PlayerPrefs.GetInt("SHADOW_SETTING", 1);
-		SetShadowQuality(@int);
+		SetShadowQuality(PlayerPrefs.GetInt("SHADOW_SETTING", 1));
 		// Each handler filters by player or entity, because every avatar gets every event.
 		QuantumEvent.Subscribe<EventPowerupCollected>(this, delegate(EventPowerupCollected e)
 		{
@@ -350,8 +349,7 @@ public class PlayerVisualController : MonoBehaviour
 				renderers[0].materials[0],
 				SeeThroughMaterial
 			};
-			SkinnedMeshRenderer[] array = renderers;
-			foreach (SkinnedMeshRenderer skinnedMeshRenderer in array)
+			foreach (SkinnedMeshRenderer skinnedMeshRenderer in renderers)
 			{
 				skinnedMeshRenderer.materials = materials;
 			}

@@ -22,8 +22,7 @@ public class RoundResultVisualController : MonoBehaviour
 		this.skybox.SetActive(false);
 		this.cam.GetComponent<Camera>().enabled = false;
 		this.skinHelper.DisplaySkin(player.playerSkin);
-		string playerColor = player.playerColor;
-		this.skinHelper.DisplayColor(MonoSingleton<SkinManager>.Instance.GetSkinColor(playerColor).color);
+		this.skinHelper.DisplayColor(MonoSingleton<SkinManager>.Instance.GetSkinColor(player.playerColor).color);
 		AnimationDef animation = MonoSingleton<SkinManager>.Instance.GetAnimation(player.animationID);
 		this.skinHelper.GetComponentInChildren<Animator>().Play(animation.clipName);
 		// The button and character start out of view and slide to their final spots in the first
@@ -46,8 +45,7 @@ public class RoundResultVisualController : MonoBehaviour
 		{
 			// Padding grows from 720 to 2500 with a sine ease-out, opening the mask over one
 			// second.
-			float padding = Mathf.Lerp(720f, 2500f, Easing.SineOut(t));
-			this.circleMask.SetPadding((int)padding);
+			this.circleMask.SetPadding((int)Mathf.Lerp(720f, 2500f, Easing.SineOut(t)));
 		}, 1f, EasingType.LINEAR, null, 0f, EasingType.LINEAR, null, 0f, EasingType.LINEAR).Func(base.gameObject, delegate(GameObject go)
 		{
 			CameraFollow cameraFollow = UnityEngine.Object.FindObjectOfType<CameraFollow>();

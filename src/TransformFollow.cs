@@ -14,10 +14,7 @@ public class TransformFollow : MonoBehaviour
 	/// </summary>
 	void LateUpdate()
 	{
-		Vector3 lo = localOffset;
-		
-		
-		transform.position = target.localToWorldMatrix.MultiplyPoint(lo);
+		transform.position = target.localToWorldMatrix.MultiplyPoint(localOffset);
 	}
 
 }
