@@ -433,7 +433,7 @@ public class PlayerVisualController : MonoBehaviour
 		{
 			// Once the game has started, input magnitude is added to speed so running animation
 			// begins before velocity builds.
-			speed += (*playerInput).MoveInput.Magnitude.AsFloat;
+			speed += playerInput->MoveInput.Magnitude.AsFloat;
 		}
 		velocity = physicsBody3D.Velocity.ToUnityVector3();
 		visualVelocity = Vector3.Lerp(visualVelocity, velocity, Time.deltaTime * 20f);
