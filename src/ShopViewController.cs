@@ -53,7 +53,7 @@ public class ShopViewController : MonoBehaviour
 		{
 			SharedShopOfferRotation rotation = offerRotations[i];
 			List<SharedShopCondition> conditions = rotation.Conditions;
-			int num = 0;
+			int metConditions = 0;
 			for (int j = 0; j < conditions.Count; j++)
 			{
 				SharedShopCondition condition = conditions[j];
@@ -62,53 +62,53 @@ public class ShopViewController : MonoBehaviour
 					int balance = User.Me.GetBalance(condition.ID);
 					if (balance >= condition.MinValue && balance <= condition.MaxValue)
 					{
-						num++;
+						metConditions++;
 					}
 				}
 			}
-			if (num >= conditions.Count)
+			if (metConditions >= conditions.Count)
 			{
 				offerData.offerPoolIndex = i;
-				int @int = PlayerPrefs.GetInt("OFFER_OFFSET_SECONDS", 0);
+				int offsetSeconds = PlayerPrefs.GetInt("OFFER_OFFSET_SECONDS", 0);
 				// Seconds since account creation, shifted by the offset that NextOffer stores.
-				long num2 = (long)(DateTime.UtcNow - User.Me.GetCreationTime()).TotalSeconds - @int;
-				if (num2 < 0L)
+				long elapsed = (long)(DateTime.UtcNow - User.Me.GetCreationTime()).TotalSeconds - offsetSeconds;
+				if (elapsed < 0L)
 				{
-					num2 = 0L;
+					elapsed = 0L;
 				}
-				int num3 = 0;
-				int num4 = 0;
-				int num5 = 0;
-				int num6 = 0;
+				int offerIndex = 0;
+				int slotStart = 0;
+				int slotEnd = 0;
+				int loopSeconds = 0;
 				for (int k = 0; k < rotation.Offers.Count; k++)
 				{
-					num6 += rotation.Offers[k].Seconds;
+					loopSeconds += rotation.Offers[k].Seconds;
 				}
 				// The offers loop back to back. The total must be above zero, or this modulo
 				// throws. With offers of 100 and 200 seconds, elapsed 450 gives 150, which is the
 				// second offer, ending at 300.
-				num2 %= (long)num6;
+				elapsed %= (long)loopSeconds;
 				for (int l = 0; l < rotation.Offers.Count; l++)
 				{
-					if (num2 >= (long)num4 && num2 < (long)(num4 + rotation.Offers[l].Seconds))
+					if (elapsed >= (long)slotStart && elapsed < (long)(slotStart + rotation.Offers[l].Seconds))
 					{
-						num3 = l;
-						num5 = num4 + rotation.Offers[l].Seconds;
+						offerIndex = l;
+						slotEnd = slotStart + rotation.Offers[l].Seconds;
 						break;
 					}
-					num4 += rotation.Offers[l].Seconds;
+					slotStart += rotation.Offers[l].Seconds;
 				}
 				// Seconds until the current slot ends. In the example above that is 300 - 150 =
 				// 150.
-				long num7 = (long)(num5 - (int)num2);
-				offerData.nextOfferDateTime = DateTime.UtcNow.AddSeconds((double)num7);
-				offerData.showPopup = rotation.Offers[Mathf.Clamp(num3, 0, rotation.Offers.Count - 1)].Popup;
-				long num8 = (long)(offerData.nextOfferDateTime - User.Me.GetCreationTime()).TotalSeconds;
+				long secondsLeft = (long)(slotEnd - (int)elapsed);
+				offerData.nextOfferDateTime = DateTime.UtcNow.AddSeconds((double)secondsLeft);
+				offerData.showPopup = rotation.Offers[Mathf.Clamp(offerIndex, 0, rotation.Offers.Count - 1)].Popup;
+				long nextOfferSeconds = (long)(offerData.nextOfferDateTime - User.Me.GetCreationTime()).TotalSeconds;
 				// Saved as an offset from creation time so that ShopTimerHelper can count down
 				// without calling GetOffer.
-				PlayerPrefs.SetInt("NEXT_OFFER_SECONDS", (int)num8);
+				PlayerPrefs.SetInt("NEXT_OFFER_SECONDS", (int)nextOfferSeconds);
 				PlayerPrefs.Save();
-				offerData.offerID = rotation.Offers[Mathf.Clamp(num3, 0, rotation.Offers.Count - 1)].PurchasableItem;
+				offerData.offerID = rotation.Offers[Mathf.Clamp(offerIndex, 0, rotation.Offers.Count - 1)].PurchasableItem;
 			}
 		}
 		return offerData;
@@ -133,70 +133,70 @@ public class ShopViewController : MonoBehaviour
 		// This first shop is replaced a few lines below and never rendered. Only the second set of
 		// categories reaches the loop.
 		SharedShop sharedShop = new SharedShop();
-		SharedShopCategory sharedShopCategory = new SharedShopCategory();
-		SharedShopCategory sharedShopCategory2 = new SharedShopCategory();
-		SharedShopCategory sharedShopCategory3 = new SharedShopCategory();
-		sharedShopCategory.Items = new List<string>();
-		sharedShopCategory.Items.Add("random_skin1");
-		sharedShopCategory.Items.Add("random_skin2");
-		sharedShopCategory.Items.Add("random_skin3");
-		sharedShopCategory.useGrid = false;
-		sharedShopCategory2.Items = new List<string>();
-		sharedShopCategory2.Items.Add("free_rewards");
+		SharedShopCategory unusedSkinCategory = new SharedShopCategory();
+		SharedShopCategory unusedOfferCategory = new SharedShopCategory();
+		SharedShopCategory unusedPackCategory = new SharedShopCategory();
+		unusedSkinCategory.Items = new List<string>();
+		unusedSkinCategory.Items.Add("random_skin1");
+		unusedSkinCategory.Items.Add("random_skin2");
+		unusedSkinCategory.Items.Add("random_skin3");
+		unusedSkinCategory.useGrid = false;
+		unusedOfferCategory.Items = new List<string>();
+		unusedOfferCategory.Items.Add("free_rewards");
 		if (this.currentOffer != null && !string.IsNullOrEmpty(this.currentOffer.offerID))
 		{
-			sharedShopCategory2.Items.Add(this.currentOffer.offerID);
+			unusedOfferCategory.Items.Add(this.currentOffer.offerID);
 		}
-		sharedShopCategory2.useGrid = false;
-		sharedShopCategory3.Items = new List<string>();
-		sharedShopCategory3.Items.Add("gem_pack1");
-		sharedShopCategory3.Items.Add("gem_pack2");
-		sharedShopCategory3.Items.Add("dust_pack1");
-		sharedShopCategory3.Items.Add("gem_pack3");
-		sharedShopCategory3.Items.Add("gem_pack4");
-		sharedShopCategory3.Items.Add("dust_pack2");
-		sharedShopCategory3.useGrid = true;
+		unusedOfferCategory.useGrid = false;
+		unusedPackCategory.Items = new List<string>();
+		unusedPackCategory.Items.Add("gem_pack1");
+		unusedPackCategory.Items.Add("gem_pack2");
+		unusedPackCategory.Items.Add("dust_pack1");
+		unusedPackCategory.Items.Add("gem_pack3");
+		unusedPackCategory.Items.Add("gem_pack4");
+		unusedPackCategory.Items.Add("dust_pack2");
+		unusedPackCategory.useGrid = true;
 		sharedShop.Categories = new List<SharedShopCategory>();
-		sharedShop.Categories.Add(sharedShopCategory);
-		sharedShop.Categories.Add(sharedShopCategory2);
-		sharedShop.Categories.Add(sharedShopCategory3);
+		sharedShop.Categories.Add(unusedSkinCategory);
+		sharedShop.Categories.Add(unusedOfferCategory);
+		sharedShop.Categories.Add(unusedPackCategory);
 		sharedShop = new SharedShop();
-		SharedShopCategory sharedShopCategory4 = new SharedShopCategory();
-		sharedShopCategory4.Items = new List<string>();
-		sharedShopCategory4.useGrid = false;
-		sharedShopCategory4.Items.Add("random_skin1");
-		sharedShopCategory4.Items.Add("random_skin2");
-		sharedShopCategory4.Items.Add("random_skin3");
-		SharedShopCategory sharedShopCategory5 = new SharedShopCategory();
-		sharedShopCategory5.Items = new List<string>();
-		sharedShopCategory5.useGrid = false;
-		sharedShopCategory5.Items.Add("free_rewards");
+		SharedShopCategory skinCategory = new SharedShopCategory();
+		skinCategory.Items = new List<string>();
+		skinCategory.useGrid = false;
+		skinCategory.Items.Add("random_skin1");
+		skinCategory.Items.Add("random_skin2");
+		skinCategory.Items.Add("random_skin3");
+		SharedShopCategory offerCategory = new SharedShopCategory();
+		offerCategory.Items = new List<string>();
+		offerCategory.useGrid = false;
+		offerCategory.Items.Add("free_rewards");
 		if (this.currentOffer != null && !string.IsNullOrEmpty(this.currentOffer.offerID))
 		{
-			sharedShopCategory5.Items.Add(this.currentOffer.offerID);
+			offerCategory.Items.Add(this.currentOffer.offerID);
 		}
-		SharedShopCategory sharedShopCategory6 = new SharedShopCategory();
-		sharedShopCategory6.Items = new List<string>();
-		sharedShopCategory6.useGrid = true;
-		sharedShopCategory6.Items.Add("gem_pack1");
-		sharedShopCategory6.Items.Add("gem_pack2");
-		sharedShopCategory6.Items.Add("dust_pack1");
-		sharedShopCategory6.Items.Add("gem_pack3");
-		sharedShopCategory6.Items.Add("gem_pack4");
-		sharedShopCategory6.Items.Add("dust_pack2");
+		SharedShopCategory packCategory = new SharedShopCategory();
+		packCategory.Items = new List<string>();
+		packCategory.useGrid = true;
+		packCategory.Items.Add("gem_pack1");
+		packCategory.Items.Add("gem_pack2");
+		packCategory.Items.Add("dust_pack1");
+		packCategory.Items.Add("gem_pack3");
+		packCategory.Items.Add("gem_pack4");
+		packCategory.Items.Add("dust_pack2");
 		sharedShop.Categories = new List<SharedShopCategory>();
-		sharedShop.Categories.Add(sharedShopCategory4);
-		sharedShop.Categories.Add(sharedShopCategory5);
-		sharedShop.Categories.Add(sharedShopCategory6);
+		sharedShop.Categories.Add(skinCategory);
+		sharedShop.Categories.Add(offerCategory);
+		sharedShop.Categories.Add(packCategory);
 		for (int k = 0; k < sharedShop.Categories.Count; k++)
 		{
 			List<string> items = sharedShop.Categories[k].Items;
 			if (items.Count > 0)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.categoryPrefab, this.categoryRoot);
-				ShopCategoryHelper component = gameObject.GetComponent<ShopCategoryHelper>();
+				GameObject categoryObject = UnityEngine.Object.Instantiate<GameObject>(this.categoryPrefab, this.categoryRoot);
+				ShopCategoryHelper category = categoryObject.GetComponent<ShopCategoryHelper>();
 				I2.Loc.LocalizationManager.GetTranslation(sharedShop.Categories[k].Header, true, 0, true, false, null, null, true);
-				int num = 0;
+				int itemCount = 0;
 				for (int l = 0; l < items.Count; l++)
 				{
 					// These IDs are always skipped, so they never produce an item.
@@ -206,13 +206,13 @@ public class ShopViewController : MonoBehaviour
 						{
 							// free_rewards and random_skin* use their own ID as the prefab key and
 							// need no ShopItemDef. A missing prefab throws.
-							UnityEngine.Object.Instantiate<GameObject>(this.prefabs["free_rewards"], component.itemRoot);
-							num++;
+							UnityEngine.Object.Instantiate<GameObject>(this.prefabs["free_rewards"], category.itemRoot);
+							itemCount++;
 						}
 						else if (items[l].StartsWith("random_skin"))
 						{
-							UnityEngine.Object.Instantiate<GameObject>(this.prefabs[items[l]], component.itemRoot);
-							num++;
+							UnityEngine.Object.Instantiate<GameObject>(this.prefabs[items[l]], category.itemRoot);
+							itemCount++;
 						}
 						else if (this.shopItemDict.ContainsKey(items[l]))
 						{
@@ -220,18 +220,18 @@ public class ShopViewController : MonoBehaviour
 							SharedPurchasableItem purchasableItem = MonoSingleton<Shared>.Instance.sharedData.GetPurchasableItem(items[l]);
 							if (purchasableItem != null)
 							{
-								Transform parent = component.itemRoot;
+								Transform parent = category.itemRoot;
 								// In grid categories the list root is hidden and items go to the
 								// grid root.
 								if (sharedShop.Categories[k].useGrid)
 								{
-									component.itemRootGrid.gameObject.SetActive(true);
-									component.itemRoot.gameObject.SetActive(false);
-									parent = component.itemRootGrid;
+									category.itemRootGrid.gameObject.SetActive(true);
+									category.itemRoot.gameObject.SetActive(false);
+									parent = category.itemRootGrid;
 								}
-								GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.prefabs[shopItemDef.prefab], parent);
-								gameObject2.GetComponent<ShopItemHelper>().SetData(shopItemDef, purchasableItem, false);
-								num++;
+								GameObject itemObject = UnityEngine.Object.Instantiate<GameObject>(this.prefabs[shopItemDef.prefab], parent);
+								itemObject.GetComponent<ShopItemHelper>().SetData(shopItemDef, purchasableItem, false);
+								itemCount++;
 							}
 							else
 							{
@@ -246,9 +246,9 @@ public class ShopViewController : MonoBehaviour
 				}
 				// A category whose items all failed or were skipped is removed, so no empty header
 				// is left.
-				if (num <= 0)
+				if (itemCount <= 0)
 				{
-					UnityEngine.Object.Destroy(gameObject);
+					UnityEngine.Object.Destroy(categoryObject);
 				}
 			}
 		}
@@ -263,17 +263,17 @@ public class ShopViewController : MonoBehaviour
 
 	public void LateUpdate()
 	{
-		bool flag = false;
+		bool loadedThisFrame = false;
 		if (this.loadShop)
 		{
-			flag = true;
+			loadedThisFrame = true;
 			this.LoadShop();
 			Debug.Log("shop loaded");
 			this.loadShop = false;
 		}
 		// Scroll is skipped on the frame that rebuilds the shop, because the content is not laid
 		// out yet.
-		if (ShopViewController.setScrollPos > 0 && !flag)
+		if (ShopViewController.setScrollPos > 0 && !loadedThisFrame)
 		{
 			if (ShopViewController.setScrollPos == 1)
 			{
@@ -334,19 +334,19 @@ public class ShopViewController : MonoBehaviour
 	public void NextOffer()
 	{
 		Debug.Log("next offer");
-		long num = (long)(this.currentOffer.nextOfferDateTime - User.Me.GetCreationTime()).TotalSeconds;
+		long offsetSeconds = (long)(this.currentOffer.nextOfferDateTime - User.Me.GetCreationTime()).TotalSeconds;
 		if (this.currentOffer.offerPoolIndex <= 1)
 		{
-			num = (long)(DateTime.UtcNow - User.Me.GetCreationTime()).TotalSeconds;
+			offsetSeconds = (long)(DateTime.UtcNow - User.Me.GetCreationTime()).TotalSeconds;
 		}
 		else
 		{
 			// The extra second puts elapsed time just past the current slot's end.
-			long num2 = (long)(this.currentOffer.nextOfferDateTime - DateTime.UtcNow).TotalSeconds + 1L;
-			Debug.Log("from now: " + num2);
-			num = (long)PlayerPrefs.GetInt("OFFER_OFFSET_SECONDS", 0) - num2;
+			long secondsLeft = (long)(this.currentOffer.nextOfferDateTime - DateTime.UtcNow).TotalSeconds + 1L;
+			Debug.Log("from now: " + secondsLeft);
+			offsetSeconds = (long)PlayerPrefs.GetInt("OFFER_OFFSET_SECONDS", 0) - secondsLeft;
 		}
-		PlayerPrefs.SetInt("OFFER_OFFSET_SECONDS", (int)num);
+		PlayerPrefs.SetInt("OFFER_OFFSET_SECONDS", (int)offsetSeconds);
 		PlayerPrefs.Save();
 	}
 
