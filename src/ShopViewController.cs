@@ -87,10 +87,10 @@ public class ShopViewController : MonoBehaviour
 				// The offers loop back to back. The total must be above zero, or this modulo
 				// throws. With offers of 100 and 200 seconds, elapsed 450 gives 150, which is the
 				// second offer, ending at 300.
-				elapsed %= (long)loopSeconds;
+				elapsed %= loopSeconds;
 				for (int l = 0; l < rotation.Offers.Count; l++)
 				{
-					if (elapsed >= (long)slotStart && elapsed < (long)(slotStart + rotation.Offers[l].Seconds))
+					if (elapsed >= slotStart && elapsed < slotStart + rotation.Offers[l].Seconds)
 					{
 						offerIndex = l;
 						slotEnd = slotStart + rotation.Offers[l].Seconds;
@@ -100,8 +100,8 @@ public class ShopViewController : MonoBehaviour
 				}
 				// Seconds until the current slot ends. In the example above that is 300 - 150 =
 				// 150.
-				long secondsLeft = (long)(slotEnd - (int)elapsed);
-				offerData.nextOfferDateTime = DateTime.UtcNow.AddSeconds((double)secondsLeft);
+				long secondsLeft = slotEnd - (int)elapsed;
+				offerData.nextOfferDateTime = DateTime.UtcNow.AddSeconds(secondsLeft);
 				offerData.showPopup = rotation.Offers[Mathf.Clamp(offerIndex, 0, rotation.Offers.Count - 1)].Popup;
 				long nextOfferSeconds = (long)(offerData.nextOfferDateTime - User.Me.GetCreationTime()).TotalSeconds;
 				// Saved as an offset from creation time so that ShopTimerHelper can count down
@@ -344,7 +344,7 @@ public class ShopViewController : MonoBehaviour
 			// The extra second puts elapsed time just past the current slot's end.
 			long secondsLeft = (long)(this.currentOffer.nextOfferDateTime - DateTime.UtcNow).TotalSeconds + 1L;
 			Debug.Log("from now: " + secondsLeft);
-			offsetSeconds = (long)PlayerPrefs.GetInt("OFFER_OFFSET_SECONDS", 0) - secondsLeft;
+			offsetSeconds = PlayerPrefs.GetInt("OFFER_OFFSET_SECONDS", 0) - secondsLeft;
 		}
 		PlayerPrefs.SetInt("OFFER_OFFSET_SECONDS", (int)offsetSeconds);
 		PlayerPrefs.Save();
