@@ -38,10 +38,10 @@ public class ProfileViewController : MonoBehaviour
             playerXP.text = xAmount + "/" + reqXP;
         }
         SetXpProgress(xAmount, reqXP);
-        string @string = PlayerPrefs.GetString("USER_SKIN", "SKIN1");
-        string string2 = PlayerPrefs.GetString("USER_COLOR", "COLOR1");
-        skinHelper.DisplaySkin(@string);
-        skinHelper.DisplayColor(MonoSingleton<SkinManager>.Instance.GetSkinColor(string2).color);
+        string skinID = PlayerPrefs.GetString("USER_SKIN", "SKIN1");
+        string colorID = PlayerPrefs.GetString("USER_COLOR", "COLOR1");
+        skinHelper.DisplaySkin(skinID);
+        skinHelper.DisplayColor(MonoSingleton<SkinManager>.Instance.GetSkinColor(colorID).color);
     }
 
     /// <summary>
@@ -65,16 +65,16 @@ public class ProfileViewController : MonoBehaviour
     {
         PopupController popupController = MonoSingleton<PopupManager>.Instance.OpenPopup("NameChangePopup");
         popupController.SetHeaderAndContent(LocalizationManager.GetTranslation("ENTER_NAME"), "");
-        NameChangePopupHelper component = popupController.GetComponent<NameChangePopupHelper>();
+        NameChangePopupHelper nameChangePopup = popupController.GetComponent<NameChangePopupHelper>();
         // The popup's helper is reused, so its listeners are replaced each time the button is
         // pressed, and both paths send to ChangeName.
-        component.OnNameChangeFree.RemoveAllListeners();
-        component.OnNameChangeCost.RemoveAllListeners();
-        component.OnNameChangeFree.AddListener(delegate (string name)
+        nameChangePopup.OnNameChangeFree.RemoveAllListeners();
+        nameChangePopup.OnNameChangeCost.RemoveAllListeners();
+        nameChangePopup.OnNameChangeFree.AddListener(delegate (string name)
         {
             ChangeName(name, isFree: true);
         });
-        component.OnNameChangeCost.AddListener(delegate (string name)
+        nameChangePopup.OnNameChangeCost.AddListener(delegate (string name)
         {
             ChangeName(name, isFree: false);
         });

@@ -15,10 +15,10 @@ public class ShopItemLocalizationHelper : MonoBehaviour
 		// rarity name.
 		string translation = I2.Loc.LocalizationManager.GetTranslation(this.locKey, true, 0, true, false, null, null, true);
 		// For value 3 this gives "<size=22>3x</size>".
-		string text = "<size=22>" + this.value.ToString() + "x</size>";
+		string countText = "<size=22>" + this.value.ToString() + "x</size>";
 		// The color field is put into a TextMeshPro rich-text color tag as is, so it must be a
 		// name or hex value that TextMeshPro accepts.
-		string text2 = "<color=" + this.color + ">" + I2.Loc.LocalizationManager.GetTranslation(this.locKeyRarity, true, 0, true, false, null, null, true) + "</color>";
-		this.locLabel.text = string.Format(translation, text, text2);
+		string rarityText = "<color=" + this.color + ">" + I2.Loc.LocalizationManager.GetTranslation(this.locKeyRarity, true, 0, true, false, null, null, true) + "</color>";
+		this.locLabel.text = string.Format(translation, countText, rarityText);
 	}
 }

@@ -41,14 +41,14 @@ public class ShopTabController : MonoBehaviour
 	{
 		// Maps the normalized position onto equal slices, one per button. With 3 buttons, 0.5
 		// gives slice 1 and 1.0 gives 3, clamped to 2.
-		int num = Mathf.Clamp((int)(value * (float)this.buttonBGs.Count), 0, this.buttonBGs.Count - 1);
+		int index = Mathf.Clamp((int)(value * (float)this.buttonBGs.Count), 0, this.buttonBGs.Count - 1);
 		// Highlights are only toggled when the slice changes, which avoids SetActive calls every
 		// frame.
-		if (num != this.oldIndex)
+		if (index != this.oldIndex)
 		{
 			for (int i = 0; i < this.buttonBGs.Count; i++)
 			{
-				if (num != i)
+				if (index != i)
 				{
 					this.buttonBGs[i].SetActive(false);
 				}
@@ -58,6 +58,6 @@ public class ShopTabController : MonoBehaviour
 				}
 			}
 		}
-		this.oldIndex = num;
+		this.oldIndex = index;
 	}
 }

@@ -8,11 +8,11 @@ public class ShopTimerHelper : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		int @int = PlayerPrefs.GetInt("NEXT_OFFER_SECONDS", 0);
+		int nextOfferSeconds = PlayerPrefs.GetInt("NEXT_OFFER_SECONDS", 0);
 		// NEXT_OFFER_SECONDS is stored by GetOffer as an offset from account creation. A past
 		// deadline clamps to 0.
-		int num = Mathf.Clamp((int)(User.Me.GetCreationTime().AddSeconds((double)@int) - DateTime.UtcNow).TotalSeconds, 0, 2147483647);
-		this.timerLabel.text = I2.Loc.LocalizationManager.GetTranslation("ENDS_IN", true, 0, true, false, null, null, true) + " " + GetFormattedTime(num);
+		int secondsLeft = Mathf.Clamp((int)(User.Me.GetCreationTime().AddSeconds((double)nextOfferSeconds) - DateTime.UtcNow).TotalSeconds, 0, 2147483647);
+		this.timerLabel.text = I2.Loc.LocalizationManager.GetTranslation("ENDS_IN", true, 0, true, false, null, null, true) + " " + GetFormattedTime(secondsLeft);
 	}
 
 	/// <summary>
@@ -21,21 +21,21 @@ public class ShopTimerHelper : MonoBehaviour
 	/// </summary>
 	public static string GetFormattedTime(int seconds)
 	{
-		int num = seconds / 3600;
-		seconds -= num * 3600;
-		int num2 = seconds / 60;
-		seconds -= num2 * 60;
-		string str = num.ToString() + "h ";
-		string str2 = num2.ToString() + "m ";
-		string str3 = seconds.ToString() + "s ";
+		int hours = seconds / 3600;
+		seconds -= hours * 3600;
+		int minutes = seconds / 60;
+		seconds -= minutes * 60;
+		string hoursText = hours.ToString() + "h ";
+		string minutesText = minutes.ToString() + "m ";
+		string secondsText = seconds.ToString() + "s ";
 		string result = "";
-		if (num > 0)
+		if (hours > 0)
 		{
-			result = str + str2;
+			result = hoursText + minutesText;
 		}
 		else
 		{
-			result = str2 + str3;
+			result = minutesText + secondsText;
 		}
 		return result;
 	}
