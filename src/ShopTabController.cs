@@ -41,7 +41,7 @@ public class ShopTabController : MonoBehaviour
 	{
 		// Maps the normalized position onto equal slices, one per button. With 3 buttons, 0.5
 		// gives slice 1 and 1.0 gives 3, clamped to 2.
-		int index = Mathf.Clamp((int)(value * (float)this.buttonBGs.Count), 0, this.buttonBGs.Count - 1);
+		int index = Mathf.Clamp((int)(value * this.buttonBGs.Count), 0, this.buttonBGs.Count - 1);
 		// Highlights are only toggled when the slice changes, which avoids SetActive calls every
 		// frame.
 		if (index != this.oldIndex)
