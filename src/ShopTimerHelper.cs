@@ -11,7 +11,7 @@ public class ShopTimerHelper : MonoBehaviour
 		int nextOfferSeconds = PlayerPrefs.GetInt("NEXT_OFFER_SECONDS", 0);
 		// NEXT_OFFER_SECONDS is stored by GetOffer as an offset from account creation. A past
 		// deadline clamps to 0.
-		int secondsLeft = Mathf.Clamp((int)(User.Me.GetCreationTime().AddSeconds(nextOfferSeconds) - DateTime.UtcNow).TotalSeconds, 0, 2147483647);
+		int secondsLeft = Mathf.Clamp((int)(User.Me.GetCreationTime().AddSeconds(nextOfferSeconds) - DateTime.UtcNow).TotalSeconds, 0, int.MaxValue);
 		this.timerLabel.text = I2.Loc.LocalizationManager.GetTranslation("ENDS_IN", true, 0, true, false, null, null, true) + " " + GetFormattedTime(secondsLeft);
 	}
 
