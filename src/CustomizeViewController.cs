@@ -962,7 +962,7 @@ public class CustomizeViewController : MonoBehaviour
 
     public void DisplayAnimation()
     {
-        string _skinCOLOR = PlayerPrefs.GetString("USER_ANIMATION", "animation1");
+        string savedAnimationID = PlayerPrefs.GetString("USER_ANIMATION", "animation1");
         bool locked = !User.Me.HasAnimation(animationID);
 
         lockedArea.SetActive(false);
@@ -979,7 +979,7 @@ public class CustomizeViewController : MonoBehaviour
         footstepController.Set(footstep.footstepsID);
         footstepController.SetEmission(true);
 
-        string _skinCOLOR = PlayerPrefs.GetString("USER_FOOTSTEPS", "footsteps_smoke");
+        string savedFootstepsID = PlayerPrefs.GetString("USER_FOOTSTEPS", "footsteps_smoke");
         bool locked = !User.Me.HasFootstep(footstepID);
 
         lockedArea.SetActive(false);

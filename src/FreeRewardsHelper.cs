@@ -86,20 +86,20 @@ public class FreeRewardsHelper : MonoBehaviour
         RewardedState state = new RewardedState();
 
         //Calculate free state
-        int usableMax = User.Me.GetBalance(currency);
-        int usableMax2 = User.Me.GetBalanceDef(currency).MaxAmount;
+        int balance = User.Me.GetBalance(currency);
+        int maxAmount = User.Me.GetBalanceDef(currency).MaxAmount;
 
         int videoMax = Shared.Instance.sharedData.AdSettings.RewardedCount;
         // One free spin plus one per remove_ads balance, capped at 3.
         int freeSpinMax = Mathf.Clamp(1 + User.Me.GetBalance("remove_ads"), 0, 3);
-        int freeSpinAddedMax = usableMax2 - freeSpinMax - videoMax;
+        int freeSpinAddedMax = maxAmount - freeSpinMax - videoMax;
         // Example: max 6, videos 3, free spins 2 give 1 extra spin; a balance of 5 gives 1 free
         // spin and 3 videos.
-        int freeLoss = Mathf.Clamp(usableMax - videoMax - freeSpinAddedMax, 0, freeSpinMax);
+        int freeLoss = Mathf.Clamp(balance - videoMax - freeSpinAddedMax, 0, freeSpinMax);
         //FreeSpins
         int freeSpinsUsable = freeLoss;
         //Videos
-        int videoUsable = Mathf.Clamp(usableMax - freeLoss - freeSpinAddedMax, 0, videoMax);
+        int videoUsable = Mathf.Clamp(balance - freeLoss - freeSpinAddedMax, 0, videoMax);
 
         state.usableFreeSpinCount = freeSpinsUsable;
         state.usableVideoCount = videoUsable;

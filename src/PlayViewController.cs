@@ -74,9 +74,9 @@ public class PlayViewController : MonoBehaviour
         RewardedState state = VideoPopupController.GetRewardedState("skin_purchase");
 
         // The badge is visible only when free spins remain and shows their count.
-        bool notAvailable = state.usableFreeSpinCount > 0;
-        freeSkinNotification.SetActive(notAvailable);
-        if (notAvailable)
+        bool hasFreeSpins = state.usableFreeSpinCount > 0;
+        freeSkinNotification.SetActive(hasFreeSpins);
+        if (hasFreeSpins)
         {
             freeSkinNotification.GetComponentInChildren<TMP_Text>().SetText(state.usableFreeSpinCount.ToString());
         }

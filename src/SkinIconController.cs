@@ -62,10 +62,10 @@ public class SkinIconController : MonoBehaviour
             string skinID = SkinManager.Instance.skins[i].skinID;
             if (SkinManager.Instance.skins[i].useInProduction)
             {
-                var shardSkin = Shared.Instance.sharedData.GetSharedSkin(skinID);
-                if (shardSkin.tier >= minTier)
+                var sharedSkin = Shared.Instance.sharedData.GetSharedSkin(skinID);
+                if (sharedSkin.tier >= minTier)
                 {
-                    if (shardSkin.tier <= maxTier)
+                    if (sharedSkin.tier <= maxTier)
                     {
                         skins.Add(SkinManager.Instance.skins[i]);
                     }

@@ -24,20 +24,20 @@ public class UIArtManager : MonoSingleton<UIArtManager>
     public void OnMenuStateChanged(string newState)
     {
         
-        float ram_size = 0;
+        float pixelCount = 0;
         foreach (var sprite in sprites)
         {
             // Pixel count only; the byte estimate assumes 4 bytes per pixel, so compressed
             // textures are overcounted.
-            var mbSize = sprite.Value.texture.width * sprite.Value.texture.height;
+            var spritePixels = sprite.Value.texture.width * sprite.Value.texture.height;
             
-            ram_size += mbSize;
+            pixelCount += spritePixels;
         }
         float oneMiB = (1024.0F * 1024.0F);
         float bytesPixel = 4.0f;
         // Example: five 1024x1024 textures give 5 MiB of pixels, times 4 is 20 MiB, which triggers
         // the unload.
-        if (((ram_size / oneMiB) * bytesPixel) >= 20.0f)
+        if (((pixelCount / oneMiB) * bytesPixel) >= 20.0f)
         {
             UnloadAll();
         }

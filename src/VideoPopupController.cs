@@ -58,7 +58,7 @@ public class VideoPopupController : MonoBehaviour
     {
         RewardedState rewardableState = GetRewardedState(currency);
         bool hasDropToPurchase = false;
-        List<string> purchase = MonoSingleton<Shared>.Instance.sharedData.GeneralSettings.DropSettings.GetDropPurchase(spinID).Drops;
+        List<string> drops = MonoSingleton<Shared>.Instance.sharedData.GeneralSettings.DropSettings.GetDropPurchase(spinID).Drops;
 
         int gems = 0;
         int dust = 0;
@@ -71,11 +71,11 @@ public class VideoPopupController : MonoBehaviour
         // Each drop entry counts as one point: a "gems" prefix counts as gems, "tokens" as dust,
         // and anything else as skin. The figures read as percentages only when the list holds 100
         // entries.
-        for (int i = 0; i < purchase.Count; i++)
+        for (int i = 0; i < drops.Count; i++)
         {
-            if (purchase[i].StartsWith("gems"))
+            if (drops[i].StartsWith("gems"))
                 gems++;
-            else if (purchase[i].StartsWith("tokens"))
+            else if (drops[i].StartsWith("tokens"))
                 dust++;
             else
                 skin++;
