@@ -88,13 +88,13 @@ public class SkinPopupHelper : MonoBehaviour
         this.tier= tier;
 
         List<SharedDropPurchase> purchases = MonoSingleton<Shared>.Instance.sharedData.GeneralSettings.DropSettings.Purchases;
-        SharedDropPurchase p = null;
+        SharedDropPurchase purchase = null;
 
         for (int i = 0; i < purchases.Count; i++) 
         {
             if (purchaseID == purchases[i].ID) 
             {
-                p = purchases[i];
+                purchase = purchases[i];
                 // Only the first price entry is used, so for a purchase with several prices the
                 // others are ignored.
                 cost = purchases[i].Prices[0].Amount;
@@ -105,18 +105,18 @@ public class SkinPopupHelper : MonoBehaviour
             }
         }
 
-        if(p != null){
+        if(purchase != null){
             GameManager.ClearChildren(chanceRoot.transform);
             // Counts how many times each rarity appears in Drops. Each copy is shown as one
             // percent, so 100 entries in the list give true percentages.
-            Dictionary<string, int> d = new Dictionary<string, int>();
+            Dictionary<string, int> dropCounts = new Dictionary<string, int>();
 
-            for (int i = 0; i < p.Drops.Count; i++)
+            for (int i = 0; i < purchase.Drops.Count; i++)
             {
-                if(!d.ContainsKey(p.Drops[i])){
-                    d.Add(p.Drops[i], 1);
+                if(!dropCounts.ContainsKey(purchase.Drops[i])){
+                    dropCounts.Add(purchase.Drops[i], 1);
                 }else{
-                    d[p.Drops[i]]++;
+                    dropCounts[purchase.Drops[i]]++;
                 }
             }
 
@@ -131,14 +131,14 @@ public class SkinPopupHelper : MonoBehaviour
                 string rarity = rarities[i];
                 int tierNum = tiers[i];
                 
-                if(d.ContainsKey(rarity)){
+                if(dropCounts.ContainsKey(rarity)){
                     GameObject go = Instantiate(chanceItemPrefab, chanceRoot);
 
                     TierDef def = MonoSingleton<SkinManager>.Instance.GetRarityTier(tierNum);
 
                     ChanceItemHelper helper = go.GetComponent<ChanceItemHelper>();
                     helper.left.text = LocalizationManager.GetTranslation(def.rarity, true, 0, true, false, null, null, true);
-                    helper.right.text = d[rarity] + "%";
+                    helper.right.text = dropCounts[rarity] + "%";
                     helper.bg.sprite = GetRarityTier(tierNum).dropBG;
                     helper.bg.color = Color.white;
                 }

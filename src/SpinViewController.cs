@@ -73,10 +73,10 @@ public class SpinViewController : MonoBehaviour
     /// Call before enabling the screen. Clearing initRewards makes the next GetNextReward copy
     /// User.Me.Rewards afresh.
     /// </summary>
-    public static void Setup(string purchaseID, int c)
+    public static void Setup(string purchaseID, int spinCount)
     {
         dropPurchaseID = purchaseID;
-        count = c;
+        count = spinCount;
         initRewards = false;
     }
 
