@@ -204,11 +204,11 @@ public class LuckySpinHelper : MonoBehaviour
     {
         if (DropDefs.ContainsKey(id))
         {
-            SharedDropDef d = DropDefs[id];
+            SharedDropDef dropDef = DropDefs[id];
 
-            int amount = d.rewards[0].amount;
-            RewardType   type = d.rewards[0].type;
-            string typeInfo = d.rewards[0].typeInfo;
+            int amount = dropDef.rewards[0].amount;
+            RewardType   type = dropDef.rewards[0].type;
+            string typeInfo = dropDef.rewards[0].typeInfo;
 
             // Create skin
             if (type == RewardType.SKIN)
@@ -360,25 +360,25 @@ public class LuckySpinHelper : MonoBehaviour
 
         // Fraction through the current 11.25 degree slot, which drives the arrow flick as each
         // item passes.
-        float xx = 1 - Mathf.Abs((angle - 360) % 11.25f / 11.25f);
+        float slotProgress = 1 - Mathf.Abs((angle - 360) % 11.25f / 11.25f);
         float rot = 0;
 
         
         if (t <= 0.3f)
         {
-            rot = rotationCurveA.Evaluate(xx) * 70.0f;
+            rot = rotationCurveA.Evaluate(slotProgress) * 70.0f;
         }
         else if (t >= 0.3f)
         {
-            float rot1 = rotationCurveA.Evaluate(xx) * 70.0f;
-            float rot2 = rotationCurveB.Evaluate(xx) * Mathf.Lerp(70, 45, t);
+            float rot1 = rotationCurveA.Evaluate(slotProgress) * 70.0f;
+            float rot2 = rotationCurveB.Evaluate(slotProgress) * Mathf.Lerp(70, 45, t);
 
             float effect = (t - 0.3f) / (1 - 0.3f);
             rot = Mathf.Lerp(rot1, rot2, effect);
         }
         else
         {
-            rot = rotationCurveB.Evaluate(xx) * Mathf.Lerp(70, 45, t);
+            rot = rotationCurveB.Evaluate(slotProgress) * Mathf.Lerp(70, 45, t);
         }
 
 

@@ -28,16 +28,16 @@ public class ProfileViewController : MonoBehaviour
         playerLevel.text = MonoSingleton<ExperienceManager>.Instance.GetLevel(User.Me.Experience).ToString();
         playerRank.text = User.Me.SkillRating.ToString();
         playerCrowns.text = User.Me.Crowns.ToString();
-        MonoSingleton<ExperienceManager>.Instance.GetCurrentExperience(User.Me.Experience, out var xAmount, out var reqXP);
+        MonoSingleton<ExperienceManager>.Instance.GetCurrentExperience(User.Me.Experience, out var currentXP, out var requiredXP);
         if (MonoSingleton<ExperienceManager>.Instance.IsMaxLevel(User.Me.Experience))
         {
             playerXP.text = "";
         }
         else
         {
-            playerXP.text = xAmount + "/" + reqXP;
+            playerXP.text = currentXP + "/" + requiredXP;
         }
-        SetXpProgress(xAmount, reqXP);
+        SetXpProgress(currentXP, requiredXP);
         string skinID = PlayerPrefs.GetString("USER_SKIN", "SKIN1");
         string colorID = PlayerPrefs.GetString("USER_COLOR", "COLOR1");
         skinHelper.DisplaySkin(skinID);
