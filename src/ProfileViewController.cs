@@ -96,13 +96,13 @@ public class ProfileViewController : MonoBehaviour
                         // changes go through the paid path.
                         PlayerPrefs.SetInt("FREE_NAME_CHANGE", 0);
                         PlayerPrefs.Save();
-                        Debug.LogError(("username change successfull"));
+                        Debug.LogError("username change successfull");
                         playerName.text = User.Me.Username;
                     }
                     else
                     {
                         MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(LocalizationManager.GetTranslation("ERROR_HEADER"), LocalizationManager.GetTranslation("NAME_TAKEN"));
-                        Debug.LogError(("username change failed"));
+                        Debug.LogError("username change failed");
                     }
                 });
             }
@@ -120,7 +120,7 @@ public class ProfileViewController : MonoBehaviour
                     else
                     {
                         MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(LocalizationManager.GetTranslation("ERROR_HEADER"), LocalizationManager.GetTranslation("NOT_ENOUGH_GEMS_OR_NAME_TAKEN"));
-                        Debug.LogError(("username change failed"));
+                        Debug.LogError("username change failed");
                     }
                 });
             }
@@ -128,7 +128,7 @@ public class ProfileViewController : MonoBehaviour
         else
         {
             MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(LocalizationManager.GetTranslation("ERROR_HEADER"), LocalizationManager.GetTranslation("NAME_TOO_LONG"));
-            Debug.LogError(("username change failed"));
+            Debug.LogError("username change failed");
         }
     }
 }
