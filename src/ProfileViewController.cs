@@ -28,20 +28,20 @@ public class ProfileViewController : MonoBehaviour
         playerLevel.text = MonoSingleton<ExperienceManager>.Instance.GetLevel(User.Me.Experience).ToString();
         playerRank.text = User.Me.SkillRating.ToString();
         playerCrowns.text = User.Me.Crowns.ToString();
-        MonoSingleton<ExperienceManager>.Instance.GetCurrentExperience(User.Me.Experience, out var xAmount, out var reqXP);
+        MonoSingleton<ExperienceManager>.Instance.GetCurrentExperience(User.Me.Experience, out var currentXP, out var requiredXP);
         if (MonoSingleton<ExperienceManager>.Instance.IsMaxLevel(User.Me.Experience))
         {
             playerXP.text = "";
         }
         else
         {
-            playerXP.text = xAmount + "/" + reqXP;
+            playerXP.text = currentXP + "/" + requiredXP;
         }
-        SetXpProgress(xAmount, reqXP);
-        string @string = PlayerPrefs.GetString("USER_SKIN", "SKIN1");
-        string string2 = PlayerPrefs.GetString("USER_COLOR", "COLOR1");
-        skinHelper.DisplaySkin(@string);
-        skinHelper.DisplayColor(MonoSingleton<SkinManager>.Instance.GetSkinColor(string2).color);
+        SetXpProgress(currentXP, requiredXP);
+        string skinID = PlayerPrefs.GetString("USER_SKIN", "SKIN1");
+        string colorID = PlayerPrefs.GetString("USER_COLOR", "COLOR1");
+        skinHelper.DisplaySkin(skinID);
+        skinHelper.DisplayColor(MonoSingleton<SkinManager>.Instance.GetSkinColor(colorID).color);
     }
 
     /// <summary>
@@ -65,16 +65,16 @@ public class ProfileViewController : MonoBehaviour
     {
         PopupController popupController = MonoSingleton<PopupManager>.Instance.OpenPopup("NameChangePopup");
         popupController.SetHeaderAndContent(LocalizationManager.GetTranslation("ENTER_NAME"), "");
-        NameChangePopupHelper component = popupController.GetComponent<NameChangePopupHelper>();
+        NameChangePopupHelper nameChangePopup = popupController.GetComponent<NameChangePopupHelper>();
         // The popup's helper is reused, so its listeners are replaced each time the button is
         // pressed, and both paths send to ChangeName.
-        component.OnNameChangeFree.RemoveAllListeners();
-        component.OnNameChangeCost.RemoveAllListeners();
-        component.OnNameChangeFree.AddListener(delegate (string name)
+        nameChangePopup.OnNameChangeFree.RemoveAllListeners();
+        nameChangePopup.OnNameChangeCost.RemoveAllListeners();
+        nameChangePopup.OnNameChangeFree.AddListener(delegate (string name)
         {
             ChangeName(name, isFree: true);
         });
-        component.OnNameChangeCost.AddListener(delegate (string name)
+        nameChangePopup.OnNameChangeCost.AddListener(delegate (string name)
         {
             ChangeName(name, isFree: false);
         });
@@ -96,13 +96,13 @@ public class ProfileViewController : MonoBehaviour
                         // changes go through the paid path.
                         PlayerPrefs.SetInt("FREE_NAME_CHANGE", 0);
                         PlayerPrefs.Save();
-                        Debug.LogError(("username change successfull"));
+                        Debug.LogError("username change successfull");
                         playerName.text = User.Me.Username;
                     }
                     else
                     {
                         MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(LocalizationManager.GetTranslation("ERROR_HEADER"), LocalizationManager.GetTranslation("NAME_TAKEN"));
-                        Debug.LogError(("username change failed"));
+                        Debug.LogError("username change failed");
                     }
                 });
             }
@@ -120,7 +120,7 @@ public class ProfileViewController : MonoBehaviour
                     else
                     {
                         MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(LocalizationManager.GetTranslation("ERROR_HEADER"), LocalizationManager.GetTranslation("NOT_ENOUGH_GEMS_OR_NAME_TAKEN"));
-                        Debug.LogError(("username change failed"));
+                        Debug.LogError("username change failed");
                     }
                 });
             }
@@ -128,7 +128,7 @@ public class ProfileViewController : MonoBehaviour
         else
         {
             MonoSingleton<PopupManager>.Instance.OpenPopup("InfoPopup").SetHeaderAndContent(LocalizationManager.GetTranslation("ERROR_HEADER"), LocalizationManager.GetTranslation("NAME_TOO_LONG"));
-            Debug.LogError(("username change failed"));
+            Debug.LogError("username change failed");
         }
     }
 }
