@@ -53,16 +53,16 @@ public class GUITournamentRoundRobinMatchListItem : GUIGroupListItemController<G
     /// </summary>
     private void BindData(TournamentMatchItem item)
     {
-        Tournament t = BackboneManager.Client.Tournaments.GetTournamentById(item.tournamentId);
+        Tournament tournament = BackboneManager.Client.Tournaments.GetTournamentById(item.tournamentId);
 
-        if(t != null)
+        if(tournament != null)
         {
-            TournamentMatch match = t.GetTournamentMatchById(item.tournamentMatchId);
+            TournamentMatch match = tournament.GetTournamentMatchById(item.tournamentMatchId);
 
             if(match != null)
             {
                 matchRoundId = match.RoundId;
-                TournamentPhase phase = t.GetTournamentPhaseById(match.PhaseId);
+                TournamentPhase phase = tournament.GetTournamentPhaseById(match.PhaseId);
 
                 if(phase != null)
                 {
@@ -112,7 +112,7 @@ public class GUITournamentRoundRobinMatchListItem : GUIGroupListItemController<G
                     if (gridLayoutGroup != null)
                     {
                         // Cell height grows by 30 units per party member; a party of 4 gets 120.
-                        gridLayoutGroup.cellSize = new Vector2(gridLayoutGroup.cellSize.x, t.PartySize * 30);
+                        gridLayoutGroup.cellSize = new Vector2(gridLayoutGroup.cellSize.x, tournament.PartySize * 30);
                     }
                 }
             }

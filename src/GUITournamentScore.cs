@@ -187,12 +187,12 @@ public class GUITournamentScore : MonoBehaviour
                     {
                         for (int i = 0; i < phase.GroupCount; i++)
                         {
-                            int tGroupId = i + 1;
+                            int buttonGroupId = i + 1;
                             groupButtons.Add(new GUITournamentScoreGroupButtonListItem.TournamentScoreGroupButtonItem
                             {
-                                groupId = tGroupId,
-                                isLastGroup = tGroupId == phase.GroupCount,
-                                isSelected = groupId == tGroupId,
+                                groupId = buttonGroupId,
+                                isLastGroup = buttonGroupId == phase.GroupCount,
+                                isSelected = groupId == buttonGroupId,
                             });
                         }
                     }
