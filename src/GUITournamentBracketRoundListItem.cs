@@ -140,10 +140,10 @@ public class GUITournamentBracketRoundListItem : GUIGroupListItemController<GUIT
         // Matches before the first present in-round id are absent, so the top padding reserves
         // their space. Example: first id 3, height 100 and spacing 20 give a top of 2*100 + 2*20 =
         // 240.
-        var minMatchId = minRoundMatchId - 1;
-        if (minMatchId > 0)
+        var missingMatchCount = minRoundMatchId - 1;
+        if (missingMatchCount > 0)
         {
-            verticalLayoutGroup.padding.top = (int)(minMatchId * matchListItemRect.height + minMatchId * verticalLayoutGroup.spacing);
+            verticalLayoutGroup.padding.top = (int)(missingMatchCount * matchListItemRect.height + missingMatchCount * verticalLayoutGroup.spacing);
         }
         else
         {

@@ -325,10 +325,10 @@ public class GUITournamentInfo : GUITournamentComponent
             // id.
             if (tournament.Prizes.Any(prize => prize.Items.Any(item => item.Id == testSkinId || MonoSingleton<SkinManager>.Instance.IsValidSkinID(item.ExternalId))))
             {
-                var testSkin = tournament.Prizes.SelectMany(prize => prize.Items).FirstOrDefault(item => item.Id == testSkinId || MonoSingleton<SkinManager>.Instance.IsValidSkinID(item.ExternalId));
+                var skinItem = tournament.Prizes.SelectMany(prize => prize.Items).FirstOrDefault(item => item.Id == testSkinId || MonoSingleton<SkinManager>.Instance.IsValidSkinID(item.ExternalId));
 
                 // A null ExternalId is passed on as an empty string.
-                string skinSpriteName = MonoSingleton<SkinManager>.Instance.GetSkin(testSkin.ExternalId ?? "").skinID.ToLower() + "_icon";
+                string skinSpriteName = MonoSingleton<SkinManager>.Instance.GetSkin(skinItem.ExternalId ?? "").skinID.ToLower() + "_icon";
                 var sprite = MonoSingleton<UIArtManager>.Instance.GetSprite("SkinIcons/" + skinSpriteName);
 
                 if (skinImage != null)

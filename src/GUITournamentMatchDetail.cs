@@ -43,15 +43,15 @@ public class GUITournamentMatchDetail : MonoBehaviour {
   /// </summary>
   public void BindData() {
     if (this.tournamentMatch != null) {
-      var round = this.tournamentMatch;
+      var match = this.tournamentMatch;
 
       // Team slots, title and cell height need the phase; if it is not found only the session,
       // admin and join parts are rebound.
-      var phase = this.tournament.GetTournamentPhaseById(round.PhaseId);
+      var phase = this.tournament.GetTournamentPhaseById(match.PhaseId);
       if (phase != null) {
         // Match title.
         if (this.matchTitle != null) {
-          switch (round.Status) {
+          switch (match.Status) {
             case TournamentMatchStatus.Registration:
             case TournamentMatchStatus.RegistrationStarting:
             case TournamentMatchStatus.Waiting:

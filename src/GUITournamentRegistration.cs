@@ -255,9 +255,9 @@ public class GUITournamentRegistration : GUITournamentComponent
         {
             if (this.tournament.Status == TournamentStatus.Pending)
             {
-                var pstDate = this.tournament.InvitationOpenTime.ToLocalTime().ToString("dd. MMM");
-                var pstHour = this.tournament.InvitationOpenTime.ToLocalTime().ToString("t");
-                warning.ShowWarning(string.Format("Registration will open on <b>{0}</b> at <b>{1}</b>.", pstDate, pstHour));
+                var openDate = this.tournament.InvitationOpenTime.ToLocalTime().ToString("dd. MMM");
+                var openTime = this.tournament.InvitationOpenTime.ToLocalTime().ToString("t");
+                warning.ShowWarning(string.Format("Registration will open on <b>{0}</b> at <b>{1}</b>.", openDate, openTime));
             }
             else
             {

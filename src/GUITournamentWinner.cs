@@ -34,17 +34,17 @@ public class GUITournamentWinner : GUITournamentComponent
         if (null != winnerPlaceRange) {
             winnerCount = winnerPlaceRange.ToPlace - winnerPlaceRange.FromPlace + 1;
         }
-        // lastPhaseIndex is the phase count passed to the score request, while lastPhase is the
+        // lastPhaseId is the phase count passed to the score request, while lastPhaseIndex is the
         // zero-based index into Phases; Phases must hold at least one entry.
-        int lastPhaseIndex = tournament.PhaseCount;
-        int lastPhase = tournament.PhaseCount - 1;
-        List<TournamentScore> scoresList = tournament.Phases[lastPhase].Scores;
-        int lastPhaseRoundCount = tournament.Phases[lastPhase].Rounds.Count;
-        int lastPhaseGroupId = tournament.Phases[lastPhase].UserGroupId;
+        int lastPhaseId = tournament.PhaseCount;
+        int lastPhaseIndex = tournament.PhaseCount - 1;
+        List<TournamentScore> scoresList = tournament.Phases[lastPhaseIndex].Scores;
+        int lastPhaseRoundCount = tournament.Phases[lastPhaseIndex].Rounds.Count;
+        int lastPhaseGroupId = tournament.Phases[lastPhaseIndex].UserGroupId;
         int lastPhaseMinMatchWins = 0;
         // In a SwissBreak last phase a winner needs one fewer match win than there are rounds,
         // e.g. 5 rounds require 4 wins.
-        if (tournament.Phases[lastPhase].Type == TournamentPhaseType.SwissBreak) {
+        if (tournament.Phases[lastPhaseIndex].Type == TournamentPhaseType.SwissBreak) {
             lastPhaseMinMatchWins = lastPhaseRoundCount - 1;
         }
         if (title != null) {
@@ -74,7 +74,7 @@ public class GUITournamentWinner : GUITournamentComponent
                 // played fewer rounds than the last phase holds.
                 if (scoresList == null || scoresList.Count == 0 || scoresList.Any(score => score.Position <= winnerCount && score.TotalRounds < lastPhaseRoundCount)) {
                     // Force load last phase scores
-                    BackboneManager.Client.LoadTournamentScores(tournament.Id, lastPhaseIndex, 256, 1, lastPhaseGroupId).ResultCallback(result => {
+                    BackboneManager.Client.LoadTournamentScores(tournament.Id, lastPhaseId, 256, 1, lastPhaseGroupId).ResultCallback(result => {
                         // A null result leaves the winners list untouched.
                         if (result != null) {
                             // Winners must be checked in, placed within winnerCount, meet the

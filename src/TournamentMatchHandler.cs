@@ -192,11 +192,11 @@ public class TournamentMatchHandler :
                     this.nextGameFinishDeadline = this.tournament.GetMatchNextGameDeadline(tournamentMatch);
 
                     // Patch: tournament match starting earlier for too many players
-                    var previousRound = this.tournament.GetTournamentPhaseById(this.tournamentMatch.PhaseId).GetRoundById(this.tournamentMatch.RoundId);                    
+                    var matchRound = this.tournament.GetTournamentPhaseById(this.tournamentMatch.PhaseId).GetRoundById(this.tournamentMatch.RoundId);                    
                     // The start deadline is the finish deadline minus the round's minimum game
                     // length. For example, with a 12:30 finish and a 10-minute minimum, the game
                     // must start by 12:20.
-                    this.nextGameStartDeadline = this.nextGameFinishDeadline.AddMinutes(-previousRound.MinGameLength);
+                    this.nextGameStartDeadline = this.nextGameFinishDeadline.AddMinutes(-matchRound.MinGameLength);
 
                     // Rebuilt after the reload because CurrentGameCount may have changed during
                     // it.
