@@ -36,9 +36,7 @@ public class GUITournamentSeasonWinningsListItem : GUIGroupListItemController<Us
 	/// Maps the prize's item type to a display label; any other value reads "Unknown type".
 	/// </summary>
 	private string GetItemTitle(UserSeasonProfile.PrizeItem item) {
-		var itemType = item.ItemType;
-
-		switch (itemType) {
+		switch (item.ItemType) {
 			case TournamentItemType.Currency:
 				return "Currency/Points";
 			case TournamentItemType.Item:

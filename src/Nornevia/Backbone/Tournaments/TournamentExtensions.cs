@@ -197,12 +197,11 @@ namespace Nornevia.Backbone.Tournaments
             {
                 // Entries that don't parse or are negative are dropped. Surrounding spaces are
                 // accepted.
-                var res =  property.Split(',').Select((string value) =>
+                return property.Split(',').Select((string value) =>
                 {
                     int ret;
                     return !Int32.TryParse(value, out ret) ? -1 : ret;
                 }).Where((int value) => value >= 0).ToArray();
-                return res;
             }
             return Array.Empty<int>();
         }
