@@ -101,7 +101,7 @@ public class ExampleMatchCallbackHandler : TournamentMatchCallbackHandler
             return;
 
         isLoadingGameSession = true;
-        BackboneManager.Client.CreateGameSession(checkedInUsers, match.Id, (byte)0)
+        BackboneManager.Client.CreateGameSession(checkedInUsers, match.Id, 0)
                               .FinishCallback(delegate ()
                               {
                                   isLoadingGameSession = false;
