@@ -59,10 +59,12 @@ public class QuadToCamera : MonoBehaviour {
         var p = RectTransformToScreenSpace(bgRect, Camera.main);
 
         // Clamping guards against division by zero while the background rect has no size.
-        var width = u.width / Mathf.Clamp(p.width, 1, 20000);
-        var height = u.height / Mathf.Clamp(p.height, 1, 20000);
+        var bgWidth = Mathf.Clamp(p.width, 1, 20000);
+        var bgHeight = Mathf.Clamp(p.height, 1, 20000);
+        var width = u.width / bgWidth;
+        var height = u.height / bgHeight;
         
-        var uv1 = new Vector2((u.min.x - p.min.x) / Mathf.Clamp(p.width, 1, 20000), (u.min.y - p.min.y) / Mathf.Clamp(p.height, 1, 20000));
+        var uv1 = new Vector2((u.min.x - p.min.x) / bgWidth, (u.min.y - p.min.y) / bgHeight);
         var uv2 = new Vector2(uv1.x, uv1.y + height);
         var uv3 = new Vector2(uv1.x + width, uv1.y + height);
         var uv4 = new Vector2(uv1.x + width, uv1.y);
